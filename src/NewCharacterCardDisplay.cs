@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class NewCharacterCardDisplay : NonInteractableCharacterCardDisplay
+{
+    #region Inspector Data
+    [Header("New Character Card Display Settings")]
+    [SerializeField]
+    private GameObject _cardCountContainer;
+    #endregion
+
+    /// <summary>
+    /// The count container is hidden after base setup, so setup cannot turn it back on.
+    /// </summary>
+    public override void Setup(IProgressData progressData)
+    {
+        base.Setup(progressData);
+        _cardCountContainer.SetActive(false);
+    }
+}

@@ -1,0 +1,26 @@
+namespace SoltaVex.Simulator
+{
+    public class ClaimGoalAction : BaseInputAction
+    {
+        public ClaimGoalAction() : base(Category.Collection, ConditionType.ExternalConstraint, ConditionBehavior.Fixed)
+        {
+
+        }
+
+        public override bool Refresh()
+        {
+            bool old = available;
+
+            // Available whenever the goal service reports a claimable goal.
+            available = GoalService.instance.hasClaimableGoal;
+
+            return old;
+        }
+
+        public override void Perform()
+        {
+            SimulatedGoal.Collect();
+        }
+    }
+
+}
