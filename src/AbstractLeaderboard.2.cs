@@ -414,7 +414,7 @@ public abstract class AbstractLeaderboardPlayerProvider<TPlayer, TError>
 
             // The current leaderboard projects to the active player's event end date; other
             // targets project to the present time.
-            DateTime calculationDate = dateTargets == LeaderboardDateTargets.CURRENT_LEADERBOARD ? _activePlayer.eventEndDate : TimerService.instance.utcNow;
+            DateTime calculationDate = dateTargets == LeaderboardDateTargets.EventEndTime ? _activePlayer.eventEndDate : TimerService.instance.utcNow;
 
             results.entries.ForEach(
                 (entry) =>

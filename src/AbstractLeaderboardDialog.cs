@@ -1,9 +1,7 @@
-using FacebookLeaderboard_Data;
 using System;
 using UnityEngine;
 using UnityEngine.Serialization;
 using TMPro;
-using Zenject;
 using SoltaVex.Services.Mentor;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System;
 using UnityEngine;
-using AOT;
 
 using Debug = System.Diagnostics.Debug;
 using SoltaVex.Core;

@@ -377,7 +377,7 @@ public class ArtConfigurationData : ScriptableObject
 	{
 		Sprite result = null;
 		CharacterRoleType characterRoleType = characterData.characterRoleType;
-		if (characterRoleType == CharacterRoleType.Manager)
+		if (characterRoleType == CharacterRoleType.BusinessModifier)
 		{
 			switch (characterData.businessInfluence)
 			{

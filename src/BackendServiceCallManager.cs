@@ -8,12 +8,10 @@ using System.IO;
 using SoltaVex.ThirdParty.LitJson;
 using System.Text;
 using SoltaVex.Core;
-using SoltaVex.Core.Settings;
 using SoltaVex.GenericStore;
 using SoltaVex.Services.PlayerID;
 using SoltaVex.Services.Mentor;
 using System.Text.RegularExpressions;
-using StoreKitTest;
 using UnityEngine.Networking;
 using Debug = SoltaVex.Core.Debug;
 

@@ -252,11 +252,11 @@ public class BackendServiceCallStoreWrapper : IStoreService
                         string description = UILocalizationSettings.main.restartPromptDescription.GetLocalized();
                         string yesLabel = UILocalizationSettings.main.restartPromptYesLabel.GetLocalized();
                         string noLabel = UILocalizationSettings.main.restartPromptNoLabel.GetLocalized();
-                        dialog.Initialize(title, description, yesLabel, noLabel, yesAction: () =>
+                        dialog.Initialize(title, description, yesLabel, noLabel, yesCallback: () =>
                         {
                             BaseGameController.instance.ResetGame();
                             return;
-                        }, noAction: () =>
+                        }, noCallback: () =>
                         {
                             GenericStore.instance.blockRemoteDataSave = true;
                             return;

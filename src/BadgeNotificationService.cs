@@ -222,7 +222,7 @@ public class BadgeNotificationService : ServiceBase, IResettable {
 	/// shard data.
 	/// </summary>
 	private void HandleCharacterAdded(Character character) {
-		if (character.characterData.specialCharacter == CharacterData.SpecialCharType.None) {
+		if (character.characterData.specialCharacter == SpecialCharacter.None) {
 			this._newCharacterAdded = true;
 			this._newCharacterList.Add(character);
 			if (character.characterData.shardData != null) {
@@ -365,7 +365,7 @@ public class BadgeNotificationService : ServiceBase, IResettable {
 	/// </summary>
 	private void RecalculateAffordableCharacterUnlock() {
 		this._hasAffordableCharacterUnlock = false;
-		if (UserData.current.contentMode == UserData.Content.Main) {
+		if (UserData.current.contentMode == UserData.Content.Permanent) {
 			foreach (ShardData shardData in DataManager.instance.allShardDatas) {
 				if (shardData.rewardType == ShardData.RewardType.CharacterUnlock && shardData.characterUnlockData.characterData != null) {
 					bool hasShards = shardData.CanAfford();

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 
 using SoltaVex.Services.AssetManagement;
 using SoltaVex.Services.Localization;
-using SoltaVex.Services.Networking;
 
 /// <summary>
 /// Characters available to the user that they can unlock through their play.

@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using I2.Loc;
-using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
@@ -404,7 +402,7 @@ public class BusinessUpgradePanelItem : MonoBehaviour, IDuplicatable
             // not-applicable text.
             if (_business.isBuilt && _business.hasAutoCollect)
             {
-                _payoutPerSecText.text = FormattingUtilities.GetFormattedNumber(spsRate, valueColor: true, fontSize: 2, showIcon: false);
+                _payoutPerSecText.text = FormattingUtilities.GetFormattedNumber(spsRate, true, true, 2);
             }
             else
             {
@@ -420,7 +418,7 @@ public class BusinessUpgradePanelItem : MonoBehaviour, IDuplicatable
             {
                 _durationText.text = duration.ToString("0.00") + "s";
             }
-            _payoutText.text = FormattingUtilities.GetFormattedNumber(payout, valueColor: true, fontSize: 2, showIcon: false);
+            _payoutText.text = FormattingUtilities.GetFormattedNumber(payout, true, true, 2);
         }
         else
         {

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using SoltaVex;
 using SoltaVex.Core;
-using SoltaVex.CrashHook;
-using SoltaVex.Utilities;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -91,7 +89,7 @@ public class BusinessUpgradeScreen : ScreenBase
     void HandleUpgradePressed( Business business )
     {
         SoltaVex.Singleton<AudioController>.instance.PlayOneShot ( DataManager.instance.audioConfigurationData.openMenu.asset );
-        ScreenManager.instance.ShowDialogAsync<UpgradeBusinessDialog>( "UpgradeBusinessDialog", useBlur: true, addBlurAtFront: false, ( dialog ) => dialog.Setup( business, HandleUpgradePurchased ) );
+        ScreenManager.instance.ShowDialogAsync<UpgradeBusinessDialog>( "UpgradeBusinessDialog", instantClose: true, showImmediate: false, ( dialog ) => dialog.Setup( business, HandleUpgradePurchased ) );
     }
 
     public void HandleUpgradePurchased( Business business )
@@ -178,7 +176,7 @@ public class BusinessUpgradeScreen : ScreenBase
                 yield return null;
             }
 
-            ScreenManager.instance.ShowDialogAsync<OffSeasonUpgradeDialog>( "OffSeasonUpgradeDialog", useBlur: true, addBlurAtFront: false,
+            ScreenManager.instance.ShowDialogAsync<OffSeasonUpgradeDialog>( "OffSeasonUpgradeDialog", instantClose: true, showImmediate: false,
                                                                             dialog => dialog.Setup( business, businessUpgradePanelItem ) );
 
             // Callers that yield on this coroutine wait one more second after the dialog request.

@@ -4,7 +4,6 @@ using SoltaVex;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 
 
 

@@ -177,9 +177,9 @@ public class BuyUpgradeBusinessDialog : DialogBase, IDuplicatable
             // The hashcoins are spent first, then the missing cards and liquor are granted, so the
             // upgrade that follows finds its costs covered. Each entry records the level being
             // reached.
-            UserData.current.RemoveCurrency ( UserData.Currency.HashCoins, _hashcoinPrice, true, "Renovate Business", source: "business",itemId: _business.dataName, level: _business.GetUpgradeLevel() + 1 );
+            UserData.current.RemoveCurrency ( UserData.Currency.HashCoins, _hashcoinPrice, true, "Renovate Business", itemType: "business", itemName: _business.dataName, itemAmount: _business.GetUpgradeLevel() + 1 );
             UserData.current.cards.AddCards( _business.GetDataAsset(), _requiredCards, true, "Renovate Business", source: "business", name: _business.dataName, level: _business.GetUpgradeLevel() + 1, gameMode: UserData.current.contentMode );
-            UserData.current.AddCurrency ( UserData.Currency.Liquor, _requiredLiquor, true, "Renovate Business", source: "business", itemId: _business.dataName, level: _business.GetUpgradeLevel() + 1, gameMode: UserData.current.contentMode );
+            UserData.current.AddCurrency ( UserData.Currency.Liquor, _requiredLiquor, true, "Renovate Business", itemType: "business", itemName: _business.dataName, itemAmount: _business.GetUpgradeLevel() + 1, contentMode: UserData.current.contentMode );
             
             _onUpgradePurchased.Invoke ( _business );
         } else if ( (int) UserData.current.hashCoins < (int) _hashcoinPrice) {

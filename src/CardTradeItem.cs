@@ -1,4 +1,3 @@
-using SoltaVex.BlisterNetworking;
 using UnityEngine;
 using TMPro;
 

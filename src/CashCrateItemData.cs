@@ -107,6 +107,6 @@ public class CashCrateItemData : CrateItemDataBase
             new LootExplosion.SpawnParameters(worldPoint, "Products"),
             new LootExplosion.MentorParameters(false),
             new LootExplosion.OffsetParameters(true, groupId),
-            onComplete: () => UserData.current.ClearCurrencyOffset(groupId));
+            complete: () => UserData.current.ClearCurrencyOffset(groupId));
     }
 }

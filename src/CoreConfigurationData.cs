@@ -435,7 +435,7 @@ public class CoreConfigurationData : ScriptableObject
     /// <param name="chestType"></param>
     /// <param name="isClosed"></param>
     /// <returns></returns>
-    public Sprite GetChestIconForType(CrateDialog.ChestArt chestType, bool isClosed)
+    public Sprite GetChestIconForType(CrateDialog.ChestArt chestType, bool isClosed = true)
     {
         if(chestType == CrateDialog.ChestArt.Bronze)
         {

@@ -20,7 +20,7 @@ public class CrateChanceRow : MonoBehaviour
     {
         // The chance is formatted to one decimal place, and the percent sign is appended after a
         // space.
-        string formattedPercentage = FormattingUtilities.GetFormattedPercentage(dropRate.chance, 1);
+        string formattedPercentage = FormattingUtilities.GetFormattedPercentage(dropRate.chance, 1, 100);
         string rewardItemName = GetRewardTypeString(dropRate.Type, dropRate.currency);
         string rarityDisplay = GetRarityString(dropRate.rarity);
         string progressDataDisplay = GetProgressDataType(dropRate.Type);

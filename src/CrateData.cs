@@ -115,7 +115,7 @@ public class CrateData : ScriptableObject
         return (Random.value * (_maximumCashReward.Evaluate() - _minimumCashReward.Evaluate()) + _minimumCashReward.Evaluate());
     }
 
-    public List<CrateItemDataBase> GetCrateWeightedContents(bool ignoreUnlockFiltering)
+    public List<CrateItemDataBase> GetCrateWeightedContents(bool ignoreUnlockFiltering = false)
     {
         List<WeightedCrateContents> tempCrateContents = GetValidContents(ignoreUnlockFiltering);
 
@@ -201,7 +201,7 @@ public class CrateData : ScriptableObject
     /// order. Random card and random costume entries are resolved through GenerateReward, and other
     /// entries are added as configured. Cash is still rolled.
     /// </summary>
-    public List<CrateItemDataBase> GetCrateContents(bool ignoreUnlockFiltering)
+    public List<CrateItemDataBase> GetCrateContents(bool ignoreUnlockFiltering = false)
     {
         List<WeightedCrateContents> tempCrateContents = GetValidContents(ignoreUnlockFiltering);
 
@@ -249,7 +249,7 @@ public class CrateData : ScriptableObject
     /// _contents. Coin, hashcoin and liquor entries are always kept. ignoreUnlockFiltering affects
     /// only the card and random card checks. Entries that pass no check are dropped.
     /// </summary>
-    public List<WeightedCrateContents> GetValidContents(bool ignoreUnlockFiltering)
+    public List<WeightedCrateContents> GetValidContents(bool ignoreUnlockFiltering = false)
     {
         List<WeightedCrateContents> tempCrateContents = new List<WeightedCrateContents>();
 
@@ -287,7 +287,7 @@ public class CrateData : ScriptableObject
             {
                 tempCrateContents.Add(contentList[i]);
             }
-            else if (contentList[i].item.GetCrateContentType() == CrateContentType.Coins ||
+            else if (contentList[i].item.GetCrateContentType() == CrateContentType.Cash ||
                      contentList[i].item.GetCrateContentType() == CrateContentType.HashCoins ||
                      contentList[i].item.GetCrateContentType() == CrateContentType.Liquors)
             {
@@ -351,7 +351,7 @@ public class CrateData : ScriptableObject
         return true;
     }
 
-    public bool CanGiveCrate(bool ignoreUnlockFiltering)
+    public bool CanGiveCrate(bool ignoreUnlockFiltering = false)
     {
         List<WeightedCrateContents> contents = GetValidContents(ignoreUnlockFiltering);
 
@@ -808,7 +808,7 @@ public class CrateData : ScriptableObject
     /// Reads character entries, not card entries. Unlocked ones are kept, or all of them when
     /// ignoreIsUnlocked is set. Zero weights are kept.
     /// </summary>
-    public IList<CharacterData> GetCharacterCardsByRarity(ItemRarity rarity, bool ignoreIsUnlocked)
+    public IList<CharacterData> GetCharacterCardsByRarity(ItemRarity rarity, bool ignoreIsUnlocked = false)
     {
         List<KeyValuePair<CharacterData, double>> results = new List<KeyValuePair<CharacterData, double>>();
 
@@ -894,7 +894,7 @@ public class CrateData : ScriptableObject
     /// Same shape as the unlock list above, but it uses GetAvailableCards and keeps unlocked
     /// characters, or every character when ignoreIsUnlocked is set.
     /// </summary>
-    public IList<KeyValuePair<CharacterData, double>> GetRandomCharacterCardsByRarity(ItemRarity rarity, bool ignoreIsUnlocked)
+    public IList<KeyValuePair<CharacterData, double>> GetRandomCharacterCardsByRarity(ItemRarity rarity, bool ignoreIsUnlocked = false)
     {
         List<KeyValuePair<CharacterData, double>> results = new List<KeyValuePair<CharacterData, double>>();
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SoltaVex.Economy;
 
 public abstract class CrateItemDataBase : ScriptableObject
 {

@@ -1,4 +1,3 @@
-using SoltaVex.Economy;
 using System;
 using UnityEngine;
 

@@ -63,7 +63,7 @@ public class CurrencyGroup : MonoBehaviour, ICrateItemDisplay
         // HashCoins and Liquors may be fractional, so only they keep up to 2 decimal places; other
         // currencies show whole numbers.
         bool useWholeNumber = !(contentType == CrateContentType.HashCoins || contentType == CrateContentType.Liquors);
-        finalAmount = string.Format("x{0}", FormattingUtilities.GetFormattedNumber(amount, useShortNumbers: true, useWholeNumber: useWholeNumber, decimalPlaces: 2));
+        finalAmount = string.Format("x{0}", FormattingUtilities.GetFormattedNumber(amount, true, true, useWholeNumber ? 0 : 2, true));
 
         _cardBacking.sprite = DataManager.instance.coreConfigurationData.GetCardBackingForCurrency(currency);
         _cardHeader.text = DataManager.instance.coreConfigurationData.GetCurrencyNameFromCurrency(currency);

@@ -31,7 +31,7 @@ public class CurrencyLootType : SpriteRankLootType {
 
         double amount = (double)amountOrData;
 
-        UserData.current.AddCurrencyOffset(amount, groupId);
+        UserData.current.AddCurrencyOffset(_currency, amount, groupId);
     }
     /// <summary>
     /// Currencies without a wallet sound return null.

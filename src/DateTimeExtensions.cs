@@ -41,4 +41,12 @@ public static class DateTimeExtensions
 			throw e;
         }
     }
+
+    /// <summary>
+    /// The earlier of the two dates.
+    /// </summary>
+    public static DateTime Min(this DateTime self, DateTime other)
+    {
+        return self < other ? self : other;
+    }
 }

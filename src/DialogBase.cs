@@ -24,6 +24,8 @@ public class DialogBase : MonoBehaviour, IDialog
 	[HideInInspector]
 	public int dialogLayer = UNDEFINED_DIALOG_LAYER;
 
+	public RectTransform rectTransform { get { return transform as RectTransform; } }
+
 	private bool _allowBackButtonDuringPlotPoints;
 
 	/// <summary>

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using SoltaVex.Core.Data;
 
 /// <summary>
 /// Store card for one seasonal trunk. It shows the trunk's top cash, liquor and card rewards, its
@@ -92,33 +91,33 @@ public class EpicTrunkCard : MonoBehaviour, IStoreTrunkCardDisplay
         // gets a character, a business, or nothing.
         for (int i = 0; i < _unlockables.Length; i++)
         {
-            SoltaVex.Core.Data.CharacterData chara = null;
-            SoltaVex.Core.Data.BusinessData business = null;
+            CharacterData chara = null;
+            BusinessData business = null;
             Sprite backing = null;
             bool isLocked = false;
 
             var chooseable = _seasonalStoreCrateData.GetHintCharacterOrBusiness(i, false);
 			
-            if ((chara = (chooseable as SoltaVex.Core.Data.CharacterData)) != null)
+            if ((chara = (chooseable as CharacterData)) != null)
             {
                 // A character the player hasn't unlocked gets the unlock backing and the "new"
                 // badge. An unlocked character gets the backing for its rarity.
-                if (!SoltaVex.Core.Data.UserData.current.IsUnlocked(SoltaVex.Core.Data.UpgradeableType.Character, chara))
+                if (!UserData.current.IsUnlocked(UpgradeableType.Character, chara))
                 {
                     backing = DataManager.instance.coreConfigurationData.characterUnlockCardBacking;
                     isLocked = true;
                 }
                 else
                 {
-                    backing = DataManager.instance.coreConfigurationData.GetCardBackingForRarity(SoltaVex.Core.Data.UpgradeableType.Character, chara.characterRarity);
+                    backing = DataManager.instance.coreConfigurationData.GetCardBackingForRarity(UpgradeableType.Character, chara.characterRarity);
                 }
                 _unlockables[i].Setup(chara.defaultHeadPrefab, backing, isLocked);
                 ++guaranteedCards;
             }
-            else if ((business = (chooseable as SoltaVex.Core.Data.BusinessData)) != null)
+            else if ((business = (chooseable as BusinessData)) != null)
             {
                 // Businesses always use the rarity backing and never show the "new" badge.
-                backing = DataManager.instance.coreConfigurationData.GetCardBackingForRarity(SoltaVex.Core.Data.UpgradeableType.Business, business.businessRarity);
+                backing = DataManager.instance.coreConfigurationData.GetCardBackingForRarity(UpgradeableType.Business, business.businessRarity);
                 _unlockables[i].Setup(business.smallIconSprite, backing, false);
                 ++guaranteedCards;
             }
@@ -241,7 +240,7 @@ public class EpicTrunkCard : MonoBehaviour, IStoreTrunkCardDisplay
             _headSprite.gameObject.SetActive(headSprite != null);
             if (headSprite != null)
             {
-				SoltaVex.Core.Animations.CostumeDisplay.AddAndScalePrefabToTransform(headSprite, _headSprite.transform, true);
+				CostumeDisplay.AddAndScalePrefabToTransform(headSprite, _headSprite.transform, true);
 			}
             _cardSprite.gameObject.SetActive(cardSprite != null);
             if (cardSprite != null)

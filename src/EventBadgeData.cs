@@ -41,7 +41,7 @@ public class EventBadgeData : ScriptableObject
         }
     }
     
-    public IEnumerable<EventBadge> badges { 
+    public IList<EventBadge> badges { 
         get { return _badges; }
     }
     

@@ -121,7 +121,7 @@ public class EventButtonContainer : MonoBehaviour
     {
         // Main content shows the enter button; any other content mode shows the leave button.
         GameObject eventButton = 
-            (UserData.current.contentMode == UserData.Content.Main) ? 
+            (UserData.current.contentMode == UserData.Content.Permanent) ? 
             DataManager.instance.eventData.uiSettings.eventEnterButton : 
             DataManager.instance.eventData.uiSettings.eventLeaveButton;
         DisplayEventButton(eventButton);

@@ -5,7 +5,6 @@ using System.Linq;
 using SoltaVex.Core;
 using SoltaVex.GenericStore;
 using SoltaVex.Services.Mentor;
-using SoltaVex.UXService;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using SoltaVex.Core;
 using SoltaVex.Core.Services;
 using UnityEngine;
-using SoltaVex.Services.AB;
 using SoltaVex.Services.PlayerID;
 using SoltaVex.ThirdParty.LitJson;
 

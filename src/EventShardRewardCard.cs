@@ -1,6 +1,4 @@
 using UnityEngine;
-using SRDebugger.Services;
-using SRDebugger;
 using SoltaVex;
 using SoltaVex.Services.Mentor;
 

@@ -1,4 +1,3 @@
-using FacebookLeaderboard_Data;
 
 /// <summary>
 /// Friends leaderboard for the time-limited event, backed by the service singleton. The scroller is

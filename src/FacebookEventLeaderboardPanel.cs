@@ -32,7 +32,7 @@ public class FacebookEventLeaderboardPanel : AbstractFacebookLeaderboardPanel {
         }
 
         // Progress is shown with 2 decimals, rounded down.
-        _cashText.text = FormattingUtilities.GetFormattedNumber(entryRenderData.entry.eventProgress, true, true, numberOfDecimals: 2, roundDown: true, forceRoundDown:false);
+        _cashText.text = FormattingUtilities.GetFormattedNumber(entryRenderData.entry.eventProgress, true, true, 2);
     }
     #endregion
 }

@@ -110,7 +110,7 @@ public class FacebookFriendsPanel : MonoBehaviour
         {
             _profilePicture.enabled = false;
             _loadingAnimator.gameObject.SetActive(true);
-            FacebookProfilePictureManager.instance.RequestPicture(_friendData.facebookProfile.pictureUrl, HandleRequestPictureSuccess, HandleRequestPictureError);
+            PictureCacheService.instance.RequestPicture(_friendData.facebookProfile.pictureUrl, HandleRequestPictureSuccess, HandleRequestPictureError);
         }
     }
 

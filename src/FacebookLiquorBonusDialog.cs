@@ -29,7 +29,7 @@ public class FacebookLiquorBonusDialog : DialogBase
 
 		// Main game uses the standard currency name; every other mode asks the event data for its
 		// alternative name.
-		if (UserData.current.contentMode == UserData.Content.MainGame)
+		if (UserData.current.contentMode == UserData.Content.Permanent)
 		{
 			currencyText = DataManager.instance.uiLocalizationSettings.currencyLiquors;
 		}
@@ -59,7 +59,7 @@ public class FacebookLiquorBonusDialog : DialogBase
             var altCurrency = DataManager.instance.eventData.GetAlternativeCurrency(UserData.Currency.Liquor);
             // Main game, or no alternative currency, gets the main-game sprite. A mode other than
             // TimeLimitedEvent with an alternative currency leaves the sprite as it is.
-            if(UserData.current.contentMode == UserData.Content.MainGame || altCurrency == null)
+            if(UserData.current.contentMode == UserData.Content.Permanent || altCurrency == null)
             {
                 _liquorIcon.sprite = DataManager.instance.facebookFriendsConfigurationData.mainGameLiquorSprite;
             }
@@ -76,7 +76,7 @@ public class FacebookLiquorBonusDialog : DialogBase
         {
             int maxFriendCount = DataManager.instance.facebookFriendsConfigurationData.maxFriendCount;
 
-            if (UserData.current.contentMode == UserData.Content.MainGame)
+            if (UserData.current.contentMode == UserData.Content.Permanent)
             {        
 				// Format slots: {0} is the maximum friend count, {1} is the currency name.
 				_descriptionText.text = string.Format(DataManager.instance.facebookFriendsConfigurationData.liquorBonusInfoDescription, maxFriendCount, currencyText);

@@ -43,7 +43,7 @@ public class FacebookLiquorBonusDisplay : MonoBehaviour
 
 			var altCurrency = DataManager.instance.eventData.GetAlternativeCurrency(UserData.Currency.Liquor);
             // Same icon rule as FacebookLiquorBonusDialog.
-            if (UserData.current.contentMode == UserData.Content.MainGame || altCurrency == null)
+            if (UserData.current.contentMode == UserData.Content.Permanent || altCurrency == null)
             {
                 _liquorIcon.sprite = DataManager.instance.facebookFriendsConfigurationData.mainGameLiquorSprite;
             }

@@ -1,5 +1,4 @@
 using System;
-using SoltaVex.Services.Mentor.Events;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -1,7 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using DG.Tweening;
-using SoltaVex.Singleton;
 using SoltaVex.Services.Mentor;
 using SoundKit;
 using TMPro;
@@ -415,7 +413,7 @@ public class FinaleBossFightDialog : DialogBase
     private void SendBossFightMentorEvent(int rewardIndex)
     {
         // Any cleared bar counts as a win for analytics, even if the timer ran out.
-        BossFightCompleteEvent.Result result = UserData.current.finaleBossState.barIndex > 0 ? BossFightCompleteEvent.Result.win : BossFightCompleteEvent.Result.loss;
+        BossFightCompleteEvent.Result result = UserData.current.finaleBossState.barIndex > 0 ? BossFightCompleteEvent.Result.Win : BossFightCompleteEvent.Result.Lose;
 
         // Rounded up, e.g. 2.3 seconds is reported as 3. A timeout has already set it to 0.
         int timeRemaining = Mathf.CeilToInt(UserData.current.finaleBossState.secondsRemaining);

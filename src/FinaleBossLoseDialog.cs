@@ -1,4 +1,3 @@
-using SoltaVex.Singleton;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,3 @@
-using SoltaVex.BlastLotus.Local;
-using SoltaVex.Singleton;
 using SoltaVex.Services.AssetManagement;
 using TMPro;
 using UnityEngine;

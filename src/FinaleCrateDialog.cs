@@ -5,8 +5,6 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using SoltaVex.Core;
 using SoltaVex.Services.Mentor;
-using SoltaVex.Services.Purchasing.Events;
-using SoltaVex.Services.Purchasing;
 
 /// <summary>
 /// Runs the finale as a state machine on _finaleSequence: AdvanceSequence moves None to Busted to

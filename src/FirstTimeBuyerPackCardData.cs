@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.Purchasing;
-using SoltaVex.Core.Data;
 using SoltaVex.Services.Localization;
 
 /// <summary>

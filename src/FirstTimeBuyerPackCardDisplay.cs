@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using UnityEngine.Purchasing;
-using SoltaVex.Core.Data;
 using SoltaVex.Services.Mentor;
 
 /// <summary>
@@ -63,7 +62,7 @@ public class FirstTimeBuyerPackCardDisplay : MonoBehaviour
         var liquorCount = _cardData.rewardQuantity.ToString();
         // In Main content mode the word comes from localization. Otherwise it is the event's
         // alternative currency name.
-        var liquorWord = UserData.current.contentMode == UserData.ContentMode.Main ? UILocalizationSettings.main.GetCurrencyString(_cardData.rewardCurrency) : DataManager.instance.eventData.GetAlternativeCurrency(_cardData.rewardCurrency).name;
+        var liquorWord = UserData.current.contentMode == UserData.Content.Permanent ? UILocalizationSettings.main.GetCurrencyString(_cardData.rewardCurrency) : DataManager.instance.eventData.GetAlternativeCurrency(_cardData.rewardCurrency).name;
 
         _liquorCountText.text = string.Format("{0}\n{1}!", liquorCount, liquorWord);
         _bestDealText.text = UILocalizationSettings.main.bestDeal;
@@ -86,7 +85,7 @@ public class FirstTimeBuyerPackCardDisplay : MonoBehaviour
             UserData.current.didPurchaseFirstTimeBuyerPack = true;
             ScreenManager.instance.ShowDialogAsync<PurchaseSuccessfulDialog>("PurchaseSuccessfulDialog", true, false, delegate (PurchaseSuccessfulDialog dialog)
             {
-                dialog.Setup(_cardData, delegate ()
+                dialog.Setup((IStoreCurrencyCardData)_cardData, delegate ()
                 {
                     ScreenManager.instance.storeScreen.OnAllPurchasedItemsCollected(currencyOffsetGroupId);
                 });

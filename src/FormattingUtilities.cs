@@ -20,7 +20,7 @@ public static class FormattingUtilities
     /// <param name="decimalPlaces">Decimal places.</param>
     /// <param name="useShortForm">If set to <c>true</c> use short form.</param>
     /// <param name="forceDecimals">If set to <c>true</c> force decimals.</param>
-    public static string GetFormattedNumber(double amount, bool isUserValue, bool includeSymbol = true, int decimalPlaces = 2, bool useShortForm = true, bool forceDecimals = false)
+    public static string GetFormattedNumber(double amount, bool isUserValue = true, bool includeSymbol = true, int decimalPlaces = 2, bool useShortForm = true, bool forceDecimals = false)
     {
         var formattedAmount = string.Empty;
         var formattedDenomination = string.Empty;

@@ -1,6 +1,5 @@
 using System;
 using SoltaVex.GenericStore;
-using SoltaVex.Services.DialogManager;
 using SoltaVex.Services.Localization;
 using SoltaVex.Services.Mentor;
 using SoltaVex.Services.PlayerID;

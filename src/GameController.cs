@@ -303,7 +303,7 @@ public class GameController : BaseGameController
         // Saving stays blocked until a later load reaches the success path below.
         settings.blockSaving = true;
         string content = "There was an error loading the save data. Please make sure you are connected to the Internet and try again.\n(Error code: 0x65646974)";
-        Preloader.instance.ShowDialog("ERROR!", content, "OK", (string) null, new Action(OnRetryLoadGameConfirmed), true);
+        Preloader.instance.ShowDialog("ERROR!", content, "OK", null, new Action(OnRetryLoadGameConfirmed), true);
         // user is still null here, so Mentor is set up with a MinimalMentorUser.
         SetupMentor();
         Mentor.Instance.SendEvent(new ErrorEvent("GameController.OnGenericStoreLoaded", "GenericStore", error.message, (string) null, (string) null, (string) null));
@@ -351,7 +351,7 @@ public class GameController : BaseGameController
       {
         SetupMentor();
         Mentor.Instance.SendEvent(new ErrorEvent("GameController.OnGenericStoreLoaded", "GenericStore", error.message, (string) null, (string) null, (string) null));
-        Preloader.instance.ShowDialog("ERROR!", "There was an error loading the save data. Please make sure you are connected to the Internet and try again.\n(Error code: 0x65646975)", "OK", (string) null, new Action(OnRetryLoadGameConfirmed), true);
+        Preloader.instance.ShowDialog("ERROR!", "There was an error loading the save data. Please make sure you are connected to the Internet and try again.\n(Error code: 0x65646975)", "OK", null, new Action(OnRetryLoadGameConfirmed), true);
       }
     }
   }
@@ -439,7 +439,7 @@ public class GameController : BaseGameController
   private IEnumerator ShowIntroSequence()
   {
     yield return new WaitUntil(IsAssetManagerReady);
-    AssetManager.Instance.LoadBundle("intro", onFail:SoltaVex.Core.Debug.LogException);
+    AssetManager.Instance.LoadBundle("intro", null, SoltaVex.Core.Debug.LogException);
     // Set before the bundle finishes loading. TOSDialog uses this flag as a condition, and
     // WaitForData checks it before starting music.
     _introSequenceActive = true;
@@ -481,7 +481,7 @@ public class GameController : BaseGameController
 
   private bool CanShowIntroSequence()
   {
-    bool flag1 = SoundKit.instance != null;
+    bool flag1 = SoundKit.SoundKit.instance != null;
     bool flag2 = AssetManager.Instance.IsBundleLoaded("materials");
     bool flag3 = AssetManager.Instance.IsBundleLoaded("intro");
     return flag3 && flag2 && flag1;
@@ -541,7 +541,7 @@ public class GameController : BaseGameController
       SequenceService.instance.QueueSequence(onSequenceEnd =>
       {
         ScreenManager.instance.ShowOverlay(Color.black);
-        if (UserData.current.contentMode == ContentMode.Family)
+        if (UserData.current.contentMode == UserData.Content.Permanent)
         {
                     PlotPointDialog.ShowPlotPointSequence(intro, null, () =>
             {
@@ -801,7 +801,7 @@ public class GameController : BaseGameController
   {
     yield return new WaitUntil(() =>
     {
-      if ((UnityEngine.Object) DataManager.instance != (UnityEngine.Object) null)
+      if (DataManager.instance != null)
         return DataManager.instance.isInitialized;
       return false;
     });

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using SoltaVex.ThirdParty.LitJson;
 using UnityEngine;
-using VoxelBusters.Utility;
 
 /// <summary>
 /// Turns backend leaderboard JSON into BucketData and GlobalUserData.

@@ -1,5 +1,4 @@
 using System;
-using SoltaVex.Analytics;
 
 /// <summary>
 /// Promo whose end time comes from the server response, not from the promo data.

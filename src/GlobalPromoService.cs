@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using SoltaVex.ThirdParty.LitJson;
-using SoltaVex.Analytics;
 using UnityEngine;
 using Debug = SoltaVex.Core.Debug;
 
@@ -204,7 +203,7 @@ public class GlobalPromoService : ServiceBase
             JsonData mainJson = json["main"];
             JsonData eventJson = json["event"];
             // Every content mode other than MainProgression reads the "event" block.
-            JsonData promoJson = (int)UserData.current.contentMode == (int)UserData.Content.MainProgression ? mainJson : eventJson;
+            JsonData promoJson = (int)UserData.current.contentMode == (int)UserData.Content.Permanent ? mainJson : eventJson;
 
             bool isValidPromo = IsPromoResponseValid(promoJson);
 

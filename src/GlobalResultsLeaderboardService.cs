@@ -1,7 +1,5 @@
 using System;
 using System.Collections;
-using NORDEVEX.Leaderboards.Models;
-using SoltaVex.BlitzKit.Backend;
 using SoltaVex.GenericStore;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SoltaVex.Services.Mentor;
-using SoltaVex.Me;
 using SoltaVex.RalleTo.Features.PlotPoints;
 using UnityEngine;
 using System.Collections;
@@ -373,7 +372,7 @@ public class GoalService : ServiceBase, IResettable
     /// lists. Begin events go out only when sendMentorEvent is true and a slot's goal differs from
     /// what it held before. Ends by refreshing PromoService.
     /// </summary>
-    public void UpdateGoals(bool sendMentorEvent)
+    public void UpdateGoals(bool sendMentorEvent = false)
     {
         GoalTargetData easyGoal, mediumGoal, hardGoal;
 

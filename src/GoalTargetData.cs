@@ -1,7 +1,5 @@
 using System.Collections;
 using SoltaVex.Core;
-using SoltaVex.Services.Analytics;
-using SoltaVex.Services.Assets;
 using SoltaVex.Services.AssetManagement;
 using SoltaVex.Services.Localization;
 using UnityEngine;

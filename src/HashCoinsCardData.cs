@@ -1,4 +1,3 @@
-using SoltaVex.Core.Data;
 using SoltaVex.Services.Localization;
 using UnityEngine;
 

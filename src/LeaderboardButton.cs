@@ -1,5 +1,4 @@
 using SoltaVex.Core;
-using SoltaVex.PostSocial;
 using SoltaVex.Services.AssetManagement;
 using SoltaVex.Services.Mentor;
 using System;

@@ -72,7 +72,7 @@ public class LeaderboardRewardsDialog : DialogBase
 	{
 		ScreenManager.instance.ShowDialogAsync<BasicDialog>("BasicDialog", true, false, (dialog) =>
 		{
-			dialog.Initialize("ERROR", error.message, DataManager.instance.uiLocalizationSettings.okButton, null, null, canPressBackButton:true, canTapToClose:true);
+			dialog.Initialize("ERROR", error.message, DataManager.instance.uiLocalizationSettings.okButton, null, null);
 			// This dialog closes only once the error dialog has been created.
 			Close();
 		});

@@ -3,12 +3,7 @@ using System;
 using SoltaVex.Services.PlayerID;
 using SoltaVex.GenericStore;
 using SoltaVex.Services;
-using SoltaVex.Services.EventManagement;
-using SoltaVex.GameHub.WavesEditor;
 using SoltaVex.ThirdParty.LitJson;
-using GameHub.ABTests;
-using SoltaVex.GameHub.Accounts;
-using SoltaVex.Missions;
 using SoltaVex.Core;
 
 public class LegacyBackendServicesWrapper

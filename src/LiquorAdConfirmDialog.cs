@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using DiamondLobbyProtocol;
 using System;
 
 public class LiquorAdConfirmDialog : DialogBase 

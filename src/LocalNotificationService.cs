@@ -1,8 +1,6 @@
 using SoltaVex.Services.Mentor;
-using DataManager = SoltaVex.GenericStore.DataManager;
 using Debug = SoltaVex.Core.Debug;
 using GenericStore = SoltaVex.GenericStore.GenericStore;
-using ScreenManager = SoltaVex.GenericUI.ScreenManager;
 using System;
 using System.Collections;
 using UnityEngine;

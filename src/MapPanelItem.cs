@@ -3,10 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using SoltaVex;
-using SoltaVex.Mentor;
 using SoltaVex.Services.AssetManagement;
 using SoltaVex.Services.Mentor;
-using SoltaVex.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -627,8 +625,8 @@ public class MapPanelItem : MonoBehaviour, ICameraCrewParent
         {
             Singleton<AudioController>.instance.PlayOneShot(DataManager.instance.audioConfigurationData.buyCustomer.asset, 1.0f);
 
-            int multiBuyCount;
-            double multiBuyCost = MultiBuyService.instance.GetCost(_business, true, out multiBuyCount);
+            int multiBuyCount = 0;
+            double multiBuyCost = MultiBuyService.instance.GetCost(_business, true, ref multiBuyCount);
             _business.AddCustomers(multiBuyCount, multiBuyCost);
             UpdateDisplay();
 
@@ -787,8 +785,8 @@ public class MapPanelItem : MonoBehaviour, ICameraCrewParent
     {
         if (_business.isBuilt)
         {
-            int multiBuyCount;
-            MultiBuyService.instance.GetCost(_business, true, out multiBuyCount);
+            int multiBuyCount = 0;
+            MultiBuyService.instance.GetCost(_business, true, ref multiBuyCount);
 
             if (null != _levelSpeechBubble)
                 _levelSpeechBubble.SetActive(true);
@@ -951,8 +949,8 @@ public class MapPanelItem : MonoBehaviour, ICameraCrewParent
             // Cost and count come from the same MultiBuyService call as UpgradeButtonTapped, so
             // the price shown is the price charged. A count of 0 disables the button and blanks
             // both texts.
-            int multiBuyCount;
-            double multiBuyCost = MultiBuyService.instance.GetCost(_business, true, out multiBuyCount);
+            int multiBuyCount = 0;
+            double multiBuyCost = MultiBuyService.instance.GetCost(_business, true, ref multiBuyCount);
 
             if (multiBuyCount > 0)
             {

@@ -5,13 +5,8 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using SoltaVex.RalleTo.Stores ;
 using SoltaVex.RalleTo.Features.PlotPoints;
 using SoltaVex.RalleTo.Features;
-using SoltaVex.RalleTo.Messaging;
-using SoltaVex.RalleTo.Features.Trade;
-using SoltaVex.RalleTo.Integrations.AppsFlyer;
-using Stores;
 using SoltaVex.Core;
 
 /// <summary>
@@ -2123,7 +2118,7 @@ public class MapScreen : ScreenBase
                 }
 
                 var animation = (item.businessOrientation == MapPanelItem.BusinessOrientation.Left) 
-                    ? CoryManager.Animation.WalkLeft : CoryManager.Animation.WalkRight;
+                    ? CoryManager.Animation.Left : CoryManager.Animation.Right;
 
                 if (null != CoryManager.instance)
                 {

@@ -34,7 +34,7 @@ public class MultiBuyButton : MonoBehaviour
     private void UpdateImage()
     {
         // Any state other than X1 shows the max sprite.
-        _image.sprite = MultiBuyService.instance.multiBuyState == MultiBuyState.X1 ? _x1Sprite : _maxSprite;
+        _image.sprite = MultiBuyService.instance.multiBuyState == MultiBuyState.x1 ? _x1Sprite : _maxSprite;
     }
 
     public void Show(bool show)

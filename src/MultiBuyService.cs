@@ -1,4 +1,3 @@
-using DataManager = SoltaVex.GenericStore.DataManager;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 using SoltaVex.Core;
 using SoltaVex.ThirdParty.LitJson;
 using SoltaVex.Services.Mentor;

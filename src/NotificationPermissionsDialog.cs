@@ -2,7 +2,6 @@ using System;
 using SoltaVex;
 using SoltaVex.Services.Mentor;
 using SoltaVex.Services.Notifications;
-using SoltaVex.Services.Storage;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,4 @@
-using SoltaVex.Core.Data;
-using SoltaVex.Services.Analytics;
 using SoltaVex.Services.Mentor;
-using SoltaVex.Stores;
 
 /// <summary>
 /// Coin card that is free to use. It leads to the free offers dialog or to the offer wall, never to

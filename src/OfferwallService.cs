@@ -1,7 +1,5 @@
-using ScreenManager = SoltaVex.GenericUI.ScreenManager;
 using SoltaVex.Core;
 using SoltaVex.GenericStore;
-using DataManager = SoltaVex.GenericStore.DataManager;
 using GenericStore = SoltaVex.GenericStore.GenericStore;
 using Debug = UnityEngine.Debug;
 using System.Collections;

@@ -263,7 +263,7 @@ public class PlatformSyncService: ServiceBase, IResettable
             || (savedGameServicesID == gameServicesID && !string.IsNullOrEmpty(gameServicesID)))
         {
             //Check this result into the back end!
-            BackendServiceCallManager.instance.GetGameServiceDetails(gameServicesID, userId: BaseGameController.instance.user.playerId,
+            BackendServiceCallManager.instance.GetGameServiceDetails(gameServicesID, platformID: BaseGameController.instance.user.playerId,
 
                     (SoltaVex.ThirdParty.LitJson.JsonData jsonData) =>
                     {
@@ -315,7 +315,7 @@ public class PlatformSyncService: ServiceBase, IResettable
                 
                 dialog.Initialize(gs_mismatchTitle, gs_mismatchContent,
                     gs_mismatchOkButtonText, null, null,
-                    showCloseButton: false, instantClose: false);
+                    hideCancel: true);
 
             }, -1);
 
@@ -405,7 +405,7 @@ public class PlatformSyncService: ServiceBase, IResettable
             ScreenManager.instance.ShowDialogAsync<BasicDialog>("BasicDialog", instantClose: true, false, (BasicDialog dialog) =>
             {
                 dialog.Initialize("Error", "There was an error retrieving Game Service Details. Please try again.", 
-                    "OK", null, null, showCloseButton: true, instantClose: false);
+                    "OK", null, null);
 
             }, -1);
 
@@ -603,5 +603,14 @@ public class PlatformSyncService: ServiceBase, IResettable
         {
             NPBinding.GameServices.LocalUser.Authenticate(onCompletion);
         }
+    }
+
+    /// <summary>
+    /// A link code holds letters only (the link dialog strips the rest); any non-empty code may be
+    /// sent, and the server decides whether it is accepted.
+    /// </summary>
+    public static bool CheckLinkCodeValidity(string linkCode)
+    {
+        return !string.IsNullOrEmpty(linkCode);
     }
 }

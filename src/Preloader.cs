@@ -198,7 +198,7 @@ public class Preloader : MonoBehaviour, IResettable
 
         bool advertisingIDCached = false;
         // The flag is set whatever isCached reports, so startup continues even if caching failed.
-        PlayerID.PlayerID.CacheAdvertisingID((bool isCached) => { advertisingIDCached = true; });
+        SoltaVex.Services.PlayerID.PlayerID.CacheAdvertisingID((bool isCached) => { advertisingIDCached = true; });
         while (!advertisingIDCached)
         {
             yield return null;
@@ -230,7 +230,7 @@ public class Preloader : MonoBehaviour, IResettable
 
         SoltaVex.Services.AssetManagement.BuildConfig.SetConfigName("BuildConfig");
 
-        string playerId = PlayerID.PlayerID.GetPlayerID();
+        string playerId = SoltaVex.Services.PlayerID.PlayerID.GetPlayerID();
 
         // The error path still initializes the asset manager, so a failed version lookup does not
         // block startup.
@@ -681,7 +681,7 @@ public class Preloader : MonoBehaviour, IResettable
     /// </summary>
     IEnumerator LoadAssetBundles()
     {
-        string[] assetBundlesToLoad = _assetDownloadSettings.GetBundlesToLoad();
+        IEnumerable<string> assetBundlesToLoad = _assetDownloadSettings.GetBundlesToLoad();
         foreach (string assetBundle in assetBundlesToLoad)
         {
             yield return AssetManager.Instance.LoadBundle(assetBundle, null, ShowErrorDialog);

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using SoltaVex.LetterAndNumber;
-using SoltaVex.Models;
 
 /// <summary>
 /// Controls the display for the Previous Event Complete Dialog.

@@ -386,7 +386,7 @@ public class PromoService : ServiceBase
     /// </summary>
     public static IEnumerator WaitUntilCanShowPromo(PromoData promoData, UserData.Content contentMode)
     {
-        if(contentMode == UserData.Content.Daily)
+        if(contentMode == UserData.Content.Permanent)
         {
             while(!ScreenManager.instance.CanShowPermanentPromoDialog() || !promoData.crateData.CanGiveCrate())
             {

@@ -1,4 +1,3 @@
-using SoltaVex.Core.Data;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -106,6 +106,11 @@ public class RandomCharacterCrateItemData : CrateItemDataBase
         _lastGeneratedReward = null;
     }
 
+    public override bool CanRewardForEvent()
+    {
+	    return true;
+    }
+
 	public override void CreateRewardEffect(double quantity, Vector2 worldPoint)
 	{
 	}

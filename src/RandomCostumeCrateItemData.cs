@@ -96,6 +96,11 @@ public class RandomCostumeCrateItemData : CrateItemDataBase
         _lastGeneratedReward = null;
     }
 
+    public override bool CanRewardForEvent()
+    {
+	    return true;
+    }
+
 	public override void CreateRewardEffect(double quantity, Vector2 worldPoint)
 	{
 	}

@@ -2,7 +2,6 @@ using SoltaVex.Services.Mentor;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.Rendering;
 using UnityEngine.UI;
 
 /// <summary>

@@ -65,7 +65,7 @@ public class RenovateButton : MonoBehaviour
             _cardsOwnedText.text = string.Format ( "{0}", cardCount );
             _cardsRequiredText.text = string.Format ( "/{0}", cardsRequired );
 
-            _liquorText.text = FormattingUtilities.GetFormattedNumber( liquorRequired, prependCurrency: true, longForm: true );
+            _liquorText.text = FormattingUtilities.GetFormattedNumber( liquorRequired, true, true, 2, false );
             _liquorImage.sprite = DataManager.instance.coreConfigurationData.GetCurrencySpriteFromCurrency ( UserData.Currency.Liquor );
         }
     }
@@ -105,7 +105,7 @@ public class RenovateButton : MonoBehaviour
             _cardsOwnedText.text = string.Format ( "{0}", cardCount );
             _cardsRequiredText.text = string.Format ( "/{0}", cardsRequired );
 
-            _liquorText.text = FormattingUtilities.GetFormattedNumber ( liquorRequired, prependCurrency: true, longForm: true );
+            _liquorText.text = FormattingUtilities.GetFormattedNumber ( liquorRequired, true, true, 2, false );
 
             var canAfford = UserData.current.CanAffordUpgrade ( _business );
 
@@ -161,7 +161,7 @@ public class RenovateButton : MonoBehaviour
         } else if ( !canRenovate && upgradeCosts != null && UserData.current.seasonIndex >= DataManager.instance.coreConfigurationData.upsellDialogSeasonActivate ) {
             // The purchase from this dialog goes to the upgrade screen's handler, not to
             // _upgradePurchaseCallback.
-            ScreenManager.instance.ShowDialogAsync<BuyUpgradeBusinessDialog>( "BuyUpgradeBusinessDialog", useBlur: true, addBlurAtFront: false,
+            ScreenManager.instance.ShowDialogAsync<BuyUpgradeBusinessDialog>( "BuyUpgradeBusinessDialog", instantClose: true, showImmediate: false,
                                                                               dialog => dialog.Setup( _business, ScreenManager.instance.businessUpgradeScreen.HandleUpgradePurchased ) );
         }
     }

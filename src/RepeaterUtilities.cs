@@ -203,7 +203,7 @@ public static class RepeaterUtilities {
 		}
 	}
 	
-	public static void TryCollectFromRepeater(CharacterData characterData, UserData.Content contentMode, Action<RepeaterCollectResult> onComplete, bool showErrorDialogs)
+	public static void TryCollectFromRepeater(CharacterData characterData, UserData.Content contentMode, Action<RepeaterCollectResult> onComplete, bool showErrorDialogs = true)
 	{
 		// Collection runs only in the synced callback. Sync failures are mapped to ClockError or
 		// ConnectionError.

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using SoltaVex.Core;
 using SoltaVex.Services.AssetManagement;
-using SoltaVex.Services.Extensions;
 using SoltaVex.Services.Localization;
 using SoltaVex.RalleTo.Features.PlotPoints;
 using UnityEngine;

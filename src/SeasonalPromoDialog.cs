@@ -135,7 +135,7 @@ public class SeasonalPromoDialog : PromoDialog
 	{
 		if( _promo is GlobalPromo )
 		{
-			if( UserData.current.contentMode == UserData.Content.Seasonal )
+			if( UserData.current.contentMode == UserData.Content.Permanent )
 			{
 				_title.sprite = DataManager.instance.coreConfigurationData.seasonalGlobalPromoTitleSprite.asset;
 			}

@@ -4,7 +4,6 @@
 using System.Collections;
 using SoltaVex.GenericStore;
 using SoltaVex.Services.AssetManagement;
-using SoltaVex.Services.AudioManagement;
 using SoltaVex.Services.Mentor;
 using SoltaVex.Services.RateApp;
 using SoltaVex.Services.Sharing;

@@ -30,7 +30,7 @@ public class SimulatedCrate
             double quantity = rewardItem.GetRewardItemQuantity();
             if (contentType == CrateContentType.Character)
             {
-                rewardItem.RewardPlayer(quantity);
+                rewardItem.RewardPlayer(quantity, reasonForCrateReward, data.name);
                 Character character = UserData.current.GetUpgradeableFromData<Character>(UpgradeableType.Character, (rewardItem as CharacterCrateItemData).characterData);
                 
             }
@@ -52,7 +52,7 @@ public class SimulatedCrate
                 // UserData.
                 if (!string.IsNullOrEmpty(name))
                 {
-                    rewardItem.RewardPlayer(quantity);
+                    rewardItem.RewardPlayer(quantity, reasonForCrateReward, data.name);
                 }
                 else
                 {
@@ -64,17 +64,17 @@ public class SimulatedCrate
                 // Cash items are granted only for a positive quantity; the other types grant
                 // whatever was rolled.
                 double startingQuantity = UserData.current.cash;
-                rewardItem.RewardPlayer(quantity);
+                rewardItem.RewardPlayer(quantity, reasonForCrateReward, data.name);
             }
             else if(contentType == CrateContentType.Liquors)
             {
                 double startingQuantity = UserData.current.liquors;
-                rewardItem.RewardPlayer(quantity);               
+                rewardItem.RewardPlayer(quantity, reasonForCrateReward, data.name);               
             }
             else if(contentType == CrateContentType.HashCoins)
             {
                 double startingQuantity = UserData.current.hashCoins;
-                rewardItem.RewardPlayer(quantity);               
+                rewardItem.RewardPlayer(quantity, reasonForCrateReward, data.name);               
             }
         }
 

@@ -86,7 +86,7 @@ public class SmallCardDialog : DialogBase, IDuplicatable, IConfirmPurchaseDialog
         // while the dialog is open.
         DateTime endTime = TimerService.instance.now.AddHours(timeSkipData.timeSkipRewardLength);
         _skipAheadReward = UserData.current.GetTimeSkipRewardAmount(endTime);
-        _rewardQuantity.text = FormattingUtilities.GetFormattedNumber(_skipAheadReward, shouldTruncate: true, withColors: true, valueLength: 2, withFontSize: true, withPlusMinusSign: false);
+        _rewardQuantity.text = FormattingUtilities.GetFormattedNumber(_skipAheadReward, true, true, 2);
         _confirmAmountTitle.text = UILocalizationSettings.main.timeSkipConfirmDialogText.GetLocalized();
         _buyText.text = UILocalizationSettings.main.timeSkipConfirmButtonText.GetLocalized();
         _cancelText.text = DataManager.instance.uiLocalizationSettings.fuckOff;

@@ -81,7 +81,7 @@ public class StoreCardDialog : DialogBase
         UserData.Currency purchaseCurrency = DataManager.instance.storeConfigurationData.GetCurrencyForCardRarity(rarity);
         double price = DataManager.instance.storeConfigurationData.GetCostForUpgradeable(_cardUpgradeable);
         _buyButtonCurrencyIcon.sprite = DataManager.instance.coreConfigurationData.GetAltCurrencySpriteFromCurrency(purchaseCurrency);
-        _buyButtonText.text = FormattingUtilities.GetFormattedNumber(price, shouldTruncate: true, withColors: true, valueLength: 3, withFontSize: true, withPlusMinusSign: false);
+        _buyButtonText.text = FormattingUtilities.GetFormattedNumber(price, true, true, 3);
         // Only a display state from the unrounded balance. HandleBuyButtonPressed checks the
         // balance again, because it can change after this runs.
         _buyButton.interactable = UserData.current.GetCurrencyQuantity(purchaseCurrency) >= price;

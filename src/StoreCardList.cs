@@ -1,6 +1,7 @@
 using SoltaVex.Core;
 using System.Collections.Generic;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 public class StoreCardList : MonoBehaviour
 {

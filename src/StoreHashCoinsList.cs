@@ -2,6 +2,7 @@ using SoltaVex.Core;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 using UnityEngine.Serialization;
 
 public abstract class StoreHashCoinDisplay : MonoBehaviour

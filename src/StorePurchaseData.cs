@@ -61,7 +61,7 @@ public class StorePurchaseData: ScriptableObject
 		}
 		else if(fallbackPurchasableObject is PromoData)
         {
-			if(contentMode == UserData.Content.Daily)
+			if(contentMode == UserData.Content.Permanent)
             {
 				return PurchaseType.Promo;
             }
@@ -72,7 +72,7 @@ public class StorePurchaseData: ScriptableObject
 		}
 		else if(fallbackPurchasableObject is FirstTimeBuyerPackCardData)
 		{
-			if(contentMode == UserData.Content.Daily)
+			if(contentMode == UserData.Content.Permanent)
 			{
 				return PurchaseType.FirstTimeBuyerPack;
 			}

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Purchasing;
-using UnityEngine.Purchasing.Extension;
 using SoltaVex.GenericStore;
 using SoltaVex.Core;
 using SoltaVex.ThirdParty.LitJson;
@@ -540,13 +539,13 @@ public class StoreService : ServiceBase, IResettable
         // productId must match an entry in _purchaseSettings.products.
         string type = purchaseData.GetPurchaseType().ToString();
 
-        FailedPurchaseEvent purchaseEvent = new FailedPurchaseEvent(currency: isoCurrencyCode,
-                                                                    price: price,
+        FailedPurchaseEvent purchaseEvent = new FailedPurchaseEvent(currencyCode: isoCurrencyCode,
+                                                                    cost: price,
                                                                     transactionId: transactionID,
                                                                     itemType: type,
-                                                                    itemSku: productId,
-                                                                    amount: purchaseAmount,
-                                                                    reasonCode: reason);
+                                                                    itemName: productId,
+                                                                    numPurchases: purchaseAmount,
+                                                                    failureReason: reason);
         Mentor.Instance.SendEvent(purchaseEvent);
     }
 
@@ -717,7 +716,7 @@ public class StoreService : ServiceBase, IResettable
                 return;
             }
             ScreenManager.instance.ShowDialogSync<DialogBase>(fallbackPurchasePrefab, true, false, (DialogBase dialog) => {
-                IFallbackPurchaseDialog fallbackPurchaseDialog = dialog as IFallbackPurchaseDialog;
+                SoltaVex.Managers.IFallbackPurchaseDialog fallbackPurchaseDialog = dialog as SoltaVex.Managers.IFallbackPurchaseDialog;
                 if(fallbackPurchaseDialog == null)
                 {
                     return;

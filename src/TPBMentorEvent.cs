@@ -209,7 +209,7 @@ public class TPBMentorEvent : MentorEvent
 	/// example, 1,234,567 gives 1.234567 with exponent 6. Values of 999 or less, including
 	/// negatives, come back unchanged with exponent 0.
 	/// </summary>
-	public static float SplitDoubleIntoComponents(double amount, ref int exponent)
+	public static float SplitDoubleIntoComponents(double amount, out int exponent)
 	{
 		exponent = 0;
 

@@ -1,9 +1,5 @@
-using SoltaVex.AmazonWrapper.Route53;
 using SoltaVex.Services;
-using SoltaVex.Services.AudioManagement;
 using SoltaVex.Services.RateApp;
-using SoltaVex.Stores;
-using Interfaces;
 using UnityEngine;
 using UnityEngine.UI;
 

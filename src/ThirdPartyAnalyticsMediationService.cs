@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using JetBrains.Annotations;
 using UnityEngine;
-using static TPBManager;
 using SoltaVex.ThirdParty.LitJson;
 
 /// <summary>

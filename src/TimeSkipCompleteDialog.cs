@@ -1,4 +1,3 @@
-using SoltaVex.Services.AudioManagement;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -50,7 +49,7 @@ public class TimeSkipCompleteDialog : DialogBase
 			new LootExplosion.SpawnParameters(_okButton.transform.position),
             mentorParameters: new LootExplosion.MentorParameters(false, string.Empty, string.Empty),
             offsetParameters: new LootExplosion.OffsetParameters(true, _currencyOffsetGroupId),
-            onComplete: HandleCashExplodeComplete
+            complete: HandleCashExplodeComplete
 		);
 		
 		Close();

@@ -69,7 +69,7 @@ public class TimeSkipDisplay : MonoBehaviour
 	{
 		Singleton<AudioController>.instance.PlayOneShot(DataManager.instance.audioConfigurationData.openMenu.asset, 1f);
 		// Opening the confirm dialog is all this does. Any purchase goes through SmallCardDialog.
-		ScreenManager.instance.ShowDialogAsync<SmallCardDialog>("TimeSkipConfirmDialog", blockNextScreen: true, showImmediate: false, delegate(SmallCardDialog dialog)
+		ScreenManager.instance.ShowDialogAsync<SmallCardDialog>("TimeSkipConfirmDialog", instantClose: true, showImmediate: false, delegate(SmallCardDialog dialog)
 		{
 			dialog.Setup(_cardData);
 		}, 0);

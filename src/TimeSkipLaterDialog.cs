@@ -1,4 +1,3 @@
-using SoltaVex.Services.AudioManagement;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -4,7 +4,6 @@ using System.Linq;
 using SoltaVex.Services.Mentor;
 using SoltaVex.ThirdParty.LitJson;
 using JetBrains.Annotations;
-using Services.conversionEvent;
 using UnityEngine;
 
 /// <summary>
@@ -270,7 +269,7 @@ public class TimerService : ServiceBase, IResettable
         }
     }
 
-    public TimerEventRequest CreateTrigger(DateTime startingTime, DateTime finishingTime, Action callback, bool repetitive, Action<TimerService.TimerEventRequest, System.TimeSpan> onSystemTimeChangeDetected)
+    public TimerEventRequest CreateTrigger(DateTime startingTime, DateTime finishingTime, Action callback, bool repetitive = false, Action<TimerService.TimerEventRequest, System.TimeSpan> onSystemTimeChangeDetected = null)
     {
         TimerEventRequest trigger = new TimerEventRequest(startingTime, finishingTime, callback, repetitive,onSystemTimeChangeDetected);
             
@@ -279,7 +278,7 @@ public class TimerService : ServiceBase, IResettable
         return trigger;
     }
 
-    public void AmendTrigger(TimerEventRequest trigger, DateTime startingTime, DateTime finishingTime, Action callback, bool repetitive, bool proceedIfMissing = true)
+    public void AmendTrigger(TimerEventRequest trigger, DateTime startingTime, DateTime finishingTime, Action callback, bool repetitive = false, bool proceedIfMissing = true)
     {
         if (trigger == null)
             return;

@@ -101,7 +101,7 @@ public class TimerTrunkCard : MonoBehaviour, IStoreTrunkCardDisplay
 	{
 		_seasonalStoreCrateData = crate;
 		_callback = callback;
-		string formattedNumber = FormattingUtilities.GetFormattedNumber(GetLiquorReward(), flaired: false, abbreviate: true, 0, formatAbbreviation: true, allowScientificNotation: false);
+		string formattedNumber = FormattingUtilities.GetFormattedNumber(GetLiquorReward(), true, true, 0, true);
 		_liquorQuantityText.text = string.Format("Up to {0}", formattedNumber);
 		_liquorIcon.sprite = DataManager.instance.coreConfigurationData.GetCurrencySpriteFromCurrency(UserData.Currency.Liquor);
 		// The text set here is later replaced by the GetMaxCards result below.
@@ -319,6 +319,6 @@ public class TimerTrunkCard : MonoBehaviour, IStoreTrunkCardDisplay
 	public void ForceOpenTrunk()
 	{
 		// Refresh is passed as the callback so the card can redraw its countdown after the claim.
-		ScreenManager.instance.RewardAndShowCrateDialog(_seasonalStoreCrateData.crateData, "Store", _seasonalStoreCrateData.crateData.crateType.ToString(), "Crate Reward", string.Empty, string.Empty, blockNextScreen: false, Refresh);
+		ScreenManager.instance.RewardAndShowCrateDialog(_seasonalStoreCrateData.crateData, "Store", _seasonalStoreCrateData.crateData.crateType.ToString(), "Crate Reward", string.Empty, string.Empty, blockNextScreen: false, (Action)Refresh);
 	}
 }

@@ -388,7 +388,7 @@ public class TradeService : ServiceBase, IResettable
         }
 
         // check if the character (now generic) is linked to an active business, if not, they produce no offers
-        if (tradeData.tradeCharacter.specialCharacter == CharacterData.SpecialCharacter.None)
+        if (tradeData.tradeCharacter.specialCharacter == SpecialCharacter.None)
         {
             Business businessWithCharacter = UserData.current.GetBusinessWithAssociatedCharacter(tradeData.tradeCharacter);
 

@@ -88,7 +88,7 @@ public class TrunkCard : MonoBehaviour, IStoreTrunkCardDisplay
 		{
 			double amount = _seasonalStoreCrateData.crateData.maximumCashReward.Evaluate(null, false);
 			// Abbreviated with 2 decimals, whereas the timer card's liquor figure uses 0.
-			string formattedNumber = FormattingUtilities.GetFormattedNumber(amount, flaired: false, abbreviate: true, 2, formatAbbreviation: true, allowScientificNotation: false);
+			string formattedNumber = FormattingUtilities.GetFormattedNumber(amount, true, true, 2, true);
 			_cashQuantityText.text = string.Format("Up to {0}", formattedNumber);
 		}
 		_cashIcon.sprite = DataManager.instance.coreConfigurationData.GetAltCurrencySpriteFromCurrency(UserData.Currency.Cash);
@@ -216,7 +216,7 @@ public class TrunkCard : MonoBehaviour, IStoreTrunkCardDisplay
 	public void OnCardPressed()
 	{
 		Singleton<AudioController>.instance.PlayOneShot(DataManager.instance.audioConfigurationData.openMenu.asset, 1f);
-		ScreenManager.instance.ShowDialogAsync<TrunkConfirmDialog>("TrunkConfirmDialog", blockNextScreen: true, showImmediate: false, delegate(TrunkConfirmDialog dialog)
+		ScreenManager.instance.ShowDialogAsync<TrunkConfirmDialog>("TrunkConfirmDialog", instantClose: true, showImmediate: false, delegate(TrunkConfirmDialog dialog)
 		{
 			// The stored callback is handed to the confirm dialog, which owns the purchase step.
 			dialog.Setup(_seasonalStoreCrateData, _callback);

@@ -1,7 +1,5 @@
 using System;
-using SoltaVex.Localization;
 using SoltaVex.Services.AssetManagement;
-using SoltaVex.Validation;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;

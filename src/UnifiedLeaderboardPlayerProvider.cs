@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using FacebookLeaderboards;
-using UnityWeld;
 
 /// <summary>
 /// Merges the global provider with an optional Facebook provider. The active player always comes

@@ -89,7 +89,7 @@ public class UpgradeButton : MonoBehaviour
         // A count that is short of the requirement is drawn in the red font.
         _cardsOwnedText.fontMaterial = cardAmount >= upgradeCosts.cards ? _regularFont : _redFont;
 
-        _liquorCostText.text = FormattingUtilities.GetFormattedNumber(upgradeCosts.liquor, true, true, useDecimals: true);
+        _liquorCostText.text = FormattingUtilities.GetFormattedNumber(upgradeCosts.liquor, true, true, forceDecimals: true);
         _liquorCostImage.sprite = DataManager.instance.coreConfigurationData.GetCurrencySpriteFromCurrency(UserData.Currency.Liquor);
         _liquorCostText.fontMaterial = UserData.current.liquors >= upgradeCosts.liquor ? _regularFont : _redFont;
         // Once the season index reaches the upsell threshold, the button stays pressable without

@@ -1,8 +1,6 @@
-using CI.QuickSave;
 using System;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Analytics;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using SoltaVex.Services.AssetManagement;
@@ -300,7 +298,7 @@ public class UpgradeCharacterCardDialog : DialogBase, IDuplicatable
         {
             // Normal content mode uses the regular message. Every other mode uses the event
             // costumes message.
-            if (UserData.current.contentMode == SoltaVex.Services.Mentor.ContentMode.Normal)
+            if (UserData.current.contentMode == UserData.Content.Permanent)
             {
                 _noCostumesText.text = DataManager.instance.uiLocalizationSettings.upgradeCharacterNoCostumes.GetLocalized();
             }

@@ -3,7 +3,6 @@ using SoltaVex;
 using SoltaVex.Services.AssetManagement;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 
 /// <summary>

@@ -8,7 +8,7 @@ public static class UpgradePerkUtilities
     /// Sums perks by their bonus over 1x. With startAt1x each field starts at 1, so 1.5 and 1.2
     /// give 1.7. Without it they start at 0 and give 0.7.
     /// </summary>
-    public static UpgradePerk CombineAdditivePerks<T>(IEnumerable<T> perks, bool startAt1x) where T : IUpgradePerk
+    public static UpgradePerk CombineAdditivePerks<T>(IEnumerable<T> perks, bool startAt1x = false) where T : IUpgradePerk
     {
         UpgradePerk result = new UpgradePerk();
         

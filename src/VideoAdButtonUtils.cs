@@ -1,5 +1,4 @@
 using System;
-using SoltaVex.PostSocial;
 using UnityEngine;
 
 public class VideoAdButtonUtils

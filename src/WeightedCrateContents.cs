@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using SoltaVex.Economy;
 
 /// <summary>
 /// Pairs a crate item with an economy equation that serves as that item's weight.

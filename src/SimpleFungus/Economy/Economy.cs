@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using SimpleFungus.Economy.Editor.Extensions;
 using UnityEngine;
 
-namespace SimpleFungus.Economy
-{
 
     /// <summary>
     /// Asset that holds the economy's variables, subscribed objects, equations, modifiers, modifier
@@ -100,4 +97,3 @@ namespace SimpleFungus.Economy
             return _modifierPriorities.IndexOf(priority) + 1;
         }
     }
-}

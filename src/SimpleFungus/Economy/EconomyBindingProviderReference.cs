@@ -1,9 +1,6 @@
 using System;
-using SimpleFungus.Economy.Editor.Extensions;
 using UnityEngine;
 
-namespace SimpleFungus.Economy
-{
     /// <summary>
     /// Names a binding provider by type and ID within an Economy. The bound service and provider
     /// are runtime state only and are not serialized.
@@ -104,4 +101,3 @@ namespace SimpleFungus.Economy
             providerType = Type.GetType(_providerTypeName);
         }
     }
-}

@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 
-namespace SimpleFungus.Economy
-{
 
     /// <summary>
     /// Field attribute carrying a display label and context variable names; with no names given,
@@ -21,4 +19,3 @@ namespace SimpleFungus.Economy
 
         public string[] contextVariables { get; private set; }
     }
-}

@@ -1,11 +1,9 @@
 using System;
 
-namespace SimpleFungus.Economy
-{
     /// <summary>
-    /// Marks methods only, carrying the display name for that subscription.
+    /// Marks properties, carrying the display name for that subscription.
     /// </summary>
-    [AttributeUsage(AttributeTargets.Method)]
+    [AttributeUsage(AttributeTargets.Property)]
     public class EconomySubscriptionAttribute : System.Attribute
     {
         public EconomySubscriptionAttribute(string displayName)
@@ -15,4 +13,3 @@ namespace SimpleFungus.Economy
 
         public string displayName { get; private set; }
     }
-}

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SoltaVex.BlitzLib.Simulation;
 
 namespace SoltaVex.Simulator
 {

@@ -557,7 +557,7 @@ namespace SoltaVex.Services.AssetManagement
 			return asset;
 		}
 
-		public Coroutine GetAssetAsync<T>(String assetName, Action<T> onComplete, Action<System.Exception> onError) where T : UnityEngine.Object
+		public Coroutine GetAssetAsync<T>(String assetName, Action<T> onComplete, Action<System.Exception> onError = null) where T : UnityEngine.Object
 		{
 			return TaskManager.CreateTask(GetAssetAsyncCoroutine<T>(assetName, onComplete, onError)).Start();
 		}

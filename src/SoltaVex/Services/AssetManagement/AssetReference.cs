@@ -53,7 +53,7 @@ namespace SoltaVex.Services.AssetManagement
 			}
 		}
 
-		public override IEnumerator LoadAsyncCoroutine(Action<WeakReference<T>> onAssetLoaded)
+		public override IEnumerator LoadAsyncCoroutine(Action<WeakReference<T>> onAssetLoaded = null)
 		{
 			// Waits out a load already running on this reference, so the asset is not requested
 			// twice.

@@ -184,7 +184,7 @@ namespace SoltaVex.Services.Mentor
         /// Used for Unity log messages. The same type string fills both type and subtype, and
         /// function is always empty.
         /// </summary>
-        public ErrorEvent(string stackTrace, string type, string reason, string url, string source, string subSource)
+        public ErrorEvent(string stackTrace, string type, string reason, string url = null, string source = null, string subSource = null)
             : base("error")
         {
             _source = FormatString(source == null ? string.Empty : source, SOURCE_SIZE);

@@ -33,7 +33,7 @@ namespace SoltaVex.RalleTo.Features.PlotPoints.Actions.Overlay
 
             // With no active promo, the step ends at once. ignoreTaps, the overlay and the finger
             // are left untouched.
-            if (RalleTo.PromoService.instance.IsPromoActive())
+            if (PromoService.instance.IsPromoActive())
             {
                 if (PlotPointDialog.dimScreen == null)
                 {

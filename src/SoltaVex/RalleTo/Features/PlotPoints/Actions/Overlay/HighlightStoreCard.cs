@@ -1,12 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using SoltaVex.Gameplay;
-using SoltaVex.ProductionTools;
 using SoltaVex.Services.AssetManagement;
 using SoltaVex.Services.Localization;
 using SoltaVex.RalleTo.Features.PlotPoints.Attributes;
-using Stores;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -1,7 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using SoltaVex.Gameplay;
-using SoltaVex.ProductionTools;
 using SoltaVex.Services.AssetManagement;
 using SoltaVex.Services.Localization;
 using SoltaVex.RalleTo.Features.PlotPoints.Attributes;

@@ -1,13 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
-using SoltaVex.Gameplay;
-using SoltaVex.Gameplay.CharacterViews;
-using SoltaVex.Gameplay.ViewComponents;
-using SoltaVex.ProductionTools;
 using SoltaVex.Services.AssetManagement;
 using SoltaVex.Services.Localization;
 using SoltaVex.RalleTo.Features.PlotPoints.Attributes;
-using SoltaVex.RalleTo.Features.Screens.Views.StartViews.StartViewItems;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,10 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using SoltaVex.Services.AssetManagement;
-using SoltaVex.SmartLocalization;
 using SoltaVex.RalleTo.Features.PlotPoints.Attributes;
-using SoltaVex.RalleTo.Features.PlotPoints.Notifications;
-using SoltaVex.UI.Animations;
 
 namespace SoltaVex.RalleTo.Features.PlotPoints.Actions.Overlay
 {

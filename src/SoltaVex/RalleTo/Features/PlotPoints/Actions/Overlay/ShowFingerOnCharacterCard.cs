@@ -1,7 +1,6 @@
 using System.Collections;
 using SoltaVex.Services.AssetManagement;
 using SoltaVex.RalleTo.Features.PlotPoints.Attributes;
-using SoltaVex.RalleTo.Features.PlotPoints.Notifications;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -3,9 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using SoltaVex.Services.AssetManagement;
 using SoltaVex.RalleTo.Features.PlotPoints.Attributes;
-using SoltaVex.RalleTo.Features.PlotPoints.Notifications;
-using SoltaVex.RalleTo.Features.PlotPoints.States;
-using SoltaVex.UI.Animations;
 
 namespace SoltaVex.RalleTo.Features.PlotPoints.Actions.Overlay
 {

@@ -1,6 +1,5 @@
 using System.Collections;
 using SoltaVex.RalleTo.Features.PlotPoints.Attributes;
-using SoltaVex.RalleTo.Features.PlotPoints.Notifications;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,13 +1,9 @@
 using System.Collections;
 using UnityEngine;
-using UnityEngine.Purchasing.Security;
 using UnityEngine.UI;
 
 using SoltaVex.Services.AssetManagement;
-using SoltaVex.SmartLocalization;
 using SoltaVex.RalleTo.Features.PlotPoints.Attributes;
-using SoltaVex.RalleTo.Features.PlotPoints.Notifications;
-using SoltaVex.UI.Animations;
 using SoltaVex.Services;
 using System.Collections.Generic;
 

@@ -1,8 +1,5 @@
 using SoltaVex.Services.AssetManagement;
 using SoltaVex.RalleTo.Features.PlotPoints.Attributes;
-using SoltaVex.RalleTo.Features.PlotPoints.Notifications;
-using SoltaVex.RalleTo.Features.PlotPoints.States;
-using SoltaVex.UI.Animations;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;

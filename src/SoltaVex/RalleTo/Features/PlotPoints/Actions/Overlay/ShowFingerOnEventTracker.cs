@@ -2,7 +2,6 @@ using System.Collections;
 using UnityEngine;
 using SoltaVex.Services.AssetManagement;
 using SoltaVex.RalleTo.Features.PlotPoints.Attributes;
-using SoltaVex.RalleTo.Features.PlotPoints.Notifications;
 using UnityEngine.UI;
 
 namespace SoltaVex.RalleTo.Features.PlotPoints.Actions.Overlay

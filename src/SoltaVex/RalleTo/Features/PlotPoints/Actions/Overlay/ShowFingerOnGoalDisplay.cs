@@ -3,10 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using SoltaVex.Services.AssetManagement;
-using SoltaVex.SmartLocalization;
 using SoltaVex.RalleTo.Features.PlotPoints.Attributes;
-using SoltaVex.RalleTo.Features.PlotPoints.Notifications;
-using SoltaVex.UI.Animations;
 using SoltaVex.Services;
 using System;
 

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 
 using SoltaVex.Services;
 using SoltaVex.RalleTo.Features.PlotPoints.Attributes;
-using SoltaVex.RalleTo.Features.PlotPoints.Notifications;
 
 namespace SoltaVex.RalleTo.Features.PlotPoints.Actions.Overlay
 {

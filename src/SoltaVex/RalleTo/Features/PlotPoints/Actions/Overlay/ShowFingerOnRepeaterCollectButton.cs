@@ -2,9 +2,7 @@ using System.Collections;
 using UnityEngine;
 using SoltaVex.Services.AssetManagement;
 using SoltaVex.RalleTo.Features.PlotPoints.Attributes;
-using SoltaVex.RalleTo.Features.PlotPoints.Notifications;
 using UnityEngine.UI;
-using SoltaVex.RalleTo.Achievements;
 using System.Collections.Generic;
 
 namespace SoltaVex.RalleTo.Features.PlotPoints.Actions.Overlay

@@ -2,8 +2,6 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using SoltaVex.RalleTo.Features.PlotPoints.Attributes;
-using SoltaVex.RalleTo.Features.PlotPoints.Notifications;
-using SoltaVex.UI.Animations;
 
 namespace SoltaVex.RalleTo.Features.PlotPoints.Actions.Overlay
 {

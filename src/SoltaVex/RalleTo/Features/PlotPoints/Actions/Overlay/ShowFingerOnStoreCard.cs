@@ -1,9 +1,6 @@
 using System.Collections;
 using SoltaVex.Services.AssetManagement;
-using SoltaVex.SmartLocalization;
 using SoltaVex.RalleTo.Features.PlotPoints.Attributes;
-using SoltaVex.RalleTo.Features.PlotPoints.Notifications;
-using SoltaVex.UI.Animations;
 using UnityEngine;
 
 namespace SoltaVex.RalleTo.Features.PlotPoints.Actions.Overlay

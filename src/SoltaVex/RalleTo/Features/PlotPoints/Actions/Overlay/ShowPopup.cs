@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using SoltaVex.ProductionTools;
 using SoltaVex.Services.Localization;
 using SoltaVex.RalleTo.Features.PlotPoints.Attributes;
 using UnityEngine;

@@ -85,7 +85,7 @@ namespace SoltaVex.RalleTo.Features.PlotPoints.Actions.Overlay
                 string noButtonText = DataManager.instance.uiLocalizationSettings.dontLeaveFeedbackButton.GetLocalized();
                 string content = DataManager.instance.uiLocalizationSettings.leaveFeedbackContent.GetLocalized();
 
-                leaveFeedbackDialog.Initialize(title, content, yesButtonText, noButtonText, OnLeaveFeedbackClicked);
+                leaveFeedbackDialog.Initialize(title, content, yesButtonText, noButtonText, OnLeaveFeedbackClicked, null);
                 leaveFeedbackDialog.onClosed += (closedDialog) => 
                 {
                     CompletePlotPoint(); 

@@ -1,0 +1,7 @@
+/// <summary>
+/// Dialogs a plot point can wait on to close.
+/// </summary>
+public enum ActionableCloseDialogs
+{
+    AutoCollectBusinessDialog
+}

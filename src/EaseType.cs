@@ -1,0 +1,10 @@
+/// <summary>
+/// Easing of Auto.MoveTo.
+/// </summary>
+public enum EaseType
+{
+    Linear,
+    EaseIn,
+    EaseOut,
+    EaseInOut
+}

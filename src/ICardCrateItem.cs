@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks a crate item that rewards cards.
+/// </summary>
+public interface ICardCrateItem
+{
+}

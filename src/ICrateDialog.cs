@@ -1,0 +1,6 @@
+/// <summary>
+/// A dialog that opens a crate and shows its rewards.
+/// </summary>
+public interface ICrateDialog
+{
+}

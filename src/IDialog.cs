@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks a dialog ScreenManager can show.
+/// </summary>
+public interface IDialog
+{
+}

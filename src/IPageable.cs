@@ -1,0 +1,6 @@
+/// <summary>
+/// An entry a Paginator pages through.
+/// </summary>
+public interface IPageable
+{
+}

@@ -1,0 +1,70 @@
+using System;
+using TMPro;
+using UnityEngine;
+
+/// <summary>
+/// Shown by the preloader when the server holds a different save than this device: the player
+/// keeps the remote save or this device's one. The preloader shows and hides it.
+/// </summary>
+public class SaveSelectionDialog : MonoBehaviour
+{
+    public event Action onRemoteSelected;
+    public event Action onLocalSelected;
+
+    [Header("Remote data")]
+    [SerializeField]
+    private TextMeshProUGUI _remoteSeasonText;
+    [SerializeField]
+    private TextMeshProUGUI _remoteLastSaveText;
+    [SerializeField]
+    private TextMeshProUGUI _remoteHashcoinAmount;
+    [SerializeField]
+    private TextMeshProUGUI _remoteLiquorAmount;
+
+    [Header("Local data")]
+    [SerializeField]
+    private TextMeshProUGUI _localSeasonText;
+    [SerializeField]
+    private TextMeshProUGUI _localLastSaveText;
+    [SerializeField]
+    private TextMeshProUGUI _localHashcoinAmount;
+    [SerializeField]
+    private TextMeshProUGUI _localLiquorAmount;
+
+    public void SetRemoteContentDetails(string seasonLabel, string lastSave, int hashcoinAmount, int liquorAmount)
+    {
+        SetDetails(_remoteSeasonText, _remoteLastSaveText, _remoteHashcoinAmount, _remoteLiquorAmount, seasonLabel, lastSave, hashcoinAmount, liquorAmount);
+    }
+
+    public void SetLocalContentDetails(string seasonLabel, string lastSave, int hashcoinAmount, int liquorAmount)
+    {
+        SetDetails(_localSeasonText, _localLastSaveText, _localHashcoinAmount, _localLiquorAmount, seasonLabel, lastSave, hashcoinAmount, liquorAmount);
+    }
+
+    /// <summary>
+    /// A negative amount means the balance is unknown and is shown as "?".
+    /// </summary>
+    private static void SetDetails(TextMeshProUGUI seasonText, TextMeshProUGUI lastSaveText, TextMeshProUGUI hashcoinText, TextMeshProUGUI liquorText, string seasonLabel, string lastSave, int hashcoinAmount, int liquorAmount)
+    {
+        seasonText.text = seasonLabel;
+        lastSaveText.text = lastSave;
+        hashcoinText.text = hashcoinAmount >= 0 ? hashcoinAmount.ToString() : "?";
+        liquorText.text = liquorAmount >= 0 ? liquorAmount.ToString() : "?";
+    }
+
+    public void OnRemoteButtonPressedHandler()
+    {
+        if (onRemoteSelected != null)
+        {
+            onRemoteSelected();
+        }
+    }
+
+    public void OnLocalButtonPressedHandler()
+    {
+        if (onLocalSelected != null)
+        {
+            onLocalSelected();
+        }
+    }
+}

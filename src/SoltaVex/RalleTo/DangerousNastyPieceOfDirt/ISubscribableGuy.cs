@@ -1,0 +1,8 @@
+using System;
+namespace SoltaVex.RalleTo.DangerousNastyPieceOfDirt
+{
+    public interface ISubscribableGuy
+    {
+        event Action OnEventRealized;
+    }
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// The kinds of things a player owns and upgrades with cards.
+/// </summary>
+public enum UpgradeableType
+{
+    Business,
+    Character,
+    Costume
+}

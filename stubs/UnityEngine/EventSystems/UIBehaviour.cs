@@ -1,0 +1,15 @@
+// Stand-in for Unity's UnityEngine.EventSystems.UIBehaviour: the base of the UI components, whose lifecycle
+// messages are protected virtual so subclasses (Tab : Toggle) override them and call base.
+namespace UnityEngine.EventSystems
+{
+	public abstract class UIBehaviour : MonoBehaviour
+	{
+		protected virtual void Awake() { }
+		protected virtual void OnEnable() { }
+		protected virtual void Start() { }
+		protected virtual void OnDisable() { }
+		protected virtual void OnDestroy() { }
+
+		public virtual bool IsActive() => isActiveAndEnabled;
+	}
+}

@@ -1,0 +1,54 @@
+// Stand-in for Unity's UnityEngine.Events: UnityAction delegates and UnityEvent (runtime listeners only;
+// Invoke calls each listener added, in order, on a copy of the list so listeners may add or remove others).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+	public delegate void UnityAction();
+	public delegate void UnityAction<T0>(T0 arg0);
+	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
+
+	[Serializable]
+	public abstract class UnityEventBase
+	{
+		readonly List<Delegate> _listeners = new List<Delegate>();
+
+		protected void Add(Delegate d) { if (d != null) _listeners.Add(d); }
+
+		protected void Remove(Delegate d)
+		{
+			int i = _listeners.LastIndexOf(d);
+			if (i >= 0) _listeners.RemoveAt(i);
+		}
+
+		protected List<Delegate> Snapshot() => new List<Delegate>(_listeners);
+
+		public void RemoveAllListeners() => _listeners.Clear();
+	}
+
+	[Serializable]
+	public class UnityEvent : UnityEventBase
+	{
+		public void AddListener(UnityAction call) => Add(call);
+		public void RemoveListener(UnityAction call) => Remove(call);
+		public void Invoke() { foreach (UnityAction a in Snapshot()) a(); }
+	}
+
+	[Serializable]
+	public class UnityEvent<T0> : UnityEventBase
+	{
+		public void AddListener(UnityAction<T0> call) => Add(call);
+		public void RemoveListener(UnityAction<T0> call) => Remove(call);
+		public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in Snapshot()) a(arg0); }
+	}
+
+	[Serializable]
+	public class UnityEvent<T0, T1> : UnityEventBase
+	{
+		public void AddListener(UnityAction<T0, T1> call) => Add(call);
+		public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
+		public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> a in Snapshot()) a(arg0, arg1); }
+	}
+}
