@@ -134,6 +134,12 @@ public class Costume : GSObject, IUpgradeable
 
         level = level + 1;
 
+        // MultiBuyService keeps customer prices; a discount perk changes them.
+        if (costumeData.bonuses.Any(bonus => bonus != null && bonus.GetMultiplier(UpgradePerkType.Discount, level) != bonus.GetMultiplier(UpgradePerkType.Discount, level - 1)))
+        {
+            MultiBuyService.instance.ClearCachedLevelUpPrices();
+        }
+
         foreach (Business business in UserData.current.businesses.ToList())
         {
             if (business == null)

@@ -1,6 +1,7 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity): a sign-in stand-in on this machine. Init succeeds,
 // log-in signs in a local user (FB.LocalUser) with the friends a test gives it (none by default), and Graph
-// calls ("/me", "/me/friends", "/{id}") answer from that user. No request leaves the machine.
+// calls ("/me", "/me/friends", "/{id}") answer from that user. No request leaves the machine; results arrive
+// on a later frame, as from the SDK.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -152,7 +153,7 @@ namespace Facebook.Unity
 				{ "access_token", AccessToken.CurrentAccessToken.TokenString },
 				{ "granted_permissions", string.Join(",", granted) }
 			};
-			callback?.Invoke(new StandInResult(result));
+			Deliver(() => callback?.Invoke(new StandInResult(result)));
 		}
 
 		public static void LogOut()
@@ -164,7 +165,35 @@ namespace Facebook.Unity
 		{
 			RequireInit();
 			IGraphResult result = AnswerGraph(query, method, formData);
-			callback?.Invoke(result);
+			Deliver(() => callback?.Invoke(result));
+		}
+
+		// As with the SDK, whose native side answers through its plugin object, a result reaches the
+		// game on a later frame, never inside the call that asked for it.
+		static void Deliver(Action answer)
+		{
+			if (_plugin == null)
+			{
+				var go = new UnityEngine.GameObject("UnityFacebookSDKPlugin");
+				UnityEngine.Object.DontDestroyOnLoad(go);
+				_plugin = go.AddComponent<Plugin>();
+			}
+			_plugin.pending.Enqueue(answer);
+		}
+
+		static Plugin _plugin;
+
+		class Plugin : UnityEngine.MonoBehaviour
+		{
+			internal readonly Queue<Action> pending = new Queue<Action>();
+
+			void Update()
+			{
+				for (int n = pending.Count; n > 0; n--)
+				{
+					pending.Dequeue()();
+				}
+			}
 		}
 
 		static void RequireInit()
@@ -283,7 +312,7 @@ namespace Facebook.Unity
 				{
 					result["preview_image_url"] = previewImageUrl.ToString();
 				}
-				callback?.Invoke(new StandInResult(result));
+				Deliver(() => callback?.Invoke(new StandInResult(result)));
 			}
 		}
 	}

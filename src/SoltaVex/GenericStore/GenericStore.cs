@@ -167,9 +167,17 @@ namespace SoltaVex.GenericStore
 			_isDirty = true;
 		}
 
+		/// <summary>
+		/// An object for the JSONParser to fill from a save: it starts empty, without the values its
+		/// constructor may have stored (the parser's values would not replace those of another type).
+		/// </summary>
 		public object InstantiateType(Type type)
 		{
-			return Activator.CreateInstance(type, true);
+			object instance = Activator.CreateInstance(type, true);
+			GSObject gsObject = instance as GSObject;
+			if (gsObject != null)
+				gsObject.data.Clear();
+			return instance;
 		}
 
 		#region Get / Set

@@ -1,0 +1,540 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using SoltaVex.Core;
+using SoltaVex.GenericStore;
+using SoltaVex.Services.AssetManagement;
+using SoltaVex.ThirdParty.LitJson;
+using Facebook.Unity;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+/// <summary>
+/// Seasons, goals, rewarded video ads, backend replies and Facebook friends, run through the
+/// services and dialogs the game itself calls.
+/// </summary>
+public class SeasonEventAndServiceTests : IDisposable
+{
+	readonly List<GameObject> _objects = new List<GameObject>();
+	readonly AssetShelf _shelf = new AssetShelf();
+	readonly object _previousAssetSource;
+	readonly HashSet<ScriptableObject> _assetsBefore = new HashSet<ScriptableObject>(UnityEngine.Object.FindObjectsOfType<ScriptableObject>());
+
+	public SeasonEventAndServiceTests()
+	{
+		ResetQueue.RunResetSteps();
+		PlayerLoop.DestroySceneObjects();
+		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "t-season-" + Guid.NewGuid().ToString("N"));
+
+		// A fresh save: the user and its permanent progress, as the game's load makes them.
+		GenericStore.instance.Reset();
+		GenericStore.instance.Initialize();
+		var user = new User();
+		GenericStore.instance.Set("user", user);
+		Assert.NotNull(user.userData);
+
+		Scene<BaseGameController>().user = user;
+		Scene<TimerService>().Initialize();
+		Scene<AudioController>();
+		ScreenManager screens = Scene<ScreenManager>();
+		screens.Set("_dialogContainer", new GameObject("Dialogs", typeof(RectTransform)).GetComponent<RectTransform>());
+		_objects.Add(screens.dialogContainer.gameObject);
+		DataManager.instance.Set("_dialogPrefabMap", new Dictionary<string, AssetReferencePrefab>());
+		_previousAssetSource = typeof(AssetManager).Get("_ABTestService");
+		typeof(AssetManager).Set("_ABTestService", _shelf);
+	}
+
+	public void Dispose()
+	{
+		typeof(AssetManager).Set("_ABTestService", _previousAssetSource);
+		foreach (GameObject go in _objects)
+			if (go != null) UnityEngine.Object.DestroyImmediate(go);
+		// The data assets the test made (and those made to fill their fields) are unloaded, so no
+		// later object is filled with them.
+		foreach (ScriptableObject asset in UnityEngine.Object.FindObjectsOfType<ScriptableObject>())
+			if (!_assetsBefore.Contains(asset)) UnityEngine.Object.DestroyImmediate(asset);
+		PlayerLoop.DestroySceneObjects();
+		ResetQueue.RunResetSteps();
+	}
+
+	// A scene object holding the component, as the "Loading" or map scene has it.
+	T Scene<T>() where T : Component
+	{
+		var go = new GameObject(typeof(T).Name);
+		_objects.Add(go);
+		return go.AddComponent<T>();
+	}
+
+	// The dialog prefab that the dialog configuration names, as a plain inactive object.
+	T DialogPrefab<T>(string name) where T : DialogBase
+	{
+		var prefab = new GameObject(name);
+		prefab.SetActive(false);
+		_objects.Add(prefab);
+		T dialog = prefab.AddComponent<T>();
+		var reference = new AssetReferencePrefab();
+		reference.Set("_path", name).Set("_cachedAsset", prefab);
+		_shelf.assets[name] = prefab;
+		((Dictionary<string, AssetReferencePrefab>)DataManager.instance.Get("_dialogPrefabMap"))[name] = reference;
+		return dialog;
+	}
+
+	static T Asset<T>() where T : ScriptableObject
+	{
+		return ScriptableObject.CreateInstance<T>();
+	}
+
+	#region Jobs
+
+	[Fact]
+	public void RewardedVideoAdShownThroughAdMediationGivesTheAdBonus()
+	{
+		var adConfig = Asset<AdMediationConfigurationData>()
+			.Set("_ironSourceAndroidAppKey", "local-app-key")
+			.Set("_bonusIncrement", (SerializableTimeSpan)TimeSpan.FromHours(4))
+			.Set("_maxBonusTime", (SerializableTimeSpan)TimeSpan.FromHours(4))
+			.Set("_maxBonusDisplayOffset", (SerializableTimeSpan)TimeSpan.FromMinutes(30));
+		DataManager.instance.Set("adMediationConfigurationData", adConfig);
+		var adBonus = Asset<AdBonusData>().Set("_adBonusModifier", Asset<EconomyModifier>());
+		DataManager.instance.Set("permanentAdBonusData", adBonus);
+		DialogPrefab<ActivityIndicatorDialog>("ActivityIndicatorDialog");
+		DialogPrefab<VideoAdSuccessDialog>("VideoAdSuccessDialog");
+
+		AdMediation mediation = Scene<AdMediation>();
+		mediation.Initialize();
+		Assert.True(PlayerLoop.RunUntil(() => mediation.isInitialized && mediation.isAdAvailable, 100));
+
+		// The watch button of the confirm dialog hands the video button to the mediation.
+		VideoAdButton button = Scene<VideoAdButton>();
+		DateTime before = TimerService.instance.utcNow;
+		mediation.ShowRewardedVideoAd(adConfig.GetAdPlacementName("Multiplier"), button);
+		PlayerLoop.Run(5);
+
+		Assert.True(UserData.current.adBonusEndTimeUtc >= before.AddHours(4));
+		Assert.True(adBonus.IsBonusActive());
+		Assert.Contains(FindObjects<VideoAdSuccessDialog>(), d => d.gameObject.activeInHierarchy);
+		Assert.DoesNotContain(FindObjects<ActivityIndicatorDialog>(), d => d.gameObject.activeInHierarchy);
+	}
+
+	[Fact]
+	public void EachWatchedAdExtendsTheBonusUpToItsMaximum()
+	{
+		var adConfig = Asset<AdMediationConfigurationData>()
+			.Set("_ironSourceAndroidAppKey", "local-app-key")
+			.Set("_bonusIncrement", (SerializableTimeSpan)TimeSpan.FromMinutes(30))
+			.Set("_maxBonusTime", (SerializableTimeSpan)TimeSpan.FromMinutes(40))
+			.Set("_maxBonusDisplayOffset", (SerializableTimeSpan)TimeSpan.Zero);
+		DataManager.instance.Set("adMediationConfigurationData", adConfig);
+		DataManager.instance.Set("permanentAdBonusData", Asset<AdBonusData>().Set("_adBonusModifier", Asset<EconomyModifier>()));
+		DialogPrefab<ActivityIndicatorDialog>("ActivityIndicatorDialog");
+		DialogPrefab<VideoAdSuccessDialog>("VideoAdSuccessDialog");
+		AdMediation mediation = Scene<AdMediation>();
+		mediation.Initialize();
+		Assert.True(PlayerLoop.RunUntil(() => mediation.isInitialized && mediation.isAdAvailable, 100));
+		VideoAdButton button = Scene<VideoAdButton>();
+
+		DateTime start = TimerService.instance.utcNow;
+		mediation.ShowRewardedVideoAd("Multiplier", button);
+		PlayerLoop.Run(5);
+		Assert.InRange(UserData.current.adBonusEndTimeUtc, start.AddMinutes(30), start.AddMinutes(31));
+
+		// A second ad adds another 30 minutes, but the bonus never reaches past 40 from now.
+		mediation.ShowRewardedVideoAd("Multiplier", button);
+		PlayerLoop.Run(5);
+		Assert.InRange(UserData.current.adBonusEndTimeUtc, start.AddMinutes(40), start.AddMinutes(41));
+		Assert.True(DataManager.instance.adBonusData.IsBonusActive());
+	}
+
+	[Fact]
+	public void BackendReplyParsedThroughLitJsonSetsServerTimeAndFriendRecords()
+	{
+		// The server clock runs two hours ahead; every reply carries it as auxiliary data.
+		TimerService timer = TimerService.instance;
+		string serverTime = BackendServiceCallManager.DateTimeToServerTimeString(DateTime.UtcNow.AddHours(2));
+		JsonData reply = JsonMapper.ToObject("{\"success\":1,\"serverTime\":\"" + serverTime + "\",\"friendInfo\":{\"2001\":{\"season\":4},\"2002\":{\"season\":0,\"userData\":[]}}}");
+		typeof(BackendServiceCallManager).GetMethod("HandleAuxiliaryData", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+			.Invoke(BackendServiceCallManager.instance, new object[] { reply });
+		Assert.InRange(timer.serverOffset.TotalHours, 1.9, 2.1);
+
+		List<TPBFacebookLeadeboardUserData> friends = FacebookLeaderboardUtils.GenerateTPBUsers(reply);
+		Assert.Equal(new[] { "2001:4", "2002:0" }, friends.ConvertAll(f => f.appId + ":" + f.seasonIndex));
+	}
+
+	[Fact]
+	public void FacebookConnectTapLogsInAndCountsTheFriendsWhoPlay()
+	{
+		FacebookUser deviceUser = FB.LocalUser;
+		try
+		{
+			FB.Init();
+			FB.LocalUser = new FacebookUser("1001", "Player");
+			foreach (string id in new[] { "2001", "2002", "2003" })
+				FB.LocalUser.friends.Add(new FacebookUser(id, "Friend " + id));
+			UserData.current.facebookConnectState.creditReceived = true;
+			FacebookConnectService connect = Scene<FacebookConnectService>();
+			FacebookLeaderboardService leaderboard = Scene<FacebookLeaderboardService>();
+
+			// The backend knows two of the friends as players; the third never played.
+			using (var backend = new LocalBackend())
+			{
+				backend.replies["friends"] = "{\"success\":1,\"friendInfo\":{\"2001\":{\"season\":3},\"2002\":{\"season\":0}}}";
+
+				FacebookConnectButton button = Scene<FacebookConnectButton>();
+				bool connected = false;
+				button.onConnectFlowEnded += error => connected = error == null;
+				((UnityEngine.UI.Button)button.Get("_button")).onClick.Invoke();
+				Assert.True(PlayerLoop.RunUntil(() => connected, 100));
+				Assert.True(FB.IsLoggedIn);
+
+				// The friends leaderboard asks the service for the players among the friends.
+				List<AbstractFacebookPlayer> players = null;
+				FacebookLeaderboardServiceError failure = null;
+				leaderboard.RequestPlayers((provider, result) => players = new List<AbstractFacebookPlayer>(result), error => failure = error);
+				Assert.True(RunFor(TimeSpan.FromSeconds(10), () => players != null || failure != null));
+				Assert.Null(failure);
+			}
+
+			Assert.Equal(2, UserData.current.facebookConnectState.friendsCount);
+		}
+		finally
+		{
+			FB.LogOut();
+			FB.LocalUser = deviceUser;
+		}
+	}
+
+	[Fact]
+	public void ClaimedGoalGrantsItsLiquorRewardAndTheNextGoalTakesItsSlot()
+	{
+		var lootConfig = Asset<LootConfigurationSettings>()
+			.Set("_lootItemPrefab", null)
+			.Set("_liquorType", Asset<CurrencyLootType>().Set("_currency", UserData.Currency.Liquor));
+		DataManager.instance.Set("lootConfigurationData", lootConfig);
+		DataManager.instance.Set("audioConfigurationData", Asset<AudioConfigurationData>());
+		Scene<EconomyService>();
+		GoalTargetData claimed = Goal()
+			.Set("_rewardCurrency", UserData.Currency.Liquor)
+			.Set("_rewardAmount", Equation("25"));
+		GoalTargetData next = Goal();
+		SeasonData season = Season(new[] { claimed, next }, 0);
+		DataManager.instance.Set("allPermanentSeasonsData", new[] { season });
+		GoalService goals = GoalWorld();
+		goals.UpdateGoals();
+		Assert.Null(goals.GetClaimableGoalTargetData());
+
+		// Enough cash makes the goal claimable; the claimed dialog's close completes it.
+		UserData.current.AddCurrency(UserData.Currency.Cash, 100);
+		Assert.Same(claimed, goals.GetClaimableGoalTargetData());
+		goals.CompleteGoal(claimed);
+		Assert.True(PlayerLoop.RunUntil(() => goals.easyGoalTargetData == next, 300));
+
+		Assert.Equal(25, UserData.current.liquors);
+		Assert.True(goals.IsGoalCompleted(GoalType.Easy, 0));
+	}
+
+	[Fact]
+	public void WonFinaleCompletesTheSeasonAndTheNextSeasonStartsWithItsCashAndGoals()
+	{
+		GoalTargetData lastGoal = Goal(), nextSeasonGoal = Goal();
+		Scene<EconomyService>();
+		var crate = Asset<CrateData>()
+			.Set("_contents", new List<WeightedCrateContents>())
+			.Set("_minimumCashReward", Equation("300"))
+			.Set("_maximumCashReward", Equation("300"));
+		var crateReference = new AssetReferenceCrateData();
+		crateReference.Set("_path", "FinaleCrate").Set("_cachedAsset", crate);
+		var bar = new FinaleBossData.RewardBar().Set("_barHealth", 100d).Set("_rewardCrateAssetReference", crateReference);
+		var boss = Asset<FinaleBossData>().Set("_duration", 30f).Set("_rewardBars", new List<FinaleBossData.RewardBar> { bar });
+		var bossReference = new AssetReferenceFinaleBossData();
+		bossReference.Set("_path", "Boss").Set("_cachedAsset", boss);
+		SeasonData first = Season(new[] { lastGoal }, 0).Set("_finaleBossDataAssetReference", bossReference);
+		SeasonData second = Season(new[] { nextSeasonGoal }, 500);
+		DataManager.instance.Set("allPermanentSeasonsData", new[] { first, second });
+		DataManager.instance.Set("allPermanentBusinessesData", new BusinessData[0]);
+		DataManager.instance.Set("audioConfigurationData", Asset<AudioConfigurationData>());
+		GoalService goals = GoalWorld();
+		Scene<TradeService>();
+		Scene<SequenceService>();
+		// The finale dialog's panels fade through their canvas groups; the busted title animates.
+		FinaleCrateDialog finalePrefab = DialogPrefab<FinaleCrateDialog>("FinaleCrateDialog");
+		foreach (string panel in new[] { "_continueButton", "_bustedText", "_rootContainer", "_seasonComplete", "_seasonCompleteText", "_bustedPanel", "_trunkPanel" })
+		{
+			object field = finalePrefab.Get(panel);
+			GameObject panelObject = field as GameObject ?? ((Component)field).gameObject;
+			panelObject.AddComponent<CanvasGroup>();
+			if (panel == "_bustedText") panelObject.AddComponent<Animator>();
+		}
+		// The art configuration's card reveal that every crate dialog places.
+		var reveal = new GameObject("CrateCardReveal");
+		reveal.SetActive(false);
+		_objects.Add(reveal);
+		reveal.AddComponent<CrateCardReveal>();
+		var art = Asset<ArtConfigurationData>();
+		art.crateCardRevealPrefab = new AssetReferencePrefab();
+		art.crateCardRevealPrefab.Set("_path", "CrateCardReveal").Set("_cachedAsset", reveal);
+		var artReference = new AssetReferenceArtConfigurationData();
+		artReference.Set("_path", "Art").Set("_cachedAsset", art);
+		DataManager.instance.Set("coreConfigurationData", Asset<CoreConfigurationData>().Set("_artConfigurationData", artReference));
+		DialogPrefab<NewSeasonDialog>("NewSeasonDialog");
+		SeasonService seasons = SeasonService.instance;
+		goals.UpdateGoals();
+		goals.CompleteGoal(lastGoal, true);
+		UserData.current.AddCurrency(UserData.Currency.Cash, 1000);
+
+		// The boss was beaten (every bar cleared) when the game was left; at start the game
+		// resumes the finale, which goes on to the finale crate.
+		UserData.current.finaleBossState.barIndex = 1;
+		seasons.ResumeBossFight();
+		Assert.True(seasons.bossFightPending);
+		FinaleCrateDialog crateDialog = UnityEngine.Object.FindObjectOfType<FinaleCrateDialog>();
+		Assert.NotNull(crateDialog);
+		Assert.Equal(1300, UserData.current.cash);
+
+		// The dialog plays its busted frame and pans to the crate; the crate is opened by a crowbar
+		// drag (touch input) and its cards tapped through, after which the dialog closes itself.
+		Assert.True(PlayerLoop.RunUntil(() => (FinaleCrateDialog.FinaleSequence)crateDialog.Get("_finaleSequence") == FinaleCrateDialog.FinaleSequence.Reward, 600));
+		Assert.Equal(0, UserData.current.seasonIndex);
+		crateDialog.Close();
+		Assert.True(PlayerLoop.RunUntil(() => UserData.current.seasonIndex == 1, 300));
+
+		Assert.Same(second, seasons.currentSeasonData);
+		Assert.False(seasons.bossFightPending);
+		Assert.Equal(500, UserData.current.cash);
+		Assert.False(goals.IsGoalCompleted(GoalType.Easy, 0));
+		Assert.Same(nextSeasonGoal, goals.easyGoalTargetData);
+		PlayerLoop.Run(2);
+		Assert.Contains(FindObjects<NewSeasonDialog>(), d => d.gameObject.activeInHierarchy);
+	}
+
+	[Fact]
+	public void EndingASeasonStartsOneFinaleAtATimeAndTutorialsWaitForTheirSeason()
+	{
+		var boss = Asset<FinaleBossData>().Set("_duration", 30f)
+			.Set("_rewardBars", new List<FinaleBossData.RewardBar> { new FinaleBossData.RewardBar(), new FinaleBossData.RewardBar() });
+		var bossReference = new AssetReferenceFinaleBossData();
+		bossReference.Set("_path", "Boss").Set("_cachedAsset", boss);
+		SeasonData withFinale = Season(new[] { Goal() }, 0).Set("_finaleBossDataAssetReference", bossReference);
+		SeasonData withoutFinale = Season(new[] { Goal() }, 0);
+		DataManager.instance.Set("allPermanentSeasonsData", new[] { withoutFinale, withFinale });
+		DataManager.instance.Set("coreConfigurationData", Asset<CoreConfigurationData>());
+		DialogPrefab<FinaleBossFightDialog>("FinaleBossFightDialog");
+		SeasonService seasons = Scene<SeasonService>();
+
+		// A season without a finale cannot be ended.
+		seasons.EndSeason();
+		Assert.False(seasons.bossFightPending);
+
+		// Ending the season resets the saved fight to its full time and opens the fight.
+		UserData.current.seasonIndex = 1;
+		UserData.current.finaleBossState.barIndex = 2;
+		UserData.current.finaleBossState.damageInflicted = 40;
+		seasons.EndSeason();
+		PlayerLoop.Run(2);
+		Assert.True(seasons.bossFightPending);
+		Assert.Equal(0, UserData.current.finaleBossState.barIndex);
+		Assert.Equal(0, UserData.current.finaleBossState.damageInflicted);
+		Assert.Equal(30f, UserData.current.finaleBossState.secondsRemaining);
+		Assert.Single(FindObjects<FinaleBossFightDialog>(), d => d.gameObject.activeInHierarchy);
+
+		// While it runs, another end or resume neither restarts it nor opens a second fight.
+		UserData.current.finaleBossState.barIndex = 1;
+		seasons.EndSeason();
+		seasons.ResumeBossFight();
+		PlayerLoop.Run(2);
+		Assert.Equal(1, UserData.current.finaleBossState.barIndex);
+		Assert.Single(FindObjects<FinaleBossFightDialog>(), d => d.gameObject.activeInHierarchy);
+
+		// The costume and shards tutorials wait for their seasons and let the queue go on.
+		int ended = 0;
+		seasons.TryRunCostumeFTUE(() => ended++);
+		seasons.TryRunShardsFTUE(() => ended++);
+		Assert.Equal(2, ended);
+		Assert.False(UserData.current.hasSeenCostumeFTUE);
+		Assert.False(UserData.current.hasSeenShardsFTUE);
+	}
+
+	[Fact]
+	public void BackendErrorRepliesAreReadByTheirErrorKey()
+	{
+		string serverTime = BackendServiceCallManager.DateTimeToServerTimeString(new DateTime(2026, 3, 1, 12, 30, 0));
+		var maintenance = new BackendError(JsonMapper.ToObject("{\"success\":0,\"error\":\"MAINTENANCE_MODE\",\"serverTime\":\"" + serverTime + "\"}"));
+		Assert.Equal(BackendError.BackendErrorTypeKey.MAINTENANCE_MODE, maintenance.type);
+		Assert.Equal(new DateTime(2026, 3, 1, 12, 30, 0), maintenance.serverTime);
+		Assert.Equal(string.Empty, maintenance.errorDescription);
+
+		Assert.Equal(BackendError.BackendErrorTypeKey.UNKNOWN, new BackendError(JsonMapper.ToObject("{\"success\":0,\"error\":\"SOMETHING_NEW\"}")).type);
+		Assert.Equal(BackendError.BackendErrorTypeKey.MALFORMED_RESPONSE, new BackendError(JsonMapper.ToObject("{\"success\":0}")).type);
+		Assert.Equal(BackendError.BackendErrorTypeKey.NO_RESPONSE, new BackendError(JsonMapper.ToObject("{}")).type);
+		Assert.Equal(DateTime.MinValue, new BackendError(JsonMapper.ToObject("{}")).serverTime);
+	}
+
+	[Fact]
+	public void GoalSlotsFillFromTheSeasonChainsAndMoveOnWhenAGoalIsCompleted()
+	{
+		GoalTargetData easy1 = Goal(), easy2 = Goal(), medium1 = Goal();
+		var season = Asset<SeasonData>()
+			.Set("_maxSimultaneousGoals", 2)
+			.Set("_easyGoalsAssetReference", new[] { GoalReference(easy1), GoalReference(easy2) })
+			.Set("_mediumGoalsAssetReference", new[] { GoalReference(medium1) })
+			.Set("_hardGoalsAssetReference", new AssetReferenceGoalTargetData[0]);
+		DataManager.instance.Set("allPermanentSeasonsData", new[] { season });
+		SeasonService seasons = Scene<SeasonService>();
+		GoalService goals = Scene<GoalService>();
+		Scene<StoreService>();
+		Scene<PromoService>();
+
+		Assert.Equal(GoalType.Medium, seasons.GetTypeForGoal(medium1));
+		Assert.Equal(1, seasons.GetGoalIndexForChain(easy2, GoalType.Easy));
+		Assert.Equal(-1, seasons.GetGoalIndexForChain(easy2, GoalType.Medium));
+		Assert.Null(seasons.GetGoalTargetData(GoalType.Easy, 2));
+
+		goals.UpdateGoals();
+		Assert.Same(easy1, goals.easyGoalTargetData);
+		Assert.Same(medium1, goals.mediumGoalTargetData);
+		Assert.Null(goals.hardGoalTargetData);
+
+		goals.CompleteGoal(easy1, true);
+		Assert.True(goals.IsGoalCompleted(GoalType.Easy, 0));
+		Assert.Same(easy2, goals.easyGoalTargetData);
+		Assert.Same(medium1, goals.mediumGoalTargetData);
+	}
+
+	// The season asset with its easy goals and the cash a new season starts with.
+	static SeasonData Season(GoalTargetData[] easyGoals, double startingCash)
+	{
+		return Asset<SeasonData>()
+			.Set("_startingCash", startingCash)
+			.Set("_maxSimultaneousGoals", 1)
+			.Set("_goalPlotPoints", new List<SeasonData.GoalPlotPointData>())
+			.Set("_easyGoalsAssetReference", Array.ConvertAll(easyGoals, GoalReference))
+			.Set("_mediumGoalsAssetReference", new AssetReferenceGoalTargetData[0])
+			.Set("_hardGoalsAssetReference", new AssetReferenceGoalTargetData[0]);
+	}
+
+	// The services of the map scene that goals run through.
+	GoalService GoalWorld()
+	{
+		Scene<SeasonService>();
+		Scene<StoreService>();
+		Scene<PromoService>();
+		Scene<HudManager>();
+		Scene<LocalNotificationService>();
+		return Scene<GoalService>();
+	}
+
+	static EconomyEquation Equation(string source)
+	{
+		return Asset<EconomyEquation>().Set("_equation", SoltaVex.Frameworks.Rawhide.RawhideEquation.Create(source));
+	}
+
+	// A goal asset that asks for a fixed cash amount (no equation set in its data).
+	static GoalTargetData Goal()
+	{
+		return Asset<GoalTargetData>().Set("_cashRequired", 100d).Set("_dynamicCashCollectRequired", null).Set("_rewardAmount", null);
+	}
+
+	static AssetReferenceGoalTargetData GoalReference(GoalTargetData goal)
+	{
+		var reference = new AssetReferenceGoalTargetData();
+		reference.Set("_path", goal.name).Set("_cachedAsset", goal);
+		return reference;
+	}
+
+	#endregion
+
+	/// <summary>
+	/// The assets a bundle would hold, by name: what a reference loads again after it was unloaded.
+	/// </summary>
+	sealed class AssetShelf : IABTestService
+	{
+		public readonly Dictionary<string, UnityEngine.Object> assets = new Dictionary<string, UnityEngine.Object>();
+
+		public T LoadFromABTest<T>(string assetName) where T : UnityEngine.Object
+		{
+			UnityEngine.Object asset;
+			return assets.TryGetValue(assetName, out asset) ? asset as T : null;
+		}
+
+		public System.Collections.IEnumerator LoadFromABTestAsync<T>(string assetName, Action<T> onComplete) where T : UnityEngine.Object
+		{
+			onComplete(LoadFromABTest<T>(assetName));
+			yield break;
+		}
+
+		public void ApplyJSONDiff(UnityEngine.Object asset, string assetName)
+		{
+		}
+	}
+
+	/// <summary>
+	/// The game's backend on this machine (127.0.0.1): answers each route with the reply a test
+	/// gives it, or a bare success.
+	/// </summary>
+	sealed class LocalBackend : IDisposable
+	{
+		public readonly Dictionary<string, string> replies = new Dictionary<string, string>();
+		readonly System.Net.HttpListener _listener = new System.Net.HttpListener();
+		readonly object _previous;
+
+		public LocalBackend()
+		{
+			var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			string root = "http://127.0.0.1:" + port + "/";
+			_listener.Prefixes.Add(root);
+			_listener.Start();
+			_listener.BeginGetContext(Answer, null);
+
+			var config = Asset<BackendServiceCallConfiguration>();
+			object uri = config.Get("_mobileUri");
+			uri.Set("_rootUri_PROD", root);
+			config.Set("_mobileUri", uri).Set("_getFriendsListRoute", "friends");
+			_previous = typeof(BackendServiceCallConfiguration).Get("_main");
+			typeof(BackendServiceCallConfiguration).Set("_main", config);
+		}
+
+		void Answer(IAsyncResult result)
+		{
+			System.Net.HttpListenerContext context;
+			try { context = _listener.EndGetContext(result); }
+			catch (Exception) { return; }
+			_listener.BeginGetContext(Answer, null);
+			string route = context.Request.Url.AbsolutePath.Trim('/');
+			string body;
+			lock (replies)
+				if (!replies.TryGetValue(route, out body)) body = "{\"success\":1}";
+			byte[] bytes = System.Text.Encoding.UTF8.GetBytes(body);
+			context.Response.ContentType = "application/json";
+			context.Response.ContentLength64 = bytes.Length;
+			context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+			context.Response.Close();
+		}
+
+		public void Dispose()
+		{
+			typeof(BackendServiceCallConfiguration).Set("_main", _previous);
+			_listener.Close();
+		}
+	}
+
+	// Ticks the engine until the condition holds or the real time runs out (replies over HTTP take real time).
+	static bool RunFor(TimeSpan limit, Func<bool> condition)
+	{
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		while (!condition())
+		{
+			if (clock.Elapsed > limit) return false;
+			PlayerLoop.Tick();
+			System.Threading.Thread.Sleep(2);
+		}
+		return true;
+	}
+
+	static T[] FindObjects<T>() where T : UnityEngine.Object
+	{
+		return UnityEngine.Object.FindObjectsOfType<T>();
+	}
+}
