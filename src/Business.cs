@@ -126,6 +126,24 @@ public class Business : BusinessBase, IUpgradeable, IEconomyBindingProvider
         SetBuilt();
     }
 
+    /// <summary>
+    /// A new season: the business stays bought and keeps its renovations, but has to be built
+    /// again; its customers, production and auto collect start over.
+    /// </summary>
+    public void ResetForNewSeason()
+    {
+        TimerService.instance.CancelTrigger(ref _productionTrigger);
+        _productionTrigger = null;
+        isBuilt = false;
+        level = 0;
+        hasAutoCollect = false;
+        numberOfCollect = 0;
+        cashWaiting = false;
+        productionStartTimeUtc = DateTime.MinValue;
+        productionDuration = 0;
+        _breakpoints = null;
+    }
+
     private void SetBuilt()
     {
         isBuilt = true;

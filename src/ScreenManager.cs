@@ -792,7 +792,7 @@ public class ScreenManager : MonoBehaviour
             {
                 if (item != null)
                 {
-                    item.RewardPlayer(item.generatedQuantity, source, subsource, itemType, itemName, 0);
+                    item.RewardPlayer(item.GetRewardItemQuantity(), source, subsource, itemType, itemName, 0);
                 }
             }
 

@@ -244,7 +244,7 @@ public class SeasonService : ServiceBase, IResettable
                 {
                     if (item != null)
                     {
-                        item.RewardPlayer(item.generatedQuantity, source, subsource, "Crate Reward", crateData.name, 0);
+                        item.RewardPlayer(item.GetRewardItemQuantity(), source, subsource, "Crate Reward", crateData.name, 0);
                     }
                 }
             }

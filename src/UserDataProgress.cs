@@ -91,6 +91,10 @@ public partial class UserData
 
         TrackUpgradeable(upgradeable, progress);
 
+        // A new character or costume may bring a discount, which changes the customer prices.
+        if (!(upgradeable is Business) && MultiBuyService.instance != null)
+            MultiBuyService.instance.ClearCachedLevelUpPrices();
+
         if (sendMentorEvent && Mentor.Instance != null && dataAsset != null)
             Mentor.Instance.SendEvent(new UnlockEvent(log, subLog, dataAsset.GetDisplayName(), upgradeable.GetUpgradeableType().ToString()));
 
@@ -514,8 +518,8 @@ public partial class UserData
             goalState.Reset();
         progress.tradeState.Reset();
 
-        progress.ClearListProperty(UserProgressData.BUSINESSES_KEY);
-        EnsureStartingUpgradeables(progress, DataManager.instance.allPermanentBusinessesData, null);
+        foreach (Business business in progress.businesses)
+            business.ResetForNewSeason();
 
         SeasonService.instance.UpdateSeason();
         UpdateStartingCashOnSeasonChanged();

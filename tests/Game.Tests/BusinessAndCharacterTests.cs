@@ -311,9 +311,18 @@ public class BusinessAndCharacterTests : IDisposable
 	[Fact]
 	public void BusinessBoughtInAnEarlierSeasonIsBuiltForItsCostOnlyOnce()
 	{
-		// What the save holds for it in a new season: bought, not built.
-		Business business = AddKiosk().Set("purchased", true);
-		_user.AddCurrency(UserData.Currency.Cash, 120, false);
+		// Bought last season; the new season keeps it bought, but not built and without customers.
+		Business business = AddKiosk();
+		_user.AddCurrency(UserData.Currency.Cash, 50, false);
+		business.Purchase();
+		var seasons = (List<SeasonData>)DataManager.instance.Get("allPermanentSeasonsData");
+		seasons.Add(seasons[0]);
+		_user.ResetOnAscension();
+		Assert.Same(business, _user.GetUpgradeableFromData<Business>(UpgradeableType.Business, _kiosk));
+		Assert.True(business.purchased);
+		Assert.False(business.isBuilt);
+		Assert.Equal(0, business.level);
+		_user.AddCurrency(UserData.Currency.Cash, 120 - _user.cash, false);
 		bool purchasedAgain = false;
 		business.onPurchased += b => purchasedAgain = true;
 

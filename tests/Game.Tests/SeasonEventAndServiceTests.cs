@@ -289,7 +289,8 @@ public class SeasonEventAndServiceTests : IDisposable
 		Assert.True(seasons.bossFightPending);
 		FinaleCrateDialog crateDialog = UnityEngine.Object.FindObjectOfType<FinaleCrateDialog>();
 		Assert.NotNull(crateDialog);
-		Assert.Equal(1300, UserData.current.cash);
+		// The crate's cash roll and its cash item (300 each, as a promo crate grants them).
+		Assert.Equal(1600, UserData.current.cash);
 
 		// The dialog plays its busted frame and pans to the crate; the crate is opened by a crowbar
 		// drag (touch input) and its cards tapped through, after which the dialog closes itself.
