@@ -111,6 +111,11 @@ public class SeasonService : ServiceBase, IResettable
     {
         UpdateSeason();
 
+        // The new content's economy, goals and trades follow its season.
+        EconomyService.main.SetEconomy(DataManager.instance.economy);
+        GoalService.instance.OnContentChangedHandler(newContent, oldContent);
+        TradeService.instance.OnContentChangedHandler(newContent, oldContent);
+
         // Entering the event's content makes the event summary follow that event before the
         // event state is evaluated again.
         if (newContent == UserData.Content.TimeLimitedEvent)

@@ -37,7 +37,8 @@ public partial class UserData : GSObject
 
     private static UserData _current;
 
-    private Content _contentMode = DEFAULT_CONTENT;
+    // None until the services are up; DataManager then sets DEFAULT_CONTENT, which raises onContentChanged.
+    private Content _contentMode = Content.None;
 
     public UserData()
     {

@@ -10,7 +10,8 @@
 // asset (resolved by the loader), or "@Child/Grandchild" (or "@" for the root) for an object inside the same
 // prefab; an object value { "$type": ..., ... } makes a ScriptableObject in place. A referenced art asset (Sprite,
 // Texture2D, AudioClip, Material, ...) that has no file is a blank object of that name.
-// Fields the file does not give are filled as when the stand-in creates a component (SerializedFields.Fill).
+// Fields the file does not give are filled as when the stand-in creates a component (SerializedFields.Fill); a field
+// the file sets to null stays null.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -69,7 +70,7 @@ namespace UnityEngine.StandIn
 				so.name = name;
 				register?.Invoke(so);
 				Populate(so, data, resolve, null);
-				SerializedFields.Fill(so);
+				SerializedFields.Fill(so, data.IsObject ? data.Keys : null);
 				(so as ISerializationCallbackReceiver)?.OnAfterDeserialize();
 				ScriptableObject.Wake(so);
 				return so;
@@ -101,7 +102,7 @@ namespace UnityEngine.StandIn
 			}
 			foreach (KeyValuePair<Component, JsonData> pair in built)
 			{
-				SerializedFields.Fill(pair.Key);
+				SerializedFields.Fill(pair.Key, pair.Value.IsObject ? pair.Value.Keys : null);
 				(pair.Key as ISerializationCallbackReceiver)?.OnAfterDeserialize();
 			}
 			return root;

@@ -57,15 +57,16 @@ namespace UnityEngine.StandIn
 		[ThreadStatic] static int _depth;
 		[ThreadStatic] static List<Type> _chain;
 
-		// fills the null serialized fields of a component or asset the stand-in has just created
-		public static void Fill(object target)
+		// fills the null serialized fields of a component or asset the stand-in has just created; a field
+		// that its data file sets (given, by serialized name), even to null, is left as the file set it
+		public static void Fill(object target, ICollection<string> given = null)
 		{
 			Object self = target as Object;
 			if (_self == null) _self = new List<Object>();
 			_self.Add(self);
 			try
 			{
-				Fill(target, (target as Component)?.gameObject, 0);
+				Fill(target, (target as Component)?.gameObject, 0, given);
 			}
 			finally
 			{
@@ -76,13 +77,14 @@ namespace UnityEngine.StandIn
 		// the objects being filled: never the answer to their own fields
 		[ThreadStatic] static List<Object> _self;
 
-		static void Fill(object target, GameObject owner, int nesting)
+		static void Fill(object target, GameObject owner, int nesting, ICollection<string> given = null)
 		{
 			if (nesting > 7) return;
 			foreach (FieldInfo f in Of(target.GetType()))
 			{
 				if (IsStandIn(f.DeclaringType)) continue; // engine objects keep their own state
 				object v = f.GetValue(target);
+				if (v == null && given != null && given.Contains(NameOf(f))) continue;
 				Type ft = f.FieldType;
 				if (v == null)
 				{

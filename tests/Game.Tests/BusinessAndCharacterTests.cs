@@ -46,6 +46,8 @@ public class BusinessAndCharacterTests : IDisposable
 		GenericStore.instance.Reset();
 		_user = new UserData();
 		UserData.current = _user;
+		// Once the services are up, DataManager puts the player in the permanent game.
+		_user.contentMode = UserData.Content.Permanent;
 
 		// Names are shown through the localization library (empty here: names show as missing).
 		if (typeof(LocalizationManager).Get("_instance") == null)
@@ -530,6 +532,7 @@ public class BusinessAndCharacterTests : IDisposable
 		StartStore(folder);
 		var user = new UserData();
 		UserData.current = user;
+		user.contentMode = UserData.Content.Permanent;
 		Business business = new Business(_kiosk);
 		user.AddUpgradeable(business, false);
 		user.AddCurrency(UserData.Currency.Cash, 100, false);
@@ -553,6 +556,7 @@ public class BusinessAndCharacterTests : IDisposable
 		Assert.True(PlayerLoop.RunUntil(() => loaded, 2000));
 		Assert.Null(loadError);
 		UserData.current = new UserData();
+		UserData.current.contentMode = UserData.Content.Permanent;
 		Business loadedBusiness = UserData.current.GetUpgradeableFromData<Business>(UpgradeableType.Business, _kiosk);
 		Character loadedClerk = UserData.current.GetUpgradeableFromData<Character>(UpgradeableType.Character, _clerk);
 

@@ -46,6 +46,7 @@ public class SaveAndStoreTests
 		User user = GenericStore.instance.Get(() => new User(), "user");
 		GenericStore.instance.Get(() => new UserProgressData(), "progress");
 		GenericStore.instance.Get(() => new UserProgressData(), "event");
+		user.userData.contentMode = UserData.Content.Permanent;
 		return user;
 	}
 
@@ -116,6 +117,7 @@ public class SaveAndStoreTests
 		User user = GenericStore.instance.Get(() => new User(), "user");
 		UserData data = user.userData;
 		Assert.Same(data, UserData.current);
+		data.contentMode = UserData.Content.Permanent;
 		return data;
 	}
 

@@ -26,7 +26,7 @@ public class ScreensAndPlotPointTests : IDisposable
 
 	public ScreensAndPlotPointTests()
 	{
-		new UserData();
+		new UserData().contentMode = UserData.Content.Permanent;
 		_previousAudio = DataManager.instance.audioConfigurationData;
 		if (_previousAudio == null)
 		{

@@ -32,6 +32,7 @@ public class SeasonEventAndServiceTests : IDisposable
 		GenericStore.instance.Initialize();
 		var user = new User();
 		GenericStore.instance.Set("user", user);
+		user.userData.contentMode = UserData.Content.Permanent;
 		Assert.NotNull(user.userData);
 
 		Scene<BaseGameController>().user = user;
