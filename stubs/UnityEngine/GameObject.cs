@@ -124,10 +124,11 @@ namespace UnityEngine
 			return null;
 		}
 
-		// this object and its descendants, depth first (inactive ones only when asked; Unity skips them)
+		// this object and its descendants, depth first (inactive ones only when asked; Unity skips them); in a
+		// prefab asset, which is never in the hierarchy, an object counts as active by its own active flag
 		internal static IEnumerable<GameObject> Hierarchy(GameObject root, bool includeInactive)
 		{
-			if (!includeInactive && !root.activeInHierarchy) yield break;
+			if (!includeInactive && !(root._asset ? root._activeSelf && !root._destroyed : root.activeInHierarchy)) yield break;
 			yield return root;
 			foreach (Transform child in root._transform._children.ToArray())
 				foreach (GameObject g in Hierarchy(child.gameObject, includeInactive))

@@ -21,6 +21,7 @@ namespace UnityEngine
 			public string path;      // inside the bundle, '/'-separated, lower case, without a trailing ".json"
 			public string file;      // its file name (path's last part)
 			public string bare;      // file name without extension
+			public string assetName; // the asset's name: the file name without extension, in its own case
 			public Func<string> read;
 			public Object asset;
 		}
@@ -35,10 +36,11 @@ namespace UnityEngine
 
 		static Entry MakeEntry(string relativePath, Func<string> read)
 		{
-			string p = relativePath.Replace('\\', '/').Trim('/').ToLowerInvariant();
-			if (p.EndsWith(".json") && Path.GetFileName(p).Length > ".json".Length) p = p.Substring(0, p.Length - ".json".Length);
+			string original = relativePath.Replace('\\', '/').Trim('/');
+			if (original.EndsWith(".json", StringComparison.OrdinalIgnoreCase) && Path.GetFileName(original).Length > ".json".Length) original = original.Substring(0, original.Length - ".json".Length);
+			string p = original.ToLowerInvariant();
 			string file = p.Substring(p.LastIndexOf('/') + 1);
-			return new Entry { path = p, file = file, bare = Path.GetFileNameWithoutExtension(file), read = read };
+			return new Entry { path = p, file = file, bare = Path.GetFileNameWithoutExtension(file), assetName = Path.GetFileNameWithoutExtension(original), read = read };
 		}
 
 		static AssetBundle Open(string source, string name, List<Entry> entries, string folder)
@@ -123,12 +125,12 @@ namespace UnityEngine
 
 		Object Load(Entry e, Type type)
 		{
-			if (type == typeof(TextAsset)) return new TextAsset(e.read()) { name = Path.GetFileNameWithoutExtension(e.file) };
+			if (type == typeof(TextAsset)) return new TextAsset(e.read()) { name = e.assetName };
 			if (e.asset == null)
 			{
 				try
 				{
-					e.asset = AssetJson.Load(AssetJson.Parse(e.read()), Path.GetFileNameWithoutExtension(e.file), null, Resolve, o => e.asset = o);
+					e.asset = AssetJson.Load(AssetJson.Parse(e.read()), e.assetName, null, Resolve, o => e.asset = o);
 				}
 				catch (Exception ex)
 				{
