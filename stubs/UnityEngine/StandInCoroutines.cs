@@ -170,6 +170,5 @@ namespace UnityEngine.StandIn
 				if (ReferenceEquals(r.owner, owner)) Kill(r);
 		}
 
-		public static int activeCount => _active.Count;
 	}
 }

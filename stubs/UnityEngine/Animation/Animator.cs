@@ -19,8 +19,6 @@ namespace UnityEngine
 		public float length => _length;
 		public float speed => _speed;
 		public bool loop => _loop;
-		public int shortNameHash => Animator.StringToHash(_name ?? "");
-		public int fullPathHash => Animator.StringToHash("Base Layer." + _name);
 		public bool IsName(string name) => name == _name || name == "Base Layer." + _name;
 	}
 

@@ -73,8 +73,6 @@ namespace UnityEngine
 			return Open(full, Path.GetFileName(full), entries, full);
 		}
 
-		public static AssetBundleCreateRequest LoadFromFileAsync(string path) => AssetBundleCreateRequest.Done(LoadFromFile(path));
-
 		public static AssetBundle LoadFromMemory(byte[] binary) => LoadFromMemory(binary, null);
 
 		static AssetBundle LoadFromMemory(byte[] binary, string source)

@@ -16,7 +16,6 @@ namespace UnityEngine.EventSystems
 
 		public GameObject currentSelectedGameObject { get; private set; }
 
-		public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
 
 		protected override void OnEnable()
 		{

@@ -57,6 +57,5 @@ namespace UnityEngine
 		public void SetFloat(string name, float value) { Own(); _floats[name] = value; }
 		public float GetFloat(string name) => _floats.TryGetValue(name, out float v) ? v : 0f;
 		public void SetColor(string name, Color value) { Own(); _colors[name] = value; }
-		public Color GetColor(string name) => _colors.TryGetValue(name, out Color v) ? v : Color.white;
 	}
 }

@@ -81,8 +81,6 @@ namespace UnityEngine.Networking
 			return null;
 		}
 
-		public Dictionary<string, string> GetResponseHeaders() => _responseHeaders;
-
 		public UnityWebRequestAsyncOperation SendWebRequest()
 		{
 			if (_operation != null) throw new InvalidOperationException("UnityWebRequest has already been sent; it cannot be sent again");

@@ -17,7 +17,6 @@ namespace UnityEngine.SceneManagement
 
 		public string name => _name;
 		public bool isLoaded => _name != null && SceneManager._loaded.Contains(_name);
-		public bool IsValid() => _name != null;
 	}
 
 	public static class SceneManager
@@ -29,7 +28,6 @@ namespace UnityEngine.SceneManagement
 		// the host: what creates the root objects of the named scene
 		public static void RegisterScene(string sceneName, Action builder) => _builders[sceneName] = builder;
 
-		public static Scene GetActiveScene() => new Scene { _name = _active };
 
 		public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
 
