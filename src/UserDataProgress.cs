@@ -525,7 +525,7 @@ public partial class UserData
         UpdateStartingCashOnSeasonChanged();
         RaiseCurrencyChanged(Currency.Cash, Content.Permanent);
 
-        if (onAscensionStarted != null)
+        if (onAscensionStarted != null && SeasonService.instance.currentSeasonData != null)
             onAscensionStarted();
     }
 

@@ -48,7 +48,7 @@ public class UserProgressData : GSObject
     /// </summary>
     public int goal
     {
-        get { return GetProperty(0, "goal"); }
+        get { return goalStates.Sum(goalState => goalState.numGoalsComplete); }
         set { SetProperty(value, "goal"); }
     }
 

@@ -23,7 +23,8 @@ public sealed class BackendServer : IDisposable
 		LoadUser,       // the player's save, uid and session key
 		SaveUser,       // keeps the save
 		VerifyReceipt,  // never verified
-		NoLeaderboard   // no leaderboard is held
+		NoLeaderboard,  // no leaderboard is held
+		NoPromo         // the global promo reply: no promo running, neither for the main game nor for the event
 	}
 
 	// the save data the game sends and reads back, one entry per category root ("user", "progress", "event")
@@ -157,6 +158,8 @@ public sealed class BackendServer : IDisposable
 				return "{\"success\":1,\"verified\":false}";
 			case Route.NoLeaderboard:
 				return Error("NO_LAST_LEADERBOARD");
+			case Route.NoPromo:
+				return "{\"success\":1,\"main\":{},\"event\":{}}";
 			default:
 				return "{\"success\":1}";
 		}
