@@ -3,9 +3,11 @@
 // follows at the end) and the transitions taken on a parameter (a trigger, a bool, an int). Time advances each
 // frame by deltaTime * speed (or by Update(deltaTime)); entering and leaving a state calls its behaviours'
 // OnStateEnter/OnStateExit. Without a controller the animator has one unnamed state of length 1, and Play enters
-// a state of the given name and length 1.
+// a state of the given name and length 1. As the state's time passes each of its events, the event's method is
+// sent to the MonoBehaviours of the animator's GameObject.
 using System;
 using System.Collections.Generic;
+using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
@@ -116,12 +118,26 @@ namespace UnityEngine
 				if (!s.loop && !string.IsNullOrEmpty(s.next) && s.length - _time <= dt && _controller?.Find(s.next) is RuntimeAnimatorController.State next)
 				{
 					dt -= Mathf.Max(0f, s.length - _time);
+					SendEvents(s, _time, s.length);
 					EnterState(next, 0f);
 					continue;
 				}
+				SendEvents(s, _time, _time + dt);
 				_time += dt;
 				return;
 			}
+		}
+
+		// the events whose time lies in (from, to] (from 0 on, at the state's start), each loop of a looping state
+		void SendEvents(RuntimeAnimatorController.State s, float from, float to)
+		{
+			if (s.events == null) return;
+			foreach (RuntimeAnimatorController.Event e in s.events)
+				for (float t = e.time; t <= to; t += s.length)
+				{
+					if (t > from || t == 0f && from == 0f) Messages.SendToAll(gameObject, e.functionName);
+					if (!s.loop || s.length <= 0f) break;
+				}
 		}
 
 		bool TakeParameterTransition()

@@ -1,5 +1,6 @@
 // Stand-in for Unity's RuntimeAnimatorController, AnimationClip and StateMachineBehaviour. A controller asset
-// (JSON of its serialized fields) lists its states and transitions for the stand-in Animator.
+// (JSON of its serialized fields) lists its states and transitions for the stand-in Animator, and each state's
+// animation events (a time in seconds and the method that the Animator's GameObject receives then).
 using System;
 
 namespace UnityEngine
@@ -14,6 +15,14 @@ namespace UnityEngine
 			public bool loop;
 			public string next = "";
 			public string[] behaviours = new string[0];
+			public Event[] events = new Event[0];
+		}
+
+		[Serializable]
+		public class Event
+		{
+			public float time;
+			public string functionName = "";
 		}
 
 		// from "" = any state; parameter is a trigger, or a bool (value 1 = true, 0 = false) or int equal to value
