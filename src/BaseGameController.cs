@@ -37,6 +37,7 @@ public class BaseGameController : MonoBehaviour
 
         public string mentorAppId = string.Empty;
         public string mentorAppSecret = string.Empty;
+        public string mentorUrl = string.Empty;
         public bool mentorShowDebugEvents;
         public bool mentorShowEventResponse;
         public bool mentorShowInternalLogs;
@@ -72,6 +73,7 @@ public class BaseGameController : MonoBehaviour
             config.appSecret = mentorAppSecret;
             config.clientVersion = TrackedBundleVersion.Current.version;
             config.platform = BackendServiceCallManager.platformIdentifier;
+            config.url = mentorUrl;
             config.showDebugEvents = mentorShowDebugEvents;
             config.showEventResponse = mentorShowEventResponse;
             config.showInternalLogs = mentorShowInternalLogs;

@@ -8,7 +8,8 @@ using UnityEngine;
 /// cash, and upgraded (renovated) with cards, liquor and cash. Built, it produces cash in cycles:
 /// the cash waits to be collected, or with auto collect is added at the end of every cycle. Payout,
 /// cycle time and customer prices come from BusinessData's equations, multiplied by the business's
-/// renovation perks, the owned characters and costumes that act on it and its reached breakpoints.
+/// renovation perks, the owned characters and costumes that act on it, its reached breakpoints and
+/// the running ad bonus.
 /// </summary>
 public class Business : BusinessBase, IUpgradeable, IEconomyBindingProvider
 {
@@ -607,14 +608,25 @@ public class Business : BusinessBase, IUpgradeable, IEconomyBindingProvider
 
     /// <summary>
     /// The whole payout multiplier at the given upgrade level: renovations, characters,
-    /// costumes and reached breakpoints.
+    /// costumes, reached breakpoints and the running ad bonus.
     /// </summary>
     public double GetPayoutMultiplier(int atUpgradeLevel)
     {
         return GetBusinessPayoutMultiplier(atUpgradeLevel)
             * GetCharacterMultiplier(UpgradePerkType.Payout)
             * GetCostumeMultiplier(UpgradePerkType.Payout)
-            * breakpointModifier;
+            * breakpointModifier
+            * GetAdBonusMultiplier();
+    }
+
+    /// <summary>
+    /// The payout bonus that the ad bonus modifier raises while a watched ad's bonus runs; 1
+    /// otherwise.
+    /// </summary>
+    private static double GetAdBonusMultiplier()
+    {
+        AdBonusData adBonusData = DataManager.instance.adBonusData;
+        return adBonusData != null ? adBonusData.GetBonusModifier().target.Evaluate() : 1;
     }
 
     public double GetTimerReductionMultiplier(int atUpgradeLevel)

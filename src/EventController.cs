@@ -105,7 +105,7 @@ public class EventController : MonoBehaviour
 			case EventGameState.Playing:
 				// While Playing, the button toggles between entering and leaving depending on the
 				// content mode.
-				if (UserData.current.contentMode == UserData.Content.None)
+				if (UserData.current.contentMode == UserData.Content.Permanent)
 				{
 					OnEnterEventButtonClicked();
 				}

@@ -31,9 +31,9 @@ public class EventLoadingDialog : DialogBase
 		        Instantiate(eventBackground, _eventBackgroundContainer);
 	        }
         }
-        // None means the player is in the main park, so this load enters the event. Any other mode
+        // Permanent means the player is in the main park, so this load enters the event. Any other mode
         // loads back to permanent content.
-        if (UserData.current.contentMode == UserData.Content.None)
+        if (UserData.current.contentMode == UserData.Content.Permanent)
         {
 			StartCoroutine(FakeLoad(UserData.Content.TimeLimitedEvent));
         }

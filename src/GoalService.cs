@@ -903,7 +903,7 @@ public class GoalService : ServiceBase, IResettable
         // ScheduleGoalNotification sets a new one within NOTIFICATION_INTERVAL seconds.
         if (goalTargetData.cashCollectRequired > 0 || (goalTargetData.dynamicCashCollectRequired != null && goalTargetData.dynamicCashCollectRequired.Evaluate() > 0))
         {
-            if (UserData.current.contentMode == UserData.Content.None)
+            if (UserData.current.contentMode == UserData.Content.Permanent)
             {
                 LocalNotificationService.instance.CancelNotification("CashGoalReady");
             }
@@ -1154,9 +1154,9 @@ public class GoalService : ServiceBase, IResettable
         {
             if (UserData.current.currentUserDataProgress != null)
             {
-                // Content mode None uses "CashGoalReady". Every other mode uses
+                // Content mode Permanent uses "CashGoalReady". Every other mode uses
                 // "EventCashGoalReady".
-                string goalKey = UserData.current.contentMode == UserData.Content.None ? "CashGoalReady" : "EventCashGoalReady"; 
+                string goalKey = UserData.current.contentMode == UserData.Content.Permanent ? "CashGoalReady" : "EventCashGoalReady"; 
                 LocalNotificationService.instance.CancelNotification(goalKey);
 
                 TimeSpan ts1 = UserData.current.easyGoalState.GetTimeUntilGoalIsComplete();

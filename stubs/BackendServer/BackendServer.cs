@@ -3,6 +3,8 @@
 // names with the smallest reply the game accepts, keeps the save data it is sent (per player, in memory and, when
 // given a file, on disk) and returns it on load. It checks no signature, holds no game content, no leaderboards
 // and no purchases: a receipt check always answers verified=false. A route it was not told of is PATH_NOT_FOUND.
+// The analytics server is not rebuilt either: a route of kind Events takes the batches the analytics logger posts
+// and logs each event.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -18,6 +20,7 @@ public sealed class BackendServer : IDisposable
 	public enum Route
 	{
 		Plain,          // success, nothing held for it (news, event data, promos, feature settings, ...)
+		Events,         // the analytics server: each event of the posted batch goes to the log
 		AssetVersion,   // the version of the online asset bundles this server offers: none
 		ServerTime,     // the server's clock (UTC)
 		LoadUser,       // the player's save, uid and session key
@@ -146,6 +149,9 @@ public sealed class BackendServer : IDisposable
 			if (!_routes.TryGetValue(route, out kind)) return Error("PATH_NOT_FOUND");
 		switch (kind)
 		{
+			case Route.Events:
+				foreach (JsonData e in JsonMapper.ToObject(Field(fields, "events"))) log?.Invoke("[Mentor] " + e.ToJson());
+				return "{\"authentication\":true,\"success\":true}";
 			case Route.AssetVersion:
 				return "{\"success\":1,\"assetVersion\":\"\"}";
 			case Route.ServerTime:

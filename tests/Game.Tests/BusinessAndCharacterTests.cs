@@ -6,6 +6,7 @@ using SoltaVex.Services.AssetManagement;
 using SoltaVex.Services.Localization;
 using UnityEngine;
 using UnityEngine.StandIn;
+using VoxelBusters.NativePlugins;
 using Xunit;
 
 /// <summary>
@@ -23,6 +24,7 @@ public class BusinessAndCharacterTests : IDisposable
 	readonly CoreConfigurationData _core;
 	readonly BusinessData _kiosk;
 	readonly CharacterData _clerk;
+	readonly SeasonData _season;
 
 	public BusinessAndCharacterTests()
 	{
@@ -36,7 +38,6 @@ public class BusinessAndCharacterTests : IDisposable
 
 		var economy = _services.AddComponent<EconomyService>();
 		typeof(EconomyService).Set("_main", economy);
-		economy.SetEconomy(ScriptableObject.CreateInstance<Economy>());
 		typeof(SeasonService).Set("_instance", _services.AddComponent<SeasonService>());
 		var multiBuy = _services.AddComponent<MultiBuyService>();
 		typeof(MultiBuyService).Set("_instance", multiBuy);
@@ -95,15 +96,28 @@ public class BusinessAndCharacterTests : IDisposable
 		var breakpoint = new BusinessData.Breakpoint().Set("_level", 3).Set("_modifier", 2.0);
 		active.Set("_breakpoints", new List<BusinessData.Breakpoint> { breakpoint });
 		active.Set("_canAutoCollect", true).Set("_autoCollectCost", EconomyEquation.Create("autoCollectCost", "20"));
-		var season = ScriptableObject.CreateInstance<SeasonData>();
-		season.Set("_activeBusinessesAssetReference", new[] { new AssetReferenceActiveBusinessData().Set("_cachedAsset", active) });
-		data.Set("allPermanentSeasonsData", new List<SeasonData> { season });
+		_season = ScriptableObject.CreateInstance<SeasonData>();
+		_season.Set("_activeBusinessesAssetReference", new[] { new AssetReferenceActiveBusinessData().Set("_cachedAsset", active) });
+		data.Set("allPermanentSeasonsData", new List<SeasonData> { _season });
+
+		// The ad bonus as the data holds it: while a watched ad's bonus runs, its modifier makes
+		// payoutBonus (1) payoutBonus * adBonus (2).
+		var economyData = ScriptableObject.CreateInstance<Economy>();
+		EconomyVariable adBonus = EconomyVariable.Create(economyData, "adBonus", 2), payoutBonus = EconomyVariable.Create(economyData, "payoutBonus", 1);
+		economyData.Set("_auxVariables", new List<EconomyVariable> { adBonus, payoutBonus });
+		economy.SetEconomy(economyData);
+		EconomyModifier modifier = EconomyModifier.Create("adBonusModifier").Set("_transformationEquation", EconomyEquation.Create("adBonusPayout", "payoutBonus * adBonus"));
+		modifier.target = payoutBonus;
+		data.Set("permanentAdBonusData", ScriptableObject.CreateInstance<AdBonusData>().Set("_adBonus", adBonus).Set("_adBonusModifier", modifier));
+		data.Set("adMediationConfigurationData", ScriptableObject.CreateInstance<AdMediationConfigurationData>()
+			.Set("_bonusIncrement", (SoltaVex.Core.SerializableTimeSpan)TimeSpan.FromMinutes(1)));
 	}
 
 	static readonly string[] DataFields =
 	{
 		"coreConfigurationData", "allPermanentBusinessesData", "allEventBusinessesData", "allPermanentCharactersData",
 		"allEventCharactersData", "allPermanentCostumesData", "allEventCostumesData", "allPermanentSeasonsData",
+		"permanentAdBonusData", "adMediationConfigurationData", "notificationConfigurationData",
 	};
 	readonly Dictionary<string, object> _dataBefore = new Dictionary<string, object>();
 
@@ -116,6 +130,9 @@ public class BusinessAndCharacterTests : IDisposable
 		typeof(SeasonService).Set("_instance", null);
 		typeof(MultiBuyService).Set("_instance", null);
 		typeof(EconomyService).Set("_main", null);
+		typeof(LocalNotificationService).Set("_instance", null);
+		typeof(GoalService).Set("_instance", null);
+		typeof(TradeService).Set("_instance", null);
 		UserData.current = null;
 		GenericStore.instance.Reset();
 	}
@@ -308,6 +325,62 @@ public class BusinessAndCharacterTests : IDisposable
 		Assert.Equal(180, _user.cashWhileAway);
 		Assert.False(business.IsCashWaiting());
 		Assert.True(business.IsProducing());
+	}
+
+	[Fact]
+	public void WatchedAdDoublesWhatACollectPaysUntilTheBonusEnds()
+	{
+		Business business = AddKiosk();
+		_user.AddCurrency(UserData.Currency.Cash, 50, false);
+		business.Purchase();
+		PlayerLoop.Tick();
+		CollectPayout(business);
+		Assert.Equal(10, _user.cash);
+
+		// The rewarded video's reward: a one minute bonus, during which a collect pays twice as much.
+		VideoAdButtonUtils.GiveVideoReward();
+		Assert.Equal(TimerService.instance.utcNow.AddMinutes(1), _user.adBonusEndTimeUtc);
+		business.SpeedUp();
+		CollectPayout(business);
+		Assert.Equal(30, _user.cash);
+
+		// Once the minute has passed, the bonus ends and the payout is back to 10.
+		Assert.True(PlayerLoop.RunUntil(() => _user.adBonusEndTimeUtc == DateTime.MinValue, 100));
+		CollectPayout(business);
+		Assert.Equal(40, _user.cash);
+	}
+
+	[Fact]
+	public void AutomatedBusinessInTheMainGameSchedulesTheGoalNotificationUnderItsOwnKey()
+	{
+		// The kiosk, automated, earns 10 cash every 4 s.
+		Business business = AddKiosk();
+		_user.AddCurrency(UserData.Currency.Cash, 70, false);
+		business.Purchase();
+		business.PurchaseAutoCollect();
+		DataManager.instance.notificationConfigurationData = ScriptableObject.CreateInstance<NotificationConfigurationData>()
+			.Set("_notifications", new[] { Notification("CashGoalReady"), Notification("EventCashGoalReady") });
+
+		// A goal of 100 cash to collect starts in the easy slot, as GoalService.UpdateGoals starts it.
+		GoalTargetData goal = ScriptableObject.CreateInstance<GoalTargetData>().Set("_cashCollectRequired", 100d).Set("_dynamicCashCollectRequired", null);
+		_season.Set("_easyGoalsAssetReference", new[] { new AssetReferenceGoalTargetData().Set("_cachedAsset", goal) });
+		_user.easyGoalState.ResetGoalProgress();
+		_user.easyGoalState.SetCurrentGoal(goal);
+
+		_services.AddComponent<LocalNotificationService>();
+		_services.AddComponent<TradeService>();
+		_services.AddComponent<GoalService>().Initialize();
+
+		// The goal is 40 s away; the device holds its notification under the main game's key.
+		string id = _user.notificationState.GetIdForStoredNotification("CashGoalReady");
+		CrossPlatformNotification notification = Assert.Single(NPBinding.NotificationService.scheduledNotifications, n => n.GetNotificationID() == id);
+		Assert.InRange((notification.FireDate - DateTime.Now).TotalSeconds, 38, 40);
+		Assert.True(string.IsNullOrEmpty(_user.notificationState.GetIdForStoredNotification("EventCashGoalReady")));
+	}
+
+	static NotificationData Notification(string name)
+	{
+		return ScriptableObject.CreateInstance<NotificationData>().Set("_referenceName", name);
 	}
 
 	[Fact]

@@ -210,6 +210,11 @@ namespace SoltaVex.Services.Mentor
         public string appSecret = "YOUR_APP_SECRET";
         public string clientVersion = "INVALID";
         public string platform = "android";
+        /// <summary>
+        /// The analytics server's events address, set by the build; the logger posts its batches
+        /// under it (logBatchEvent/).
+        /// </summary>
+        public string url = string.Empty;
         private int _maxSavedCachedEvents = 100000;
         public int maxSavedCachedEvents
         {
