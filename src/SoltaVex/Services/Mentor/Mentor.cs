@@ -211,8 +211,8 @@ namespace SoltaVex.Services.Mentor
         public string clientVersion = "INVALID";
         public string platform = "android";
         /// <summary>
-        /// The analytics server's events address, set by the build; the logger posts its batches
-        /// under it (logBatchEvent/).
+        /// The analytics server's events address, set by the build; when set, the logger posts its
+        /// batches under it (logBatchEvent/) in place of the dev or prod address.
         /// </summary>
         public string url = string.Empty;
         private int _maxSavedCachedEvents = 100000;

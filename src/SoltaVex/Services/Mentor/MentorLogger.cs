@@ -34,6 +34,8 @@ namespace SoltaVex.Services.Mentor
         private static bool _eventBatchFileLocked = false;
 
         public const float MIN_SEND_CACHED_WAIT_TIME = 1f;
+        private const string MENTOR_DEV_URL = "https://mentor2-stage.analytics.example/api/events/";
+        private const string MENTOR_PROD_URL = "https://mentor.analytics.example/api/events/";
 
         /// <summary>
         /// Placeholder whose isDone is true, so the first loop pass is allowed to send.
@@ -59,13 +61,12 @@ namespace SoltaVex.Services.Mentor
             if (Mentor.Instance.config.appId == string.Empty ||
                Mentor.Instance.config.appSecret == string.Empty ||
                Mentor.Instance.config.clientVersion == string.Empty ||
-               Mentor.Instance.config.platform == string.Empty ||
-               string.IsNullOrEmpty(Mentor.Instance.config.url))
+               Mentor.Instance.config.platform == string.Empty)
             {
                 return;
             }
 
-            _mentorUrl = Mentor.Instance.config.url;
+            _mentorUrl = !string.IsNullOrEmpty(Mentor.Instance.config.url) ? Mentor.Instance.config.url : Mentor.Instance.config.isDevGame ? MENTOR_DEV_URL : MENTOR_PROD_URL;
 
             // Loading starts before the loops, so the cache flag is already held when the first
             // save attempt runs.
