@@ -483,4 +483,56 @@ public class ScreensAndPlotPointTests : IDisposable
 		TextPanel().onClick.Invoke();
 		Assert.True(PlayerLoop.RunUntil(() => completed, 5));
 	}
+
+	// A dialog prefab as the game ships it in its prefabs bundle.
+	static string ShippedDialog(string name)
+	{
+		for (var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
+		{
+			string file = Path.Combine(dir.FullName, "src/StreamingAssets/AssetBundles/Android/Local/prefabs/Dialogs", name + ".prefab.json");
+			if (File.Exists(file)) return File.ReadAllText(file);
+		}
+		throw new FileNotFoundException(name);
+	}
+
+	[Fact]
+	public void ScreensAndPlotPointShippedFirstStartDialogsTakeTheirTapsThroughTheirPrefabs()
+	{
+		BuildGameController();
+		ScreenManager screenManager = BuildScreenManager();
+		ShipDialogs("TOSDialog", ShippedDialog("TOSDialog"), "NewBusinessDialog", ShippedDialog("NewBusinessDialog"));
+		ShipStrings("shop", "Corner Shop");
+		CoreConfigurationData core = DataManager.instance.coreConfigurationData;
+		DataManager.instance.Set("coreConfigurationData", ScriptableObject.CreateInstance<CoreConfigurationData>().Set("_tosVersion", 3));
+		try
+		{
+			// The terms: a tap on Accept records the version viewed and accepts.
+			TOSDialog tos = null;
+			bool accepted = false;
+			screenManager.ShowDialogAsync<TOSDialog>("TOSDialog", true, false, dialog => (tos = dialog).onAccept += () => accepted = true);
+			Assert.True(PlayerLoop.RunUntil(() => tos != null, 10));
+			tos.transform.Find("AcceptButton").GetComponent<Button>().onClick.Invoke();
+			Assert.True(accepted);
+			Assert.False(UserData.current.ShouldViewTos(3));
+
+			// The new business: its continue button shows once the show animation has played, and its tap closes it.
+			NewBusinessDialog shown = null;
+			bool continued = false, closed = false;
+			screenManager.ShowDialogAsync<NewBusinessDialog>("NewBusinessDialog", true, false, dialog =>
+			{
+				(shown = dialog).Setup(new Business(ScriptableObject.CreateInstance<BusinessData>().Set("_displayName", Text("shop"))), () => continued = true);
+				dialog.onClosed += _ => closed = true;
+			});
+			Assert.True(PlayerLoop.RunUntil(() => shown != null, 10));
+			GameObject continueButton = shown.transform.Find("ContinueButton").gameObject;
+			Assert.False(continueButton.activeSelf);
+			Assert.True(PlayerLoop.RunUntil(() => continueButton.activeSelf, 100));
+			continueButton.GetComponent<Button>().onClick.Invoke();
+			Assert.True(continued && closed);
+		}
+		finally
+		{
+			DataManager.instance.Set("coreConfigurationData", core);
+		}
+	}
 }
