@@ -90,11 +90,11 @@ static class Commands
 		List<GameObject> active = ActiveObjects();
 		var order = active.Select((go, i) => (go, i)).ToDictionary(p => p.go, p => p.i);
 		var sections = new List<(string kind, GameObject root)>();
-		if (HudManager.instance != null && HudManager.instance.gameObject.activeInHierarchy) sections.Add(("hud", HudManager.instance.gameObject));
-		foreach (ScreenBase s in Object.FindObjectsOfType<ScreenBase>().Where(s => s.gameObject.activeInHierarchy))
+		if (HudManager.instance != null && order.ContainsKey(HudManager.instance.gameObject)) sections.Add(("hud", HudManager.instance.gameObject));
+		foreach (ScreenBase s in Object.FindObjectsOfType<ScreenBase>().Where(s => s.isActiveAndEnabled && order.ContainsKey(s.gameObject)))
 			sections.Add(("screen", s.gameObject));
 		sections.AddRange(Object.FindObjectsOfType<MonoBehaviour>()
-			.Where(b => (b is DialogBase || b.GetType().Name.EndsWith("Sequence")) && b.isActiveAndEnabled)
+			.Where(b => (b is DialogBase || b.GetType().Name.EndsWith("Sequence")) && b.isActiveAndEnabled && order.ContainsKey(b.gameObject))
 			.Select(b => b.gameObject).Distinct().OrderByDescending(go => order[go]).Select(go => ("over", go)));
 		var roots = new HashSet<GameObject>(sections.Select(s => s.root));
 		foreach ((string kind, GameObject root) in sections)
@@ -111,7 +111,7 @@ static class Commands
 	static void Walk(Transform t, GameObject root, HashSet<GameObject> roots, List<GameObject> active, List<string> lines, List<string> label)
 	{
 		GameObject go = t.gameObject;
-		if (!go.activeSelf || go != root && roots.Contains(go)) return;
+		if (!Shows(go) || go != root && roots.Contains(go)) return;
 		string text = go.GetComponents<Component>().Select(TextOf).FirstOrDefault(s => !string.IsNullOrEmpty(s));
 		if (Handlers(go).Any())
 		{
@@ -143,13 +143,16 @@ static class Commands
 
 	// --- the paths that tap accepts ---
 
-	// every active object, in hierarchy order
+	// an active object that no disabled Canvas of its own hides
+	static bool Shows(GameObject go) => go.activeSelf && !(go.GetComponent<Canvas>() is Canvas c && !c.enabled);
+
+	// every object that shows, in hierarchy order
 	static List<GameObject> ActiveObjects()
 	{
 		var all = new List<GameObject>();
 		void Add(Transform t)
 		{
-			if (!t.gameObject.activeSelf) return;
+			if (!Shows(t.gameObject)) return;
 			all.Add(t.gameObject);
 			foreach (Transform child in t) Add(child);
 		}
