@@ -60,6 +60,8 @@ namespace UnityEngine.Events
 		object Argument(Type type) =>
 			type == typeof(int) ? m_Arguments.m_IntArgument : type == typeof(float) ? m_Arguments.m_FloatArgument
 			: type == typeof(string) ? m_Arguments.m_StringArgument : type == typeof(bool) ? (object)m_Arguments.m_BoolArgument
+			// a prefab names an object by its GameObject; a component parameter gets that object's component
+			: m_Arguments.m_ObjectArgument is GameObject go && typeof(Component).IsAssignableFrom(type) ? go.GetComponent(type)
 			: m_Arguments.m_ObjectArgument;
 	}
 
