@@ -96,6 +96,12 @@ namespace UnityEngine.StandIn
 					Fill(v, owner, nesting + 1);
 					if (ft.IsValueType) f.SetValue(target, v);
 				}
+				else if (v is IList list && !IsStandIn(ft))
+				{
+					// the elements of a list of [Serializable] classes are filled as a single one is
+					foreach (object e in list)
+						if (e != null && !(e is Object) && e.GetType().IsClass && e.GetType() != typeof(string)) Fill(e, owner, nesting + 1);
+				}
 			}
 		}
 

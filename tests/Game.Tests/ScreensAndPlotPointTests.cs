@@ -483,4 +483,63 @@ public class ScreensAndPlotPointTests : IDisposable
 		TextPanel().onClick.Invoke();
 		Assert.True(PlayerLoop.RunUntil(() => completed, 5));
 	}
+
+	// The game as a player runs it: the host started on a fresh data folder, the player's commands typed in; what it
+	// printed once the game had started.
+	static string PlayHost(params string[] commands)
+	{
+		string root = AppDomain.CurrentDomain.BaseDirectory;
+		while (!Directory.Exists(Path.Combine(root, "src", "Resources"))) root = Path.GetDirectoryName(root);
+		string data = Path.Combine(Path.GetTempPath(), "t-host-" + Guid.NewGuid().ToString("N"));
+		var start = new System.Diagnostics.ProcessStartInfo("mono", "host/bin/Debug/net48/Host.exe --data " + data)
+		{
+			WorkingDirectory = root, UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true
+		};
+		using (var host = System.Diagnostics.Process.Start(start))
+		{
+			host.StandardInput.WriteLine(string.Join("\n", commands) + "\nquit");
+			string output = host.StandardOutput.ReadToEnd();
+			host.WaitForExit();
+			Directory.Delete(data, true);
+			int started = output.IndexOf("host: the game has started", StringComparison.Ordinal);
+			Assert.True(started >= 0, output);
+			return output.Substring(started);
+		}
+	}
+
+	// Each screen opens from its bottom-bar button through the map scene's prefabs, lists its items and goes back:
+	// the characters' cards and the gallery's slots, the store's trunks, cards and coin packs, the business rows.
+	[Fact]
+	public void ScreensAndPlotPointEachScreenOpensFromTheBottomBarWithItsListsAndGoesBack()
+	{
+		string played = PlayHost("tap CharacterScreenButton", "screen", "tap GalleryButton", "screen", "back",
+			"tap StoreScreenButton", "screen", "tap CloseButton", "tap BusinessScreenButton", "wait 1", "screen", "tap CloseButton", "screen");
+		Assert.DoesNotContain("Exception", played);
+		string[] screens = played.Split(new[] { "> screen" }, StringSplitOptions.None);
+		Assert.Contains("[screen] CharacterScreen", screens[1]);
+		Assert.Contains("CharacterCard(Clone) #1  \"JULIAN\"", screens[1]);
+		Assert.Contains("Characters Owned: 3/3", screens[2]);
+		Assert.Contains("tap BubblesSlot", screens[2]);
+		Assert.Contains("TrunkCard(Clone) #1  \"Bronze Crate\"", screens[3]);
+		Assert.Contains("StoreCharacterCard(Clone) #1", screens[3]);
+		Assert.Contains("PurchasableHashCoinCard(Clone) #1  \"PILE OF HASH COINS\"", screens[3]);
+		Assert.Contains("\"Corner Shop\"", screens[4]);
+		Assert.DoesNotContain("[screen] BusinessUpgradeScreen", screens[5]);
+		Assert.Contains("[screen] MapScreen", screens[5]);
+	}
+
+	// The scene's other buttons run their handlers: five taps on the loading screen show the support dialog, the
+	// bottom bar's gallery button opens the gallery, the map's share button opens the share dialog.
+	[Fact]
+	public void ScreensAndPlotPointLoadingGalleryAndShareButtonsRunTheirHandlers()
+	{
+		string played = PlayHost("tap ShowIdButton", "tap ShowIdButton", "tap ShowIdButton", "tap ShowIdButton", "screen",
+			"tap ShowIdButton", "screen", "tap SwagScreenButton", "tap ShareButton", "wait 1", "screen");
+		Assert.DoesNotContain("Exception", played);
+		string[] screens = played.Split(new[] { "> screen" }, StringSplitOptions.None);
+		Assert.DoesNotContain("[over] BasicDialog", screens[1]);
+		Assert.Contains("[over] BasicDialog", screens[2]);
+		Assert.Contains("[screen] SwagScreen", screens[3]);
+		Assert.Contains("[over] ShareDialog", screens[3]);
+	}
 }
