@@ -372,6 +372,141 @@ public class SeasonEventAndServiceTests : IDisposable
 	}
 
 	[Fact]
+	public void OperatorsRunningEventMakesTheEventPlayable()
+	{
+		DataManager.instance.Set("eventData", Asset<EventData>().Set("_eventID", new ImmutableString("streetfood1")).Set("_minimumRequiredSeason", 0).Set("_themeSettings", null));
+		try
+		{
+			using (new StandInBackend("{\"eventUrls\":{\"eventId\":\"streetfood1\",\"startDate\":-60,\"expireDate\":1440}}"))
+			{
+				Scene<SeasonService>();
+				EventService events = Scene<EventService>();
+				events.Initialize();
+				// The game controller's start asks for the event data.
+				typeof(BaseGameController).GetMethod("InvokeOnInitialized", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+					.Invoke(BaseGameController.instance, null);
+				Assert.True(RunFor(TimeSpan.FromSeconds(10), () => events.currentState == EventGameState.Playable));
+				Assert.InRange((events.activeEventManifest.utcEndTime - DateTime.UtcNow).TotalMinutes, 1430, 1441);
+			}
+		}
+		finally
+		{
+			DataManager.instance.Set("eventData", null);
+		}
+	}
+
+	[Fact]
+	public void OperatorsNewsItemsAreReadByTheNewsService()
+	{
+		using (new StandInBackend("{\"news\":[{\"newsId\":7,\"forceView\":true,\"imageUrl\":\"\",\"body\":\"Street food week\",\"urlText\":\"\",\"url\":\"\"}]}"))
+		{
+			NewsService news = Scene<NewsService>();
+			bool done = false;
+			news.GetNews(() => done = true, () => done = true);
+			Assert.True(RunFor(TimeSpan.FromSeconds(10), () => done));
+			Assert.Equal(new[] { "7:Street food week" }, news.news.ConvertAll(n => n.id + ":" + n.text));
+		}
+	}
+
+	[Fact]
+	public void OperatorsCreditRidesOnThePlayersRepliesAndIsGrantedOnce()
+	{
+		using (new StandInBackend("{\"credits\":{\"1\":{\"sorry1\":{\"message\":\"Sorry\",\"creditItems\":{\"hashCoins\":50}}}}}"))
+		{
+			Scene<SequenceService>();
+			var item = new GameObject("CreditItem");
+			_objects.Add(item);
+			DialogPrefab<CreditDialog>("CreditDialog").Set("_creditItemPrefab", item.AddComponent<CreditDialogItem>().gameObject);
+			CreditService credits = Scene<CreditService>();
+			credits.Set("_creditTypes", new List<CreditService.CreditTypeLookup> { new CreditService.CreditTypeLookup()
+				.Set("_key", "hashCoins").Set("_type", new TypeReference().Set("_typeName", typeof(HashCoinsCredit).AssemblyQualifiedName)) });
+			credits.Initialize();
+
+			// Both replies to player 1 carry the grant (no save lists it as claimed yet); it is given once.
+			for (int i = 0; i < 2; i++)
+			{
+				Assert.NotNull(Load(BackendServiceCallManager.instance.GenerateDefaultUserAuthenticationData()));
+				RunFor(TimeSpan.FromSeconds(1), () => false);
+			}
+			Assert.Equal(50, UserData.current.hashCoins);
+			Assert.Equal(new[] { "sorry1" }, UserData.current.claimedCreditIDs);
+		}
+	}
+
+	[Fact]
+	public void EventLeaderboardListsThePlayersSavedProgressAndRanksThemOnceTheEventHasEnded()
+	{
+		string saves = Path.Combine(Application.persistentDataPath, "Backend.json");
+		BackendServiceCallManager calls = BackendServiceCallManager.instance;
+		UserData.current.eventSummaryState.Set("eventID", "streetfood1").Set("progress", 500.0);
+		UserData.current.eventSummaryState.hasBeenBucketed = true;
+		Scene<GlobalLeaderboardService>();
+		Scene<GlobalResultsLeaderboardService>();
+		List<AbstractPlayer> players = null;
+		LeaderboardServiceError failure = null;
+		using (new StandInBackend("{\"eventUrls\":{\"eventId\":\"streetfood1\",\"startDate\":-60,\"expireDate\":1440}}", saves))
+		{
+			// Another player's device, then this one, saved their event progress.
+			foreach (var (device, cash) in new[] { ("other-device", 900), (calls.GetConnectorID(), 500) })
+				calls.SaveUserData(device, "", calls.GetPlatform(), "user", "{\"user\":{\"userData\":{\"eventSummaryState\":{\"eventID\":\"streetfood1\",\"progress\":"
+					+ cash + ".0,\"cashPerSecond\":0.0,\"updatedAt\":{\"~dateTicks\":" + DateTime.UtcNow.Ticks + "}}}}}", _ => { }, _ => { });
+			GlobalLeaderboardService.instance.RequestPlayerProvider(provider => provider.RequestPlayers(list => players = new List<AbstractPlayer>(list), e => failure = e), e => failure = e);
+			Assert.True(RunFor(TimeSpan.FromSeconds(10), () => players != null || failure != null));
+			Assert.Null(failure?.ToString());
+			Assert.Equal(new[] { "Player 1:900", "Player 2:500" }, players.ConvertAll(p => p.name + ":" + p.lifeTimeCashEarned));
+
+			// No final ranking while it runs.
+			GlobalResultsLeaderboardService.instance.RequestPlayerProvider(provider => provider.RequestPlayers(list => { }, e => failure = e), e => failure = e);
+			Assert.True(RunFor(TimeSpan.FromSeconds(10), () => failure != null));
+			Assert.Equal(BackendError.BackendErrorTypeKey.EVENT_NOT_ENDED, failure.backendError.type);
+		}
+		players = null;
+		using (new StandInBackend("{\"eventUrls\":{\"eventId\":\"streetfood1\",\"startDate\":-1440,\"expireDate\":-1}}", saves))
+		{
+			GlobalResultsLeaderboardService.instance.RequestPlayerProvider(provider => provider.RequestPlayers(list => players = new List<AbstractPlayer>(list), e => failure = e), e => failure = e);
+			Assert.True(RunFor(TimeSpan.FromSeconds(10), () => players != null));
+		}
+		// The player's own row becomes their result, listed last.
+		Assert.Equal(new[] { "Player 1:900", "Player 2:500" }, players.ConvertAll(p => p.name + ":" + p.lifeTimeCashEarned));
+		Assert.IsType<GlobalResultPlayer>(players[1]);
+	}
+
+	[Fact]
+	public void GameServicesSignInLinksTheSaveAndAnotherDeviceLoadsItThroughTheLink()
+	{
+		try
+		{
+			using (new StandInBackend("{}"))
+			{
+				PlatformSyncService sync = Scene<PlatformSyncService>();
+				JsonData first = Load(BackendServiceCallManager.instance.GenerateDefaultUserAuthenticationData());
+				NPBinding.GameServices.LocalUser.Authenticate((success, error) => { });
+				sync.OnGameServicesAuthResponseReceivedHandler(true, null, null);
+				Assert.True(RunFor(TimeSpan.FromSeconds(10), () => GenericStore.instance.loadDataUsingGameServiceID));
+				Assert.Equal(NPBinding.GameServices.LocalUser.Identifier, GenericStore.instance.gameServicesID);
+
+				// Another device signed in to the same account loads this save.
+				UserAuthenticationData other = BackendServiceCallManager.instance.GenerateDefaultUserAuthenticationData();
+				other.platformId = "another-device";
+				Assert.Equal((long)first["user"]["uid"], (long)Load(other)["user"]["uid"]);
+			}
+		}
+		finally
+		{
+			NPBinding.GameServices.LocalUser.SignOut(null);
+		}
+	}
+
+	// Loads the user's save through the backend and returns the reply.
+	static JsonData Load(UserAuthenticationData authentication)
+	{
+		JsonData reply = null;
+		BackendServiceCallManager.instance.LoadUserData(authentication, string.Empty, 0, r => reply = r, e => { });
+		RunFor(TimeSpan.FromSeconds(10), () => reply != null);
+		return reply;
+	}
+
+	[Fact]
 	public void GoalSlotsFillFromTheSeasonChainsAndMoveOnWhenAGoalIsCompleted()
 	{
 		GoalTargetData easy1 = Goal(), easy2 = Goal(), medium1 = Goal();
@@ -519,6 +654,54 @@ public class SeasonEventAndServiceTests : IDisposable
 		{
 			typeof(BackendServiceCallConfiguration).Set("_main", _previous);
 			_listener.Close();
+		}
+	}
+
+	/// <summary>
+	/// The backend stand-in on this machine, with what the operator sets and, when given, the file of the saves it
+	/// holds; the game's backend settings name its routes as the host registers them.
+	/// </summary>
+	sealed class StandInBackend : IDisposable
+	{
+		static readonly (string field, BackendServer.Route kind)[] Routes =
+		{
+			("_loadUserDataRoute", BackendServer.Route.LoadUser), ("_saveUserDataRoute", BackendServer.Route.SaveUser),
+			("_getEventDataRoute", BackendServer.Route.EventData), ("_getEventTeaserRoute", BackendServer.Route.EventTeaser),
+			("_getNews", BackendServer.Route.News), ("_getUsername", BackendServer.Route.Username),
+			("_getNonFriendsLeaderboardRoute", BackendServer.Route.Leaderboard), ("_getEndOfEventLeaderboardRoute", BackendServer.Route.EventResults),
+			("_getGameServiceDetails", BackendServer.Route.GameService), ("_addGameServicesID", BackendServer.Route.LinkGameService)
+		};
+		readonly BackendServer _server;
+		readonly object _previous;
+
+		public StandInBackend(string operatorJson, string saveFile = null)
+		{
+			var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			string operatorFile = Path.Combine(Application.persistentDataPath, "Operator.json");
+			Directory.CreateDirectory(Application.persistentDataPath);
+			File.WriteAllText(operatorFile, operatorJson);
+			_server = new BackendServer(port, saveFile, operatorFile);
+			var config = Asset<BackendServiceCallConfiguration>();
+			object uri = config.Get("_mobileUri");
+			uri.Set("_rootUri_PROD", _server.rootUri);
+			config.Set("_mobileUri", uri);
+			foreach (var (field, kind) in Routes)
+			{
+				config.Set(field, field.TrimStart('_'));
+				_server.AddRoute(field.TrimStart('_'), kind);
+			}
+			_server.Start();
+			_previous = typeof(BackendServiceCallConfiguration).Get("_main");
+			typeof(BackendServiceCallConfiguration).Set("_main", config);
+		}
+
+		public void Dispose()
+		{
+			typeof(BackendServiceCallConfiguration).Set("_main", _previous);
+			_server.Dispose();
 		}
 	}
 
