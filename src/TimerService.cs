@@ -562,7 +562,11 @@ public class TimerService : ServiceBase, IResettable
                 const int maxCallsPerTick = 50;
                 for (int i = 0; _registeredEvents.Count > 0 && i < maxCallsPerTick; ++i)
                 {
-                    now = GetNextScheduledEventDateTime();
+                    // A request due in the past (e.g. one counted from DateTime.MinValue) fires
+                    // at the current time; time never leaps backwards.
+                    DateTime next = GetNextScheduledEventDateTime();
+                    if (next > now)
+                        now = next;
                     ProcessPendingRequests();
                 }
             }

@@ -94,6 +94,11 @@ namespace SoltaVex.Simulator
                         ReportBuilder.instance.AddEntry("♪♫ GAME COMPLETED ♪♫");
                         Simulator.instance.CompletedGame();
                     }
+                    else
+                    {
+                        // The next season's goals take the emptied slots.
+                        GoalService.instance.UpdateGoals();
+                    }
                 }
             }
         }
