@@ -4,6 +4,7 @@ using System.IO;
 using SoltaVex.Core;
 using SoltaVex.GenericStore;
 using SoltaVex.Services.AssetManagement;
+using SoltaVex.Services.Localization;
 using SoltaVex.ThirdParty.LitJson;
 using Facebook.Unity;
 using UnityEngine;
@@ -18,6 +19,7 @@ public class SeasonEventAndServiceTests : IDisposable
 {
 	readonly List<GameObject> _objects = new List<GameObject>();
 	readonly AssetShelf _shelf = new AssetShelf();
+	readonly List<AssetBundle> _shipped = new List<AssetBundle>();
 	readonly object _previousAssetSource;
 	readonly HashSet<ScriptableObject> _assetsBefore = new HashSet<ScriptableObject>(UnityEngine.Object.FindObjectsOfType<ScriptableObject>());
 
@@ -48,6 +50,11 @@ public class SeasonEventAndServiceTests : IDisposable
 
 	public void Dispose()
 	{
+		foreach (AssetBundle bundle in _shipped)
+		{
+			((Dictionary<string, AssetBundle>)AssetManager.Instance.Get("_loadedBundles")).Remove(bundle.name);
+			bundle.Unload(true);
+		}
 		typeof(AssetManager).Set("_ABTestService", _previousAssetSource);
 		foreach (GameObject go in _objects)
 			if (go != null) UnityEngine.Object.DestroyImmediate(go);
@@ -79,6 +86,19 @@ public class SeasonEventAndServiceTests : IDisposable
 		_shelf.assets[name] = prefab;
 		((Dictionary<string, AssetReferencePrefab>)DataManager.instance.Get("_dialogPrefabMap"))[name] = reference;
 		return dialog;
+	}
+
+	// A bundle the game ships (src/StreamingAssets), loaded as the asset manager loads it at start.
+	AssetBundle Shipped(string name)
+	{
+		string dir = AppDomain.CurrentDomain.BaseDirectory;
+		while (!Directory.Exists(Path.Combine(dir, "src", "StreamingAssets"))) dir = Path.GetDirectoryName(dir);
+		AssetBundle bundle = AssetBundle.LoadFromFile(Path.Combine(dir, "src", "StreamingAssets", "AssetBundles", BuildConfig.PLATFORM, "Local", name));
+		var bundles = (Dictionary<string, AssetBundle>)AssetManager.Instance.Get("_loadedBundles");
+		if (bundles == null) AssetManager.Instance.Set("_loadedBundles", bundles = new Dictionary<string, AssetBundle>());
+		bundles[bundle.name] = bundle;
+		_shipped.Add(bundle);
+		return bundle;
 	}
 
 	static T Asset<T>() where T : ScriptableObject
@@ -307,6 +327,95 @@ public class SeasonEventAndServiceTests : IDisposable
 		Assert.Same(nextSeasonGoal, goals.easyGoalTargetData);
 		PlayerLoop.Run(2);
 		Assert.Contains(FindObjects<NewSeasonDialog>(), d => d.gameObject.activeInHierarchy);
+	}
+
+	[Fact]
+	public void TheShippedFirstSeasonEndsIntoTheSecondWithItsCashAndGoals()
+	{
+		AssetBundle data = Shipped("data");
+		List<SeasonData> shipped = data.LoadAsset<SeasonDataSortedList>("SeasonDataList.asset").SeasonData;
+		DataManager.instance.Set("allPermanentSeasonsData", shipped.ToArray());
+		DataManager.instance.Set("allPermanentBusinessesData", new BusinessData[0]);
+		GoalService goals = GoalWorld();
+		goals.UpdateGoals();
+		Assert.Equal("EarnCash100", goals.easyGoalTargetData.name);
+
+		UserData.current.ResetOnAscension();
+		goals.UpdateGoals();
+
+		Assert.Same(shipped[1], SeasonService.instance.currentSeasonData);
+		Assert.Equal(100, UserData.current.cash);
+		Assert.Equal("EarnCash5000", goals.easyGoalTargetData.name);
+	}
+
+	[Fact]
+	public void ShardsFromTheShippedGoalCrateUnlockTheLockedRepeaterOnItsCard()
+	{
+		AssetBundle data = Shipped("data");
+		Shipped("costumes");
+		Scene<EconomyService>();
+		var lenny = data.LoadAsset<CharacterData>("Lenny.asset");
+		DataManager.instance.Set("allShardDatas", data.LoadAsset<ShardDataList>("ShardDataList.asset").shardData);
+		Assert.False(lenny.IsUnlocked());
+		Assert.True(RepeaterUtilities.IsCharacterRepeater(lenny));
+
+		// Goal crates hand out its shards, twice enough for the unlock.
+		CrateData crate = data.LoadAsset<CrateData>("GoalCrate.asset");
+		for (int i = 0; i < 2; i++)
+		{
+			CrateItemDataBase shards = crate.GetCrateContents().Find(item => item is ShardCrateItemData);
+			shards.RewardPlayer(shards.GetRewardItemQuantity(), "Goal", "test");
+		}
+		Assert.True(ShardUtilities.CanAfford(lenny.shardData));
+
+		// A tap on the locked card unlocks the character and starts its reveal on the map.
+		var map = new GameObject("MapScreen");
+		map.SetActive(false);
+		_objects.Add(map);
+		ScreenManager.instance.Set("_mapScreen", map.AddComponent<MapScreen>());
+		Scene<BadgeNotificationService>();
+		Scene<CharacterScreen>().GetType().GetMethod("HandleCharacterCardPressed", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+			.Invoke(UnityEngine.Object.FindObjectOfType<CharacterScreen>(), new object[] { new Character(lenny) });
+
+		Assert.True(lenny.IsUnlocked());
+		Assert.InRange(ShardUtilities.GetShardAmount("lennyshards"), 0, 9);
+		Assert.True(ScreenManager.instance.inCharacterRevealSequence);
+	}
+
+	[Fact]
+	public void ThousandsReadWithTheShippedSuffix()
+	{
+		AssetBundle data = Shipped("data");
+		if (typeof(LocalizationManager).Get("_instance") == null)
+			LocalizationManager.Init(ScriptableObject.CreateInstance<LocalizationMetaData>());
+		object library = LocalizationManager.Instance.Get("_currentLibrary");
+		try
+		{
+			LocalizationManager.Instance.SetLibrary(data.LoadAsset<LocalizationLibrary>("english.asset"));
+			DataManager.instance.Set("coreConfigurationData", data.LoadAsset<CoreConfigurationData>("CoreSettings.asset"));
+			// The hard goal's 100000 cash, as its progress shows it.
+			Assert.Equal("100.0K", FormattingUtilities.GetFormattedNumber(100000, true, true, 1));
+		}
+		finally
+		{
+			LocalizationManager.Instance.Set("_currentLibrary", library);
+		}
+	}
+
+	[Fact]
+	public void SimulatedTimeFiresATriggerDueInThePastWithoutGoingBack()
+	{
+		TimerService timer = TimerService.instance;
+		timer.mode = TimerService.TimerServiceMode.SimulatedTime;
+		timer.StartSimulation();
+		DateTime start = timer.now;
+		bool fired = false;
+		// A new player's free trunk: due four hours after a collect time that never was.
+		timer.CreateTrigger(start, DateTime.MinValue.AddHours(4), () => fired = true);
+		PlayerLoop.Tick();
+
+		Assert.True(fired);
+		Assert.True(timer.now >= start);
 	}
 
 	[Fact]
