@@ -383,6 +383,25 @@ public class SeasonEventAndServiceTests : IDisposable
 	}
 
 	[Fact]
+	public void TheShippedSeasonalPromoTurnsNewOnceTheFirstGoalIsDone()
+	{
+		AssetBundle data = Shipped("data");
+		DataManager.instance.Set("allPermanentSeasonsData", data.LoadAsset<SeasonDataSortedList>("SeasonDataList.asset").SeasonData.ToArray());
+		DataManager.instance.Set("permanentPromoConfigurationData", data.LoadAsset<PromoConfigurationData>("PromoSettings.asset"));
+		Scene<EconomyService>();
+		Scene<SeasonService>();
+		Scene<StoreService>().Set("_initialized", true);
+		PromoService promos = Scene<PromoService>();
+		var promo = (SeasonalPromoData)data.LoadAsset<PromoData>("StarterPackPromo.asset");
+		Assert.False(promo.IsCriteriaMet(UserData.current.currentUserDataProgress, SeasonService.instance.currentSeasonData));
+
+		UserData.current.easyGoalState.CompleteGoalIndex(0);
+		promos.Refresh();
+		Assert.True(PlayerLoop.RunUntil(() => promos.GetActivePromo() != null, 10));
+		Assert.Equal(PromoRepoState.NEW, promos.GetActivePromo().state);
+	}
+
+	[Fact]
 	public void ThousandsReadWithTheShippedSuffix()
 	{
 		AssetBundle data = Shipped("data");
