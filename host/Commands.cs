@@ -3,7 +3,8 @@
 // screen once).
 //   screen         what shows: the HUD, the active screen, then the dialogs and sequences open over it, top first;
 //                  under each its texts and the objects that take a tap, by a path that `tap` accepts
-//   tap PATH       a click on that object as the event system gives one (pointer down, up, click), a few frames;
+//   tap PATH       a click on that object as the event system gives one (pointer down, held a few frames as a
+//                  finger is, up, click), a few frames;
 //                  where objects share one whole path, PATH #N names the Nth of them
 //   back           the Android back key
 //   wait SECONDS   the loop runs that long
@@ -24,6 +25,7 @@ using Object = UnityEngine.Object;
 static class Commands
 {
 	const int FramesAfterInput = 10;
+	const int FramesPressed = 3;
 
 	// runs the commands typed; runFrames ticks the loop that many frames, paced to the clock
 	public static void Play(Action<int> runFrames)
@@ -63,7 +65,7 @@ static class Commands
 				Screen();
 				break;
 			case "tap":
-				if (Tap(arg)) runFrames(FramesAfterInput);
+				if (Tap(arg, runFrames)) runFrames(FramesAfterInput);
 				break;
 			case "back":
 				Input.PressKey(KeyCode.Escape);
@@ -175,7 +177,7 @@ static class Commands
 		return same.Count > 1 ? full + " #" + (same.IndexOf(go) + 1) : full;
 	}
 
-	static bool Tap(string path)
+	static bool Tap(string path, Action<int> runFrames)
 	{
 		int hash = path.LastIndexOf(" #", StringComparison.Ordinal);
 		int number = 0;
@@ -189,6 +191,8 @@ static class Commands
 		}
 		var data = new PointerEventData(EventSystem.current) { position = found[0].transform.position };
 		Send(found[0], c => (c as IPointerDownHandler)?.OnPointerDown(data));
+		runFrames(FramesPressed);
+		if (found[0] == null) return true;
 		Send(found[0], c => (c as IPointerUpHandler)?.OnPointerUp(data));
 		Send(found[0], c => (c as IPointerClickHandler)?.OnPointerClick(data));
 		return true;

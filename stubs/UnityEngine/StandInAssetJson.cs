@@ -168,6 +168,7 @@ namespace UnityEngine.StandIn
 				if (data.Keys.Contains("anchoredPosition")) rt.anchoredPosition = (Vector2)Read(data["anchoredPosition"], typeof(Vector2), resolve, prefabRoot, null);
 			}
 			if (target is Transform tr && data.Keys.Contains("localScale")) tr.localScale = (Vector3)Read(data["localScale"], typeof(Vector3), resolve, prefabRoot, null);
+			if (target is Transform t && data.Keys.Contains("localEulerAngles")) t.localRotation = Quaternion.Euler((Vector3)Read(data["localEulerAngles"], typeof(Vector3), resolve, prefabRoot, null));
 		}
 
 		// one JSON value as a value of the field's type

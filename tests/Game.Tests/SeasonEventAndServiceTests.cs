@@ -357,6 +357,33 @@ public class SeasonEventAndServiceTests : IDisposable
 	}
 
 	[Fact]
+	public void EndSeasonDialogAsShippedEndsTheSeasonOnItsYesTapOnceAndCloses()
+	{
+		var boss = Asset<FinaleBossData>().Set("_duration", 30f).Set("_rewardBars", new List<FinaleBossData.RewardBar> { new FinaleBossData.RewardBar() });
+		var bossReference = new AssetReferenceFinaleBossData();
+		bossReference.Set("_path", "Boss").Set("_cachedAsset", boss);
+		DataManager.instance.Set("allPermanentSeasonsData", new[] { Season(new[] { Goal() }, 0).Set("_finaleBossDataAssetReference", bossReference) });
+		DataManager.instance.Set("coreConfigurationData", Asset<CoreConfigurationData>());
+		DialogPrefab<FinaleBossFightDialog>("FinaleBossFightDialog");
+		SeasonService seasons = Scene<SeasonService>();
+
+		// The dialog as the bundle ships it: its Yes button calls the dialog's OK handler.
+		string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../src/StreamingAssets/AssetBundles/Android/Local/prefabs/Dialogs/EndSeasonDialog.prefab.json");
+		var dialog = UnityEngine.Object.Instantiate((GameObject)AssetJson.LoadFile(file, typeof(GameObject), null)).GetComponent<EndSeasonDialog>();
+		_objects.Add(dialog.gameObject);
+		int closed = 0;
+		dialog.onClosed += d => closed++;
+		var yes = dialog.yesButton.GetComponent<UnityEngine.UI.Button>();
+		yes.onClick.Invoke();
+		Assert.Equal(1, closed);
+		Assert.False(yes.interactable);
+		yes.onClick.Invoke();
+		PlayerLoop.Run(2);
+		Assert.True(seasons.bossFightPending);
+		Assert.Single(FindObjects<FinaleBossFightDialog>(), d => d.gameObject.activeInHierarchy);
+	}
+
+	[Fact]
 	public void BackendErrorRepliesAreReadByTheirErrorKey()
 	{
 		string serverTime = BackendServiceCallManager.DateTimeToServerTimeString(new DateTime(2026, 3, 1, 12, 30, 0));
