@@ -93,8 +93,8 @@ namespace UnityEngine.StandIn
 						if (a.isDone) continue;
 						r.wait = Wait.Async;
 						return;
-					case CustomYieldInstruction cy:
-						if (!cy.keepWaiting) continue;
+					case CustomYieldInstruction _:
+						// checked each frame from the next on, as Unity does, even when already met
 						r.wait = Wait.Custom;
 						return;
 					case IEnumerator e:

@@ -136,7 +136,7 @@ public class SaveAndStoreTests
 			UnityEngine.Object.DontDestroyOnLoad(lootItem);
 			data.Set("lootConfigurationData", ScriptableObject.CreateInstance<LootConfigurationSettings>().Set("_liquorType", liquorLoot).Set("_lootItemPrefab", lootItem));
 		}
-		if (typeof(LocalizationManager).Get("_instance") == null)
+		if (typeof(LocalizationManager).Get("_instance") == null || LocalizationManager.Instance.currentLibrary == null)
 		{
 			LocalizationManager.Init(ScriptableObject.CreateInstance<LocalizationMetaData>());
 			LocalizationManager.Instance.SetLibrary(ScriptableObject.CreateInstance<LocalizationLibrary>());

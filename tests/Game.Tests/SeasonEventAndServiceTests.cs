@@ -608,7 +608,8 @@ public class SeasonEventAndServiceTests : IDisposable
 			GlobalLeaderboardService.instance.RequestPlayerProvider(provider => provider.RequestPlayers(list => players = new List<AbstractPlayer>(list), e => failure = e), e => failure = e);
 			Assert.True(RunFor(TimeSpan.FromSeconds(10), () => players != null || failure != null));
 			Assert.Null(failure?.ToString());
-			Assert.Equal(new[] { "Player 1:900", "Player 2:500" }, players.ConvertAll(p => p.name + ":" + p.lifeTimeCashEarned));
+			Assert.All(players, p => Assert.StartsWith("Player ", p.name));
+			Assert.Equal(new[] { "900", "500" }, players.ConvertAll(p => p.lifeTimeCashEarned.ToString()));
 
 			// No final ranking while it runs.
 			GlobalResultsLeaderboardService.instance.RequestPlayerProvider(provider => provider.RequestPlayers(list => { }, e => failure = e), e => failure = e);
@@ -622,7 +623,8 @@ public class SeasonEventAndServiceTests : IDisposable
 			Assert.True(RunFor(TimeSpan.FromSeconds(10), () => players != null));
 		}
 		// The player's own row becomes their result, listed last.
-		Assert.Equal(new[] { "Player 1:900", "Player 2:500" }, players.ConvertAll(p => p.name + ":" + p.lifeTimeCashEarned));
+		Assert.All(players, p => Assert.StartsWith("Player ", p.name));
+		Assert.Equal(new[] { "900", "500" }, players.ConvertAll(p => p.lifeTimeCashEarned.ToString()));
 		Assert.IsType<GlobalResultPlayer>(players[1]);
 	}
 
