@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
 using SoltaVex.RalleTo.Features.PlotPoints;
 using SoltaVex.RalleTo.Features.PlotPoints.Actions;
 using SoltaVex.RalleTo.Features.PlotPoints.Actions.Overlay;
@@ -483,4 +485,52 @@ public class ScreensAndPlotPointTests : IDisposable
 		TextPanel().onClick.Invoke();
 		Assert.True(PlayerLoop.RunUntil(() => completed, 5));
 	}
+
+	// The shipped dialogs: each button's prefab call names a public method of its target, and the
+	// settings dialog's music button turns the music off and on again.
+	[Fact]
+	public void ScreensAndPlotPointShippedDialogButtonsCallTheirHandlers()
+	{
+		string prefabs = Path.Combine(Path.GetDirectoryName(SourceFile()), "../../src/StreamingAssets/AssetBundles/Android/Local/prefabs");
+		AssetBundle bundle = AssetBundle.LoadFromFile(prefabs);
+		try
+		{
+			string[] dialogs = Directory.GetFiles(Path.Combine(prefabs, "Dialogs"), "*.prefab.json").Select(f => Path.GetFileName(f).Replace(".prefab.json", ""))
+				.Where(n => n[0] >= 'M' && n[0] <= 'Z' || n == "CrateContentsDialog").ToArray();
+			Assert.Contains("SettingsDialog", dialogs);
+			int calls = 0;
+			foreach (string name in dialogs)
+			{
+				var prefab = bundle.LoadAsset<GameObject>(name + ".prefab");
+				Assert.NotNull(prefab);
+				foreach (Button button in prefab.GetComponentsInChildren<Button>(true))
+				{
+					var group = (UnityEngine.Events.PersistentCallGroup)button.onClick.Get("m_PersistentCalls");
+					foreach (UnityEngine.Events.PersistentCall call in group.m_Calls)
+					{
+						var target = call.m_Target as GameObject;
+						Assert.True(target != null && target.GetComponents<Component>().Any(c => c.GetType().GetMethod(call.m_MethodName) != null), name + "/" + button.name + " -> " + call.m_MethodName);
+						calls++;
+					}
+				}
+			}
+			Assert.True(calls > 50);
+
+			GameObject settings = UnityEngine.Object.Instantiate(bundle.LoadAsset<GameObject>("SettingsDialog.prefab"));
+			_roots.Add(settings);
+			UserData.current.musicOn = true;
+			settings.transform.Find("MusicButton").GetComponent<Button>().onClick.Invoke();
+			Assert.False(UserData.current.musicOn);
+			Assert.True(settings.transform.Find("MusicButton/MusicOFF").gameObject.activeSelf);
+			settings.transform.Find("MusicButton").GetComponent<Button>().onClick.Invoke();
+			Assert.True(UserData.current.musicOn);
+			Assert.False(settings.transform.Find("MusicButton/MusicOFF").gameObject.activeSelf);
+		}
+		finally
+		{
+			bundle.Unload(true);
+		}
+	}
+
+	static string SourceFile([CallerFilePath] string path = "") => path;
 }
