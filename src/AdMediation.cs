@@ -156,6 +156,9 @@ public class AdMediation : ServiceBase
 
     public override void Initialize()
     {
+        // The ad bonus of the content played follows each change of content, the start's included.
+        UserData.current.onContentChanged -= OnContentChangedHandler;
+        UserData.current.onContentChanged += OnContentChangedHandler;
         StartCoroutine(InitializeCoroutine());
     }
 

@@ -116,6 +116,11 @@ public class HudManager : MonoBehaviour
             }
         }
 
+        if (_videoAdsButton != null)
+        {
+            _videoAdsButton.Initialize();
+        }
+
         _canUseScreenButtons = true;
         _isInitialized = true;
         UpdateHud();

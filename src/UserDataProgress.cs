@@ -447,8 +447,6 @@ public partial class UserData
                 TrackUpgradeable(upgradeable, progress);
             TrackCards(progress);
         }
-
-        UpdateAdBonus();
     }
 
     private void EnsureStartingUpgradeables(UserProgressData progress, IEnumerable<BusinessData> businessDatas, IEnumerable<CharacterData> startingCharacters)

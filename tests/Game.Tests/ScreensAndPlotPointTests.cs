@@ -322,7 +322,7 @@ public class ScreensAndPlotPointTests : IDisposable
 	public void ScreensAndPlotPointHudCashBarShowsCashLessTheLootStillInFlight()
 	{
 		BuildScreenManager();
-		HudManager hud = HudManager.instance.Set("_businessScreenButton", null).Set("_characterScreenButton", null).Set("_storeScreenButton", null);
+		HudManager hud = HudManager.instance.Set("_businessScreenButton", null).Set("_characterScreenButton", null).Set("_storeScreenButton", null).Set("_videoAdsButton", null);
 		Root<LootHudManager>("LootHudManager");
 		// The loot settings as Resources holds them: cash loot, no art.
 		LootConfigurationSettings previousLoot = DataManager.instance.lootConfigurationData;
@@ -595,6 +595,16 @@ public class ScreensAndPlotPointTests : IDisposable
 		Assert.Contains("[over] BasicDialog", screens[2]);
 		Assert.Contains("[screen] SwagScreen", screens[3]);
 		Assert.Contains("[over] ShareDialog", screens[3]);
+	}
+
+	// The HUD's television offers a video; once it is watched, the television shows the bonus's time left.
+	[Fact]
+	public void ScreensAndPlotPointTheHudTelevisionShowsAVideoAndTheBonusItGives()
+	{
+		string played = PlayHost("tap VideoAdButton", "wait 1", "screen", "tap WatchButton", "wait 2", "screen");
+		string[] screens = played.Split(new[] { "> screen" }, StringSplitOptions.None);
+		Assert.Contains("[over] VideoAdConfirmDialog", screens[1]);
+		Assert.Contains("tap VideoAdButton  \"59m5", screens[2]);
 	}
 
 	// The shipped dialogs: each button's prefab call names a public method of its target, and the

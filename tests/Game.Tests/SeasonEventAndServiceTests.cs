@@ -168,6 +168,20 @@ public class SeasonEventAndServiceTests : IDisposable
 	}
 
 	[Fact]
+	public void ABonusStillRunningWhenTheGameStartsGoesOnOnceTheMainGameIsPlayed()
+	{
+		var adBonus = Asset<AdBonusData>().Set("_adBonusModifier", Asset<EconomyModifier>());
+		DataManager.instance.Set("permanentAdBonusData", adBonus);
+		UserData.current.Set("_contentMode", UserData.Content.None);
+		UserData.current.permanentUserDataProgress.adBonusEndTimeUtc = TimerService.instance.utcNow.AddMinutes(1);
+
+		// The services start, then the start sets the content played.
+		Scene<AdMediation>().Initialize();
+		UserData.current.contentMode = UserData.Content.Permanent;
+		Assert.True(adBonus.IsBonusActive());
+	}
+
+	[Fact]
 	public void BackendReplyParsedThroughLitJsonSetsServerTimeAndFriendRecords()
 	{
 		// The server clock runs two hours ahead; every reply carries it as auxiliary data.
