@@ -556,14 +556,15 @@ public class ScreenManager : MonoBehaviour
     }
 
     /// <summary>
-    /// True when an open dialog is not one of the event dialogs.
+    /// True when an open dialog is not one of the event dialogs (those marked IEventDialog, and the
+    /// start dialog, which asks to load the event before it closes).
     /// </summary>
     public bool IsNonEventDialogOpen()
     {
         PruneDestroyedDialogs();
         foreach (DialogBase dialog in _openDialogs)
         {
-            if (!(dialog is IEventDialog))
+            if (!(dialog is IEventDialog || dialog is EventStartDialog))
             {
                 return true;
             }
@@ -572,8 +573,8 @@ public class ScreenManager : MonoBehaviour
     }
 
     /// <summary>
-    /// A dialog may pop up now: the map is showing and idle, with no dialog, sequence, reveal or
-    /// plot point running.
+    /// A dialog may pop up now: the map is showing and idle, with no dialog, reveal or plot point
+    /// running. A sequence step (the forced news) waits on it, so a running sequence does not count.
     /// </summary>
     public bool IsSafeToShowDialog()
     {
@@ -584,8 +585,7 @@ public class ScreenManager : MonoBehaviour
             && !inCharacterRevealSequence
             && !inBusinessSparkleSequence
             && !inOffSeasonDialog
-            && PlotPointDialog.activePlotPointCount == 0
-            && !SequenceService.instance.isSequenceActive;
+            && PlotPointDialog.activePlotPointCount == 0;
     }
 
     public bool CanShowPermanentPromoDialog()

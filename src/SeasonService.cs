@@ -121,6 +121,11 @@ public class SeasonService : ServiceBase, IResettable
         if (newContent == UserData.Content.TimeLimitedEvent)
         {
             UserData.current.eventSummaryState.Refresh();
+            // The event economy's milestone goal reads the event progress, registered once the economy is active.
+            if (!EconomyService.IsRegistered(UserData.current.eventUserDataProgress))
+            {
+                EconomyService.RegisterEconomyProvider(UserData.current.eventUserDataProgress);
+            }
         }
     }
 

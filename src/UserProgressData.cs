@@ -1,18 +1,27 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using SoltaVex.GenericStore;
 
 /// <summary>
 /// The progress of one content: the permanent season game ("progress") or the running
 /// time-limited event ("event"). Each is stored as its own root object in the GenericStore, and
-/// UserData reads the one that matches its content mode.
+/// UserData reads the one that matches its content mode. The event's progress is the provider the event
+/// economy's lifeTimeCashEarned variable reads (the milestone goal).
 /// </summary>
-public class UserProgressData : GSObject
+public class UserProgressData : GSObject, IEconomyBindingProvider, INotifyPropertyChanged
 {
     public const string BUSINESSES_KEY = "businesses";
     public const string CHARACTERS_KEY = "characters";
     public const string COSTUMES_KEY = "costumes";
+
+    public event PropertyChangedEventHandler PropertyChanged;
+
+    public int GetEconomyID()
+    {
+        return 0;
+    }
 
     #region Identity
 
@@ -77,7 +86,11 @@ public class UserProgressData : GSObject
     public double lifeTimeCashEarned
     {
         get { return GetProperty(0d, "lifeTimeCashEarned"); }
-        set { SetProperty(value, "lifeTimeCashEarned"); }
+        set
+        {
+            SetProperty(value, "lifeTimeCashEarned");
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("lifeTimeCashEarned"));
+        }
     }
 
     public double cashWhileAway
