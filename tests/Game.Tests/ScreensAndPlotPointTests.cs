@@ -542,9 +542,22 @@ public class ScreensAndPlotPointTests : IDisposable
 	// printed once the game had started.
 	static string PlayHost(params string[] commands)
 	{
+		string data = Path.Combine(Path.GetTempPath(), "t-host-" + Guid.NewGuid().ToString("N"));
+		try
+		{
+			return PlayHostOn(data, commands);
+		}
+		finally
+		{
+			Directory.Delete(data, true);
+		}
+	}
+
+	// The same on the given data folder: a first start when it is new, a later start when it holds the saves.
+	internal static string PlayHostOn(string data, params string[] commands)
+	{
 		string root = AppDomain.CurrentDomain.BaseDirectory;
 		while (!Directory.Exists(Path.Combine(root, "src", "Resources"))) root = Path.GetDirectoryName(root);
-		string data = Path.Combine(Path.GetTempPath(), "t-host-" + Guid.NewGuid().ToString("N"));
 		var start = new System.Diagnostics.ProcessStartInfo("mono", "host/bin/Debug/net48/Host.exe --data " + data)
 		{
 			WorkingDirectory = root, UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true
@@ -554,7 +567,6 @@ public class ScreensAndPlotPointTests : IDisposable
 			host.StandardInput.WriteLine(string.Join("\n", commands) + "\nquit");
 			string output = host.StandardOutput.ReadToEnd();
 			host.WaitForExit();
-			Directory.Delete(data, true);
 			int started = output.IndexOf("host: the game has started", StringComparison.Ordinal);
 			Assert.True(started >= 0, output);
 			return output.Substring(started);

@@ -654,6 +654,60 @@ public class SeasonEventAndServiceTests : IDisposable
 		}
 	}
 
+	// The shipped event's milestone goal (its economy's lifetime cash) follows the cash earned in the event once
+	// the player enters the event's content.
+	[Fact]
+	public void EnteringTheShippedEventMakesItsMilestoneGoalFollowTheEventCash()
+	{
+		Shipped("data");
+		Shipped("event");
+		EventData eventData = AssetManager.Instance.GetAssetFromBundle<EventData>("event", "EventRoot.asset", null);
+		DataManager.instance.Set("eventData", eventData).Set("eventEconomy", eventData.economy)
+			.Set("allEventSeasonsData", eventData.seasons.SeasonData);
+		try
+		{
+			Scene<EconomyService>();
+			Scene<TradeService>();
+			GoalWorld();
+			SeasonService.instance.Initialize();
+			UserData.current.contentMode = UserData.Content.TimeLimitedEvent;
+			UserData.current.AddCurrency(UserData.Currency.Cash, 40);
+			Assert.Equal(40, eventData.milestoneSettings.milestones.EvaluateGoalVariable());
+		}
+		finally
+		{
+			DataManager.instance.Set("eventData", null).Set("eventEconomy", null).Set("allEventSeasonsData", null);
+		}
+	}
+
+	// The operator's news, credit and promo as a player meets them on the start after the first: the forced news
+	// (waited for inside the start-up sequence), then the credit queued behind it, then the HUD's promo.
+	[Fact]
+	public void OperatorsForcedNewsThenCreditThenPromoShowOnTheNextStart()
+	{
+		string data = Path.Combine(Path.GetTempPath(), "t-operator-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(data);
+		string news = "\"news\":[{\"newsId\":1,\"forceView\":true,\"imageUrl\":\"\",\"body\":\"Street food week\",\"urlText\":\"\",\"url\":\"\"}],"
+			+ "\"globalPromo\":{\"main\":{\"title\":\"Weekend sale\",\"promoId\":0,\"dateStart\":-60,\"dateEnd\":2880}}";
+		try
+		{
+			File.WriteAllText(Path.Combine(data, "Operator.json"), "{" + news + "}");
+			ScreensAndPlotPointTests.PlayHostOn(data, "tap NextButton", "wait 1.5", "tap NextButton", "wait 2", "tap AcceptButton",
+				"wait 1.5", "tap GoButton", "wait 1", "tap TextPanel", "tap TextPanel", "wait 1", "tap TextPanel", "wait 1");
+			File.WriteAllText(Path.Combine(data, "Operator.json"), "{" + news + ",\"credits\":{\"1\":{\"sorry1\":{\"message\":\"Sorry\",\"creditItems\":{\"hashCoins\":50}}}}}");
+			string[] screens = ScreensAndPlotPointTests.PlayHostOn(data, "wait 1", "screen", "tap CloseButton", "wait 1", "screen",
+				"tap OkButtonHolder", "wait 1", "tap Container", "wait 1", "screen").Split(new[] { "> screen" }, StringSplitOptions.None);
+			Assert.Contains("[over] NewsDialog\n  \"Street food week\"", screens[1]);
+			Assert.Contains("[over] CreditDialog", screens[2]);
+			Assert.Contains("[over] SeasonalPromoDialog", screens[3]);
+			Assert.Contains("\"Weekend sale\"", screens[3]);
+		}
+		finally
+		{
+			Directory.Delete(data, true);
+		}
+	}
+
 	// Loads the user's save through the backend and returns the reply.
 	static JsonData Load(UserAuthenticationData authentication)
 	{
