@@ -787,7 +787,7 @@ public class ScreenManager : MonoBehaviour
                 UserData.current.AddCurrency(UserData.Currency.Cash, cashReward, true, source, subsource, itemType, itemSubname, itemName, string.Empty, 0, 0, UserData.Content.None);
             }
 
-            List<CrateItemDataBase> rewardItems = crateData.GetRewardItems(crateData.GetCrateContents());
+            List<CrateItemDataBase> rewardItems = crateData.GetRewardItems(crateData.GetCrateWeightedContents());
             foreach (CrateItemDataBase item in rewardItems)
             {
                 if (item != null)

@@ -244,7 +244,7 @@ public class SeasonService : ServiceBase, IResettable
                     UserData.current.AddCurrency(UserData.Currency.Cash, cashReward, true, source, subsource, "Crate Reward", string.Empty, crateData.name, string.Empty, 0, 0, UserData.Content.None);
                 }
 
-                rewardItems = crateData.GetRewardItems(crateData.GetCrateContents());
+                rewardItems = crateData.GetRewardItems(crateData.GetCrateWeightedContents());
                 foreach (CrateItemDataBase item in rewardItems)
                 {
                     if (item != null)

@@ -407,12 +407,12 @@ public partial class UserData
     }
 
     /// <summary>
-    /// The cash the built businesses earn from now until endTime at their current rates.
+    /// The cash the automated businesses earn from now until endTime at their current rates.
     /// </summary>
     public double GetTimeSkipRewardAmount(DateTime endTime)
     {
         double seconds = Math.Max(0, (endTime - TimerService.instance.now).TotalSeconds);
-        return businesses.Where(business => business.isBuilt).Sum(business => business.GetCurrentCashPerSecond()) * seconds;
+        return businesses.Where(business => business.isBuilt && business.hasAutoCollect).Sum(business => business.GetCurrentCashPerSecond()) * seconds;
     }
 
     /// <summary>

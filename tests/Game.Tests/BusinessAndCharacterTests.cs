@@ -384,6 +384,21 @@ public class BusinessAndCharacterTests : IDisposable
 	}
 
 	[Fact]
+	public void TimeSkipPaysWhatTheAutomatedBusinessesEarnInItsHours()
+	{
+		// The kiosk earns 10 cash every 4 s, but bought and not automated it waits for a tap. The
+		// reward of a one hour skip, as the time skip dialog works it out:
+		Business business = AddKiosk();
+		_user.AddCurrency(UserData.Currency.Cash, 70, false);
+		business.Purchase();
+		Assert.Equal(0, _user.GetTimeSkipRewardAmount(_timer.now.AddHours(1)));
+
+		// Automated, it earns 2.5 cash a second: 9000 in the hour.
+		business.PurchaseAutoCollect();
+		Assert.Equal(9000, _user.GetTimeSkipRewardAmount(_timer.now.AddHours(1)));
+	}
+
+	[Fact]
 	public void BusinessBoughtInAnEarlierSeasonIsBuiltForItsCostOnlyOnce()
 	{
 		// Bought last season; the new season keeps it bought, but not built and without customers.

@@ -259,8 +259,7 @@ public class SeasonEventAndServiceTests : IDisposable
 	{
 		GoalTargetData lastGoal = Goal(), nextSeasonGoal = Goal();
 		Scene<EconomyService>();
-		var crate = Asset<CrateData>()
-			.Set("_contents", new List<WeightedCrateContents>())
+		CrateData crate = WeightedLiquorCrate()
 			.Set("_minimumCashReward", Equation("300"))
 			.Set("_maximumCashReward", Equation("300"));
 		var crateReference = new AssetReferenceCrateData();
@@ -286,17 +285,7 @@ public class SeasonEventAndServiceTests : IDisposable
 			panelObject.AddComponent<CanvasGroup>();
 			if (panel == "_bustedText") panelObject.AddComponent<Animator>();
 		}
-		// The art configuration's card reveal that every crate dialog places.
-		var reveal = new GameObject("CrateCardReveal");
-		reveal.SetActive(false);
-		_objects.Add(reveal);
-		reveal.AddComponent<CrateCardReveal>();
-		var art = Asset<ArtConfigurationData>();
-		art.crateCardRevealPrefab = new AssetReferencePrefab();
-		art.crateCardRevealPrefab.Set("_path", "CrateCardReveal").Set("_cachedAsset", reveal);
-		var artReference = new AssetReferenceArtConfigurationData();
-		artReference.Set("_path", "Art").Set("_cachedAsset", art);
-		DataManager.instance.Set("coreConfigurationData", Asset<CoreConfigurationData>().Set("_artConfigurationData", artReference));
+		CrateCardRevealArt();
 		DialogPrefab<NewSeasonDialog>("NewSeasonDialog");
 		SeasonService seasons = SeasonService.instance;
 		goals.UpdateGoals();
@@ -310,8 +299,10 @@ public class SeasonEventAndServiceTests : IDisposable
 		Assert.True(seasons.bossFightPending);
 		FinaleCrateDialog crateDialog = UnityEngine.Object.FindObjectOfType<FinaleCrateDialog>();
 		Assert.NotNull(crateDialog);
-		// The crate's cash roll and its cash item (300 each, as a promo crate grants them).
+		// The crate's cash roll and its cash item (300 each, as a promo crate grants them), and
+		// its one reward rolled by weight.
 		Assert.Equal(1600, UserData.current.cash);
+		Assert.Equal(7, UserData.current.liquors);
 
 		// The dialog plays its busted frame and pans to the crate; the crate is opened by a crowbar
 		// drag (touch input) and its cards tapped through, after which the dialog closes itself.
@@ -330,6 +321,26 @@ public class SeasonEventAndServiceTests : IDisposable
 	}
 
 	[Fact]
+	public void ClaimedGoalGrantsItsCrateRolledByWeight()
+	{
+		GoalTargetData goal = Goal();
+		var crateReference = new AssetReferenceCrateData();
+		crateReference.Set("_path", "GoalCrate").Set("_cachedAsset", WeightedLiquorCrate());
+		goal.Set("_rewardCrateAssetReference", crateReference);
+		DataManager.instance.Set("allPermanentSeasonsData", new[] { Season(new[] { goal, Goal() }, 0) });
+		DataManager.instance.Set("audioConfigurationData", Asset<AudioConfigurationData>());
+		Scene<EconomyService>();
+		GoalService goals = GoalWorld();
+		DialogPrefab<CrateDialog>("CrateDialog");
+		CrateCardRevealArt();
+		goals.UpdateGoals();
+
+		goals.CompleteGoal(goal);
+		Assert.True(PlayerLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<CrateDialog>() != null, 10));
+		Assert.Equal(7, UserData.current.liquors);
+	}
+
+	[Fact]
 	public void TheShippedFirstSeasonEndsIntoTheSecondWithItsCashAndGoals()
 	{
 		AssetBundle data = Shipped("data");
@@ -339,6 +350,9 @@ public class SeasonEventAndServiceTests : IDisposable
 		GoalService goals = GoalWorld();
 		goals.UpdateGoals();
 		Assert.Equal("EarnCash100", goals.easyGoalTargetData.name);
+		// A season has a goal beyond those that end it: the goal panel, with the boss fight, hides
+		// once every goal is done.
+		Assert.All(shipped, season => Assert.True(season.totalGoalsInSeason > season.goalsUntilComplete));
 
 		UserData.current.ResetOnAscension();
 		goals.UpdateGoals();
@@ -704,6 +718,33 @@ public class SeasonEventAndServiceTests : IDisposable
 			.Set("_easyGoalsAssetReference", Array.ConvertAll(easyGoals, GoalReference))
 			.Set("_mediumGoalsAssetReference", new AssetReferenceGoalTargetData[0])
 			.Set("_hardGoalsAssetReference", new AssetReferenceGoalTargetData[0]);
+	}
+
+	// The art configuration's card reveal that every crate dialog places.
+	void CrateCardRevealArt()
+	{
+		var reveal = new GameObject("CrateCardReveal");
+		reveal.SetActive(false);
+		_objects.Add(reveal);
+		reveal.AddComponent<CrateCardReveal>();
+		var art = Asset<ArtConfigurationData>();
+		art.crateCardRevealPrefab = new AssetReferencePrefab();
+		art.crateCardRevealPrefab.Set("_path", "CrateCardReveal").Set("_cachedAsset", reveal);
+		var artReference = new AssetReferenceArtConfigurationData();
+		artReference.Set("_path", "Art").Set("_cachedAsset", art);
+		DataManager.instance.Set("coreConfigurationData", Asset<CoreConfigurationData>().Set("_artConfigurationData", artReference));
+	}
+
+	// A crate of one reward from two liquor entries: 5 liquor never drawn (weight 0), 7 always.
+	static CrateData WeightedLiquorCrate()
+	{
+		var entries = new List<WeightedCrateContents>();
+		foreach (string amount in new[] { "5", "7" })
+		{
+			var liquor = Asset<LiquorsCrateItemData>().Set("_rewardQuantityMin", Equation(amount)).Set("_rewardQuantityMax", Equation(amount));
+			entries.Add(new WeightedCrateContents().Set("_weight", Equation(amount == "5" ? "0" : "1")).Set("_item", liquor));
+		}
+		return Asset<CrateData>().Set("_numberOfRewards", 1).Set("_contents", entries);
 	}
 
 	// The services of the map scene that goals run through.
