@@ -582,6 +582,18 @@ public class ScreensAndPlotPointTests : IDisposable
 		Assert.Contains("[screen] MapScreen", screens[5]);
 	}
 
+	// The store lists the season's free timed trunk before its bought trunks; at a first start it is ready, and a tap
+	// opens it (the server's clock agrees with the device's) into the crate dialog, whose crowbar opens the crate.
+	[Fact]
+	public void ScreensAndPlotPointStoreFreeTimedTrunkOpensByItsCrowbar()
+	{
+		string[] screens = PlayHost("tap StoreScreenButton", "screen", "tap TimerTrunkCard(Clone)", "wait 1", "tap Crowbar", "wait 1", "screen")
+			.Split(new[] { "> screen" }, StringSplitOptions.None);
+		Assert.InRange(screens[1].IndexOf("TimerTrunkCard(Clone)  \"Free Crate\"", StringComparison.Ordinal), 0, screens[1].IndexOf("\"Bronze Crate\"", StringComparison.Ordinal));
+		Assert.Contains("[over] CrateDialog", screens[2]);
+		Assert.Contains("\"CASH\"", screens[2]);
+	}
+
 	// The scene's other buttons run their handlers: five taps on the loading screen show the support dialog, the
 	// bottom bar's gallery button opens the gallery, the map's share button opens the share dialog.
 	[Fact]
