@@ -93,8 +93,9 @@ public class EventMilestoneSettings : ScriptableObject
     public void OnDisable()
     {
         // Outside play mode there is no subscription, and the goal lookup would reach into runtime
-        // data.
-        if (Application.isPlaying && milestones != null)
+        // data. Only a list still loaded was subscribed: reading milestones would load it again,
+        // as when the bundles are unloaded after a reset has cleared the event data.
+        if (Application.isPlaying && _milestones.IsAssetLoaded)
         {
             milestones.UnsubscribeFromGoalVariable(HandleGoalVariableChanged);
         }

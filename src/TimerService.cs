@@ -396,6 +396,10 @@ public class TimerService : ServiceBase, IResettable
         //Reschedule or finish those events that are ready, depending on their behavior (repetitive or once)
         foreach (TimerEventRequest eventRequest in _eventsReady)
         {
+            // Simulated time stopped by a callback of this pass: the events left wait with it.
+            if (mode == TimerServiceMode.SimulatedTime && !_isSimulationRunning)
+                break;
+
             // The next time is the old scheduled time plus the duration, not now plus the
             // duration, so lateness does not build up. For example, a 60 s timer due at 10:00:00
             // and processed at 10:00:00.4 next fires at 10:01:00. A request late by more than one
@@ -560,7 +564,7 @@ public class TimerService : ServiceBase, IResettable
                 // the work per frame, including a zero-length repeating timer that stays due at
                 // the same instant.
                 const int maxCallsPerTick = 50;
-                for (int i = 0; _registeredEvents.Count > 0 && i < maxCallsPerTick; ++i)
+                for (int i = 0; _isSimulationRunning && _registeredEvents.Count > 0 && i < maxCallsPerTick; ++i)
                 {
                     // A request due in the past (e.g. one counted from DateTime.MinValue) fires
                     // at the current time; time never leaps backwards.

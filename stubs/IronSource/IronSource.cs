@@ -1,7 +1,7 @@
 // Stand-in for the ironSource ads SDK for Unity (global namespace: IronSource, IronSourceEvents, ...): an ads
 // stand-in on this machine. Once initialised it reports a rewarded video ready; showing one opens it, closes it
-// and rewards it through the static IronSourceEvents the game listens to. It holds no offerwall offers, so it
-// reports the offerwall unavailable and a show of it fails.
+// and rewards it through the static IronSourceEvents the game listens to. It offers the offerwall too: showing it
+// opens it and the viewer closes it; no offer is completed there, so it credits nothing.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -95,6 +95,8 @@ public class IronSourceEvents : MonoBehaviour
 	internal static void RewardedVideoAdRewarded(IronSourcePlacement placement) => onRewardedVideoAdRewardedEvent?.Invoke(placement);
 	internal static void RewardedVideoAdShowFailed(IronSourceError error) => onRewardedVideoAdShowFailedEvent?.Invoke(error);
 	internal static void OfferwallAvailable(bool available) => onOfferwallAvailableEvent?.Invoke(available);
+	internal static void OfferwallOpened() => onOfferwallOpenedEvent?.Invoke();
+	internal static void OfferwallClosed() => onOfferwallClosedEvent?.Invoke();
 	internal static void OfferwallShowFailed(IronSourceError error) => onOfferwallShowFailedEvent?.Invoke(error);
 }
 
@@ -148,7 +150,7 @@ public class IronSource
 		{
 			_appKey = appKey;
 			IronSourceEvents.RewardedVideoAvailabilityChanged(isRewardedVideoAvailable());
-			IronSourceEvents.OfferwallAvailable(false);
+			IronSourceEvents.OfferwallAvailable(initialized);
 		}
 
 		public void setUserId(string userId)
@@ -218,9 +220,16 @@ public class IronSource
 			return new IronSourcePlacement(string.IsNullOrEmpty(placementName) ? DEFAULT_PLACEMENT : placementName);
 		}
 
+		// The offerwall opens and the viewer closes it.
 		public void showOfferwall()
 		{
-			IronSourceEvents.OfferwallShowFailed(new IronSourceError(509, "No offers to show"));
+			if (!initialized)
+			{
+				IronSourceEvents.OfferwallShowFailed(new IronSourceError(509, "No offers to show"));
+				return;
+			}
+			IronSourceEvents.OfferwallOpened();
+			IronSourceEvents.OfferwallClosed();
 		}
 
 		// No offer is ever completed here, so there are no credits to report.

@@ -51,7 +51,7 @@ namespace UnityEngine.StandIn
 			foreach (GameObject g in ActiveTree(root))
 				foreach (Component c in g._components.ToArray())
 				{
-					if (!g.activeInHierarchy) return;
+					if (!g.activeInHierarchy) continue; // an Awake before it hid it
 					if (!c._awoken)
 					{
 						if (!PlayerLoop.DeferWake(c)) Wake(c);

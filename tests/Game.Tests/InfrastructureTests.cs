@@ -418,7 +418,7 @@ public class InfrastructureTests
 
 	// J08: a trigger fires when its time comes, in real time through the player loop (a repeating one again one
 	// period later), and in simulated time as the simulator runs it: time leaps to the next trigger while the
-	// simulation runs, and stands while it is stopped.
+	// simulation runs, and stands while it is stopped, from the callback that stops it on.
 	[Fact]
 	public void InfrastructureTimerTriggersFireWhenDue()
 	{
@@ -468,6 +468,13 @@ public class InfrastructureTests
 			simulated.CreateTrigger(simulated.now, simulated.now.AddSeconds(1), () => fired.Add(simulated.simulationTime));
 			PlayerLoop.Tick();
 			Assert.Equal(3, fired.Count);
+
+			// a callback that stops the simulation (the simulator's game completed) holds the triggers due with it
+			simulated.CreateTrigger(simulated.now, simulated.now.AddHours(1), simulated.StopSimulation);
+			simulated.CreateTrigger(simulated.now, simulated.now.AddHours(1), () => fired.Add(simulated.simulationTime));
+			simulated.StartSimulation();
+			PlayerLoop.Tick();
+			Assert.Equal(4, fired.Count);
 		}
 		finally
 		{

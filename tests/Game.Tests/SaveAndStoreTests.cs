@@ -230,6 +230,32 @@ public class SaveAndStoreTests
 		}
 	}
 
+	// The shipped prices: each store card by its own equation of the cards bought (an unset one took whichever equation
+	// happened to be loaded), the missing cards of an upgrade by the variables the code passes.
+	[Fact]
+	public void SaveAndStore_ShippedCardPricesFollowTheirEquations()
+	{
+		UserData player = FreshPlayer();
+		string dir = AppDomain.CurrentDomain.BaseDirectory;
+		while (!Directory.Exists(Path.Combine(dir, "src", "StreamingAssets"))) dir = Path.GetDirectoryName(dir);
+		AssetBundle bundle = AssetBundle.LoadFromFile(Path.Combine(dir, "src/StreamingAssets/AssetBundles/Android/Local/data"));
+		object oldEconomyService = typeof(EconomyService).Get("_main");
+		try
+		{
+			new GameObject("EconomyService").AddComponent<EconomyService>().SetEconomy(ScriptableObject.CreateInstance<Economy>());
+			var store = bundle.LoadAsset<StoreConfigurationData>("StoreSettings.asset");
+			Assert.Equal(200d, store.commonCardCost.Evaluate(new Dictionary<string, double> { { "numberPurchased", 1 } }));
+			Assert.Equal(20d, store.epicCardCost.Evaluate(new Dictionary<string, double> { { "numberPurchased", 2 } }));
+			Assert.Equal(3d, bundle.LoadAsset<CoreConfigurationData>("CoreSettings.asset").GetMissingBusinessCardHashcoinCost(2));
+		}
+		finally
+		{
+			bundle.Unload(true);
+			PlayerLoop.DestroySceneObjects();
+			typeof(EconomyService).Set("_main", oldEconomyService);
+		}
+	}
+
 	[Fact]
 	public void SaveAndStore_AffordingOffsetsAndWalletsFollowTheContentBeingPlayed()
 	{

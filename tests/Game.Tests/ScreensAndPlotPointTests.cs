@@ -538,8 +538,8 @@ public class ScreensAndPlotPointTests : IDisposable
 		}
 	}
 
-	// The game as a player runs it: the host started on a fresh data folder, the player's commands typed in; what it
-	// printed once the game had started.
+	// The game as a player runs it: the host started on a fresh data folder, the player's commands typed in; all it
+	// printed, from the start to the quit.
 	static string PlayHost(params string[] commands)
 	{
 		string root = AppDomain.CurrentDomain.BaseDirectory;
@@ -557,8 +557,52 @@ public class ScreensAndPlotPointTests : IDisposable
 			Directory.Delete(data, true);
 			int started = output.IndexOf("host: the game has started", StringComparison.Ordinal);
 			Assert.True(started >= 0, output);
-			return output.Substring(started);
+			return output;
 		}
+	}
+
+	// A start and a quit print no exception and no error: the map's screens wait hidden until the services are up,
+	// so its event button finds the event service; at the quit the services gone are not looked up again.
+	[Fact]
+	public void ScreensAndPlotPointStartAndQuitPrintNoError()
+	{
+		string played = PlayHost();
+		Assert.DoesNotContain("Exception", played);
+		Assert.DoesNotContain("Error", played);
+	}
+
+	// Out of hash coins, the free coins lead to the offer wall: it opens, the player closes it, the thanks follow.
+	[Fact]
+	public void ScreensAndPlotPointOfferWallOpensAndClosesIntoItsThanks()
+	{
+		string played = PlayHost("tap StoreScreenButton", "tap Canvas/ScreenManager/StoreScreen/Scroller/Content/Trunks/Container/TrunkCard(Clone) #2",
+			"wait 1", "tap TrunkConfirmDialog/BuyButton", "wait 1", "tap FreeHashcoinsButton", "wait 1", "tap OfferWallButton", "wait 1", "screen");
+		Assert.Contains("[over] OfferwallThanksDialog", played.Substring(played.LastIndexOf("> screen", StringComparison.Ordinal)));
+	}
+
+	// The HUD's television plays ads until the bonus reaches its maximum; the last one ends in the success dialog alone.
+	[Fact]
+	public void ScreensAndPlotPointWatchedAdsEndInTheSuccessDialogAlone()
+	{
+		string played = PlayHost("tap VideoAdButton", "wait 1", "tap WatchButton", "wait 1", "tap WatchButton", "wait 1",
+			"tap WatchButton", "wait 1", "tap WatchButton", "wait 1", "screen");
+		string last = played.Substring(played.LastIndexOf("> screen", StringComparison.Ordinal));
+		Assert.Contains("[over] VideoAdSuccessDialog", last);
+		Assert.DoesNotContain("BasicDialog", last);
+	}
+
+	// The map's Facebook button: the prompt, the log-in and its reward, then the friends with the player among them,
+	// and their liquor bonus explained.
+	[Fact]
+	public void ScreensAndPlotPointFacebookConnectLogsInAndShowsTheFriends()
+	{
+		string played = PlayHost("tap FacebookConnectButton", "wait 1", "tap FacebookPromptDialog/Button", "wait 1", "tap YesButton", "wait 2",
+			"screen", "tap LiquorBonusDisplay/InfoButton", "wait 1", "screen");
+		Assert.DoesNotContain("Exception", played);
+		string[] screens = played.Split(new[] { "> screen" }, StringSplitOptions.None);
+		Assert.Contains("[over] FacebookFriendsDialog", screens[1]);
+		Assert.Contains("tap UserFooter", screens[1]);
+		Assert.Contains("[over] FacebookLiquorBonusDialog", screens[2]);
 	}
 
 	// Each screen opens from its bottom-bar button through the map scene's prefabs, lists its items and goes back:

@@ -133,8 +133,8 @@ namespace SoltaVex.Simulator
         }
 
         /// <summary>
-        /// Called when the last season has been completed. The run ends once the current action
-        /// has finished.
+        /// Called when the last season has been completed. Simulated time and the input manager stop
+        /// at once, so no further action runs; the run ends on the next frame.
         /// </summary>
         public void CompletedGame()
         {
@@ -143,13 +143,6 @@ namespace SoltaVex.Simulator
                 return;
             }
             _gameCompleted = true;
-            StartCoroutine(EndRun());
-        }
-
-        private IEnumerator EndRun()
-        {
-            yield return null;
-
             TimerService.instance.StopSimulation();
             if (_idleTrigger != null)
             {
@@ -157,6 +150,13 @@ namespace SoltaVex.Simulator
                 _idleTrigger = null;
             }
             InputActionsManager.instance.Stop();
+            StartCoroutine(EndRun());
+        }
+
+        private IEnumerator EndRun()
+        {
+            yield return null;
+
             _runsCompleted++;
 
             if (_runsCompleted < _settings.numberOfRuns)
