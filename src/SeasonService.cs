@@ -292,7 +292,8 @@ public class SeasonService : ServiceBase, IResettable
         UserData.current.UpdateStartingCashOnSeasonChanged();
         GoalService.instance.UpdateGoals(true);
         TradeService.instance.UpdateAvailableTrades(UserData.current.contentMode);
-        TradeService.instance.QueueForTrade(true);
+        // ResetOnAscension has reset the trade state; the offer the update may have announced is kept.
+        TradeService.instance.QueueForTrade(false);
 
         if (OnResetAfterAscension != null)
         {

@@ -639,15 +639,19 @@ public class ScreensAndPlotPointTests : IDisposable
 	}
 
 	// The store lists the season's free timed trunk before its bought trunks; at a first start it is ready, and a tap
-	// opens it (the server's clock agrees with the device's) into the crate dialog, whose crowbar opens the crate.
+	// opens it (the server's clock agrees with the device's) into the crate dialog, whose crowbar opens the crate and
+	// whose taps show its cards by name. A store card opens the store's card dialog.
 	[Fact]
 	public void ScreensAndPlotPointStoreFreeTimedTrunkOpensByItsCrowbar()
 	{
-		string[] screens = PlayHost("tap StoreScreenButton", "screen", "tap TimerTrunkCard(Clone)", "wait 1", "tap Crowbar", "wait 1", "screen")
-			.Split(new[] { "> screen" }, StringSplitOptions.None);
+		string[] screens = PlayHost("tap StoreScreenButton", "screen", "tap TimerTrunkCard(Clone)", "wait 1", "tap Crowbar", "wait 1", "screen",
+			"tap TapArea", "tap TapArea", "wait 1", "screen", "tap Canvas/ScreenManager/StoreScreen/Scroller/Content/Cards/Container/StoreCharacterCard(Clone) #1",
+			"wait 1", "screen").Split(new[] { "> screen" }, StringSplitOptions.None);
 		Assert.InRange(screens[1].IndexOf("TimerTrunkCard(Clone)  \"Free Crate\"", StringComparison.Ordinal), 0, screens[1].IndexOf("\"Bronze Crate\"", StringComparison.Ordinal));
 		Assert.Contains("[over] CrateDialog", screens[2]);
 		Assert.Contains("\"CASH\"", screens[2]);
+		Assert.Matches("\\[over\\] CrateDialog\n  \"\\d+\"\n  \"x\\d+\"\n  \"[A-Z ]+\"\n  \"(Common|Rare|Epic)\"", screens[3]);
+		Assert.Contains("[over] StoreCardDialog", screens[4]);
 	}
 
 	// The scene's other buttons run their handlers: five taps on the loading screen show the support dialog, the

@@ -283,7 +283,13 @@ public class SeasonEventAndServiceTests : IDisposable
 		var bossReference = new AssetReferenceFinaleBossData();
 		bossReference.Set("_path", "Boss").Set("_cachedAsset", boss);
 		SeasonData first = Season(new[] { lastGoal }, 0).Set("_finaleBossDataAssetReference", bossReference);
-		SeasonData second = Season(new[] { nextSeasonGoal }, 500);
+		// The next season's trade: the player's trader gives liquor for cash.
+		CharacterData trader = Asset<CharacterData>().Set("_specialCharacter", SpecialCharacter.Ricky);
+		UserData.current.AddUpgradeable(new Character(trader), false);
+		TradeData trade = Asset<TradeData>().Set("_tradeCharacterAssetReference", new AssetReferenceCharacterData().Set("_cachedAsset", trader))
+			.Set("_takesCurrency", UserData.Currency.Cash).Set("_takesQuantity", 10d).Set("_givesCurrency", UserData.Currency.Liquor).Set("_givesQuantity", 5d);
+		trade.name = "LiquorForCash";
+		SeasonData second = Season(new[] { nextSeasonGoal }, 500).Set("_availableTradeDataAssetReference", new[] { new AssetReferenceTradeData().Set("_cachedAsset", trade) });
 		DataManager.instance.Set("allPermanentSeasonsData", new[] { first, second });
 		DataManager.instance.Set("allPermanentBusinessesData", new BusinessData[0]);
 		DataManager.instance.Set("audioConfigurationData", Asset<AudioConfigurationData>());
@@ -330,6 +336,8 @@ public class SeasonEventAndServiceTests : IDisposable
 		Assert.Equal(500, UserData.current.cash);
 		Assert.False(goals.IsGoalCompleted(GoalType.Easy, 0));
 		Assert.Same(nextSeasonGoal, goals.easyGoalTargetData);
+		// The trade offered as the season started (its trader's bubble shows) is still on offer.
+		Assert.Same(trade, UserData.current.tradeState.currentTradeData);
 		PlayerLoop.Run(2);
 		Assert.Contains(FindObjects<NewSeasonDialog>(), d => d.gameObject.activeInHierarchy);
 	}
