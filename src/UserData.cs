@@ -105,13 +105,15 @@ public partial class UserData : GSObject
     }
 
     /// <summary>
-    /// Content.None means the content being played.
+    /// Content.None means the content being played. As the data manager's content getters read it,
+    /// only the permanent game reads the permanent progress; before the start sets the content,
+    /// the event's is read, like the event's seasons.
     /// </summary>
     public UserProgressData GetUserProgressDataFromContent(Content content)
     {
         if (content == Content.None)
             content = _contentMode;
-        return content == Content.TimeLimitedEvent ? eventUserDataProgress : permanentUserDataProgress;
+        return content == Content.Permanent ? permanentUserDataProgress : eventUserDataProgress;
     }
 
     /// <summary>
