@@ -263,7 +263,7 @@ public class BusinessAndCharacterTests : IDisposable
 		((List<CharacterData>)DataManager.instance.allPermanentCharactersData).Add(locked);
 		_user.AddUpgradeable(new Character(_clerk), false);
 		var crate = ScriptableObject.CreateInstance<CrateData>();
-		crate.Set("_crateType", CrateType.StoreBronze).Set("_numberOfRewards", 1)
+		crate.Set("_crateType", CrateType.StoreBronze).Set("_numberOfRewards", 1).Set("_minimumCashReward", null).Set("_maximumCashReward", null)
 			.Set("_contents", new List<WeightedCrateContents> { Entry(CardItem(locked, 5)), Entry(CardItem(_clerk, 3)) });
 		var opened = new List<CrateType>();
 		_user.onCrateOpened += opened.Add;

@@ -820,7 +820,7 @@ public class SeasonEventAndServiceTests : IDisposable
 			var liquor = Asset<LiquorsCrateItemData>().Set("_rewardQuantityMin", Equation(amount)).Set("_rewardQuantityMax", Equation(amount));
 			entries.Add(new WeightedCrateContents().Set("_weight", Equation(amount == "5" ? "0" : "1")).Set("_item", liquor));
 		}
-		return Asset<CrateData>().Set("_numberOfRewards", 1).Set("_contents", entries);
+		return Asset<CrateData>().Set("_numberOfRewards", 1).Set("_contents", entries).Set("_minimumCashReward", null).Set("_maximumCashReward", null);
 	}
 
 	// The services of the map scene that goals run through.
