@@ -236,15 +236,18 @@ public partial class UserData
 
     /// <summary>
     /// Holds back amount (usually negative: the part not yet arrived) from the displayed quantity
-    /// of the content being played. A groupId of -1 starts a new group; the id returned clears
+    /// of the content being played. A groupId of -1 starts a new group, but for an arrival (a
+    /// positive amount), which joins the newest group still held back; the id returned clears
     /// it again.
     /// </summary>
     public int AddCurrencyOffset(Currency currency, double amount, int groupId = -1)
     {
+        Content content = ResolveContent(currency, Content.None);
+        if (groupId < 0 && amount > 0)
+            groupId = _currencyOffsets.LastOrDefault(o => o.currency == currency && o.content == content && o.amount < 0)?.groupId ?? -1;
         if (groupId < 0)
             groupId = _nextCurrencyOffsetGroupId++;
 
-        Content content = ResolveContent(currency, Content.None);
         _currencyOffsets.Add(new CurrencyOffset() { groupId = groupId, currency = currency, content = content, amount = amount });
         RaiseCurrencyOffsetChanged(currency, content);
         return groupId;
