@@ -2,13 +2,16 @@
 // ticking the player loop between them, until `quit` or the end of input (with no input at all it shows the
 // screen once).
 //   screen         what shows: the HUD, the active screen, then the dialogs and sequences open over it, top first;
-//                  under each its texts and the objects that take a tap, by a path that `tap` accepts
+//                  under each its texts and the objects that take a tap, by a path that `tap` accepts, with
+//                  (badge) where a notification badge is up and (finger) where the tutorial's finger points
 //   tap PATH       a click on that object as the event system gives one (pointer down, held a few frames as a
 //                  finger is, up, click), a few frames;
 //                  where objects share one whole path, PATH #N names the Nth of them
 //   back           the Android back key
 //   wait SECONDS   the loop runs that long
 //   quit
+// An address that the game opens leaves the game, as on a device: it goes to the background
+// (OnApplicationPause(true)) and the player's next command brings it back (OnApplicationPause(false)).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -36,13 +39,16 @@ static class Commands
 			for (string line; (line = Console.In.ReadLine()) != null;) lines.Add(line);
 			lines.CompleteAdding();
 		}) { IsBackground = true }.Start();
-		bool typed = false;
+		bool typed = false, away = false;
 		while (!PlayerLoop.hasQuit)
 		{
 			if (lines.TryTake(out string line))
 			{
 				typed = true;
+				if (away) PlayerLoop.ApplicationPause(away = false);
 				if (!Do(line.Trim(), runFrames)) return;
+				if (PlayerLoop.urlOpened) PlayerLoop.ApplicationPause(away = true);
+				PlayerLoop.urlOpened = false;
 			}
 			else if (lines.IsCompleted)
 			{
@@ -114,7 +120,7 @@ static class Commands
 	{
 		GameObject go = t.gameObject;
 		if (!Shows(go) || go != root && roots.Contains(go)) return;
-		string text = go.GetComponents<Component>().Select(TextOf).FirstOrDefault(s => !string.IsNullOrEmpty(s));
+		string text = go.GetComponents<Component>().Select(TextOf).Where(s => !string.IsNullOrEmpty(s)).Select(Quote).FirstOrDefault() ?? Mark(go);
 		if (Handlers(go).Any())
 		{
 			var own = new List<string>();
@@ -124,13 +130,13 @@ static class Commands
 			foreach (Transform child in t) Walk(child, root, roots, active, lines, own);
 			Selectable selectable = go.GetComponent<Selectable>();
 			lines[at] = "tap " + ShortPath(go, active) + (selectable != null && !selectable.IsInteractable() ? " (not interactable)" : "")
-				+ string.Concat(own.Select(s => "  " + Quote(s)));
+				+ string.Concat(own.Select(s => "  " + s));
 			return;
 		}
 		if (text != null)
 		{
 			if (label != null) label.Add(text);
-			else lines.Add(Quote(text));
+			else lines.Add(text);
 		}
 		foreach (Transform child in t) Walk(child, root, roots, active, lines, label);
 	}
@@ -139,6 +145,10 @@ static class Commands
 		c is TMP_Text tmp && tmp.isActiveAndEnabled ? tmp.text : c is Text text && text.isActiveAndEnabled ? text.text : null;
 
 	static string Quote(string s) => "\"" + s.Replace("\n", "\\n") + "\"";
+
+	// a notification badge that is up (an object named ...Notification), the tutorial's floating finger
+	static string Mark(GameObject go) =>
+		go.GetComponent<FloatingFinger>() != null ? "(finger)" : go.name.EndsWith("Notification", StringComparison.Ordinal) ? "(badge)" : null;
 
 	static IEnumerable<Component> Handlers(GameObject go) => go.GetComponents<Component>().Where(c =>
 		(c is IPointerClickHandler || c is IPointerDownHandler || c is IPointerUpHandler) && (!(c is Behaviour b) || b.isActiveAndEnabled));

@@ -1,8 +1,10 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing): a billing stand-in on this machine. It initialises with the
 // products it is given and lists them; no store takes payment here, so every purchase answers unpaid
 // (OnPurchaseFailed with PaymentDeclined) unless a test's own call sets StandardPurchasingModule.testPurchasesPay.
+// Its store's listing (the price of each product it sells) is its own small catalog; prices are only shown.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace UnityEngine.Purchasing
@@ -89,7 +91,7 @@ namespace UnityEngine.Purchasing
 		public ProductType type { get; }
 	}
 
-	// No store on this machine supplies titles or prices: a product's title is its id and its price is unknown.
+	// A product's title is its id and its price the stand-in store's listing (unknown for a product it does not list).
 	public class ProductMetadata
 	{
 		public ProductMetadata(string localizedPriceString, string localizedTitle, decimal localizedPrice, string isoCurrencyCode)
@@ -179,6 +181,15 @@ namespace UnityEngine.Purchasing
 		// initialisation.
 		static readonly List<Product> _pendingPurchases = new List<Product>();
 
+		// the store's listing: the price in US dollars of each product it sells
+		static readonly Dictionary<string, decimal> _prices = new Dictionary<string, decimal>
+		{
+			{ "com.example.idle.starterpack", 2.99m },
+			{ "com.example.idle.hashcoinssmall", 0.99m },
+			{ "com.example.idle.hashcoinsmedium", 4.99m },
+			{ "com.example.idle.hashcoinslarge", 9.99m }
+		};
+
 		public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
 		{
 			var controller = new StandInStoreController(listener, builder.products);
@@ -205,7 +216,9 @@ namespace UnityEngine.Purchasing
 			{
 				_listener = listener;
 				_products = new ProductCollection(definitions
-					.Select(d => new Product(d, new ProductMetadata(string.Empty, d.id, 0m, string.Empty)))
+					.Select(d => new Product(d, _prices.TryGetValue(d.id, out decimal price)
+						? new ProductMetadata("$" + price.ToString("0.00", CultureInfo.InvariantCulture), d.id, price, "USD")
+						: new ProductMetadata(string.Empty, d.id, 0m, string.Empty)))
 					.ToArray());
 			}
 

@@ -233,8 +233,13 @@ namespace UnityEngine
 		// false: this machine has no advertising id to give (Unity's answer where the platform has none)
 		public static bool RequestAdvertisingIdentifierAsync(AdvertisingIdentifierCallback delegateMethod) => false;
 
-		// there is no browser here: the address is reported on standard output
-		public static void OpenURL(string url) => Console.Out.WriteLine("[OpenURL] " + url);
+		// there is no browser here: the address is reported on standard output, and the player loop notes that the
+		// game has left for it (the host sends it to the background and back)
+		public static void OpenURL(string url)
+		{
+			Console.Out.WriteLine("[OpenURL] " + url);
+			PlayerLoop.urlOpened = true;
+		}
 	}
 
 	public static class SystemInfo

@@ -20,6 +20,9 @@ namespace UnityEngine.StandIn
 		// set once Application.Quit has run its course (OnApplicationQuit sent, every object destroyed)
 		public static bool hasQuit { get; private set; }
 
+		// set when the game opens an address, as it leaves for the browser on a device; the host clears it
+		public static bool urlOpened { get; set; }
+
 		internal static void Register(MonoBehaviour mb) => _behaviours.Add(mb);
 
 		static List<Component> _toFill, _toWake;

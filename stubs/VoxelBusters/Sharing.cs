@@ -1,5 +1,6 @@
 // Stand-in for VoxelBusters Native Plugins' sharing (VoxelBusters.NativePlugins: Sharing, ShareSheet, eShareResult):
-// the device's share sheet opens and is closed at once; the last sheet shown is kept for a look.
+// the device's share sheet opens and is closed at once; what it shares (text and picture size) is printed, as
+// Application.OpenURL prints its address, and the last sheet shown is kept for a look.
 using System;
 using UnityEngine;
 
@@ -25,6 +26,7 @@ namespace VoxelBusters.NativePlugins
 		public void ShowView(ShareSheet sheet, Action<eShareResult> onFinished)
 		{
 			lastShown = sheet;
+			Console.Out.WriteLine("[Share] " + sheet.Text + (sheet.image != null ? " (picture " + sheet.image.width + "x" + sheet.image.height + ")" : ""));
 			if (onFinished != null) onFinished(eShareResult.CLOSED);
 		}
 	}
