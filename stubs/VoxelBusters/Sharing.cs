@@ -26,7 +26,7 @@ namespace VoxelBusters.NativePlugins
 		public void ShowView(ShareSheet sheet, Action<eShareResult> onFinished)
 		{
 			lastShown = sheet;
-			Console.Out.WriteLine("[Share] " + sheet.Text + (sheet.image != null ? " (picture " + sheet.image.width + "x" + sheet.image.height + ")" : ""));
+			Console.Out.WriteLine("[Share] \"" + sheet.Text + "\"" + (sheet.image != null ? " and a picture " + sheet.image.width + "x" + sheet.image.height : ""));
 			if (onFinished != null) onFinished(eShareResult.CLOSED);
 		}
 	}
