@@ -716,7 +716,8 @@ public class SeasonEventAndServiceTests : IDisposable
 		}
 	}
 
-	// The operator's news, credit and promo as a player meets them on the start after the first: the forced news
+	// The operator's news, credit and promo as a player meets them on the start after the first (played through the
+	// season's tutorial, to the shop's first collect): the forced news
 	// (waited for inside the start-up sequence), then the credit queued behind it, then the HUD's promo.
 	[Fact]
 	public void OperatorsForcedNewsThenCreditThenPromoShowOnTheNextStart()
@@ -729,7 +730,9 @@ public class SeasonEventAndServiceTests : IDisposable
 		{
 			File.WriteAllText(Path.Combine(data, "Operator.json"), "{" + news + "}");
 			ScreensAndPlotPointTests.PlayHostOn(data, "tap NextButton", "wait 1.5", "tap NextButton", "wait 2", "tap AcceptButton",
-				"wait 1.5", "tap GoButton", "wait 1", "tap TextPanel", "tap TextPanel", "wait 1", "tap TextPanel", "wait 1");
+				"wait 1.5", "tap GoButton", "wait 1", "tap TextPanel", "tap TextPanel", "wait 1", "tap TextPanel", "wait 1",
+				"tap Canvas/ScreenManager/MapScreen/MapScroller/MapContainer/BusinessList/MapPanelItemRight(Clone)/BuyButton #2", "wait 1.5",
+				"tap ContinueButton", "wait 10", "tap CollectButton", "wait 2");
 			File.WriteAllText(Path.Combine(data, "Operator.json"), "{" + news + ",\"credits\":{\"1\":{\"sorry1\":{\"message\":\"Sorry\",\"creditItems\":{\"hashCoins\":50}}}}}");
 			string[] screens = ScreensAndPlotPointTests.PlayHostOn(data, "wait 1", "screen", "tap CloseButton", "wait 1", "screen",
 				"tap OkButtonHolder", "wait 1", "tap Container", "wait 1", "screen").Split(new[] { "> screen" }, StringSplitOptions.None);
