@@ -5,7 +5,7 @@ using Xunit;
 public class FreeOfferAndStandInTests
 {
 	// The Twitter offer as a player meets it: its link leaves the game, the next command brings the game back, and the
-	// return credits the offer's 5 hash coins, once, into the save.
+	// return credits the offer's 5 hash coins, once, into the save and the HUD (its coins flown in, not shown twice).
 	[Fact]
 	public void FreeOfferTwitterLinkCreditsItsCoinsWhenTheGameComesBack()
 	{
@@ -19,6 +19,7 @@ public class FreeOfferAndStandInTests
 			Assert.Contains("[OpenURL] http://www.studio.example/twitter/", screens[0]);
 			Assert.Contains("\"You got 5 Hash Coins!\"", screens[1]);
 			Assert.DoesNotContain("PurchaseSuccessfulDialog", screens[2]);
+			Assert.Contains("tap AddButton\n  \"5\"", screens[2].Replace("\r", ""));
 			Assert.Contains("\"hashCoins\":5.0", File.ReadAllText(Path.Combine(data, "localStore_user.json")));
 		}
 		finally
