@@ -230,13 +230,15 @@ public sealed class BackendServer : IDisposable
 		return reply.ToJson();
 	}
 
-	// the operator's global promo; a content with none gets an empty block
+	// the operator's global promo while it runs (between its dates); a content with none gets an empty block
 	string Promo()
 	{
 		JsonData promo = JsonMapper.ToObject("{\"main\":{},\"event\":{}}");
 		JsonData block = Block("globalPromo");
 		if (block != null && block.IsObject)
-			foreach (string content in block.Keys) promo[content] = block[content];
+			foreach (string content in block.Keys)
+				if (ServerDate(block[content]["dateStart"]) <= DateTime.UtcNow && DateTime.UtcNow < ServerDate(block[content]["dateEnd"]))
+					promo[content] = block[content];
 		return Reply(null, promo);
 	}
 
