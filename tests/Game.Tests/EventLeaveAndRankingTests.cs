@@ -1,0 +1,64 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using Xunit;
+
+/// <summary>
+/// The operator's event as a player in the second season plays it through the host: leaving it, and the final
+/// ranking's reward once it has ended.
+/// </summary>
+public class EventLeaveAndRankingTests : IDisposable
+{
+	readonly string _data = Path.Combine(Path.GetTempPath(), "t-event-" + Guid.NewGuid().ToString("N"));
+
+	// A first start played through the intro, its saves moved on to the second season (which the event requires),
+	// and the operator's event running.
+	public EventLeaveAndRankingTests()
+	{
+		ScreensAndPlotPointTests.PlayHostOn(_data, "tap NextButton", "wait 1.5", "tap NextButton", "wait 2", "tap AcceptButton",
+			"wait 1.5", "tap GoButton", "wait 1", "tap TextPanel", "tap TextPanel", "wait 1", "tap TextPanel", "wait 1");
+		foreach (string save in new[] { "localStore_progress.json", "Backend.json" })
+		{
+			string file = Path.Combine(_data, save);
+			File.WriteAllText(file, File.ReadAllText(file).Replace("\"season\":0", "\"season\":1").Replace("season\\\":0", "season\\\":1"));
+		}
+		Operator("\"startDate\":-60,\"expireDate\":4320");
+	}
+
+	public void Dispose() => Directory.Delete(_data, true);
+
+	void Operator(string dates) =>
+		File.WriteAllText(Path.Combine(_data, "Operator.json"), "{\"eventUrls\":{\"eventId\":\"streetfood1\"," + dates + "}}");
+
+	static string[] Screens(string played) => played.Split(new[] { "> screen" }, StringSplitOptions.None);
+
+	// "Back to the city" opens the leave dialog: Stay keeps the event, Leave returns to the main park with its save.
+	[Fact]
+	public void LeavingTheEventReturnsToTheMainParkAndStayingKeepsTheEvent()
+	{
+		string[] screens = Screens(ScreensAndPlotPointTests.PlayHostOn(_data, "wait 2", "screen", "tap EventButtonContainer", "wait 1", "tap OkButton",
+			"wait 5", "tap EventButtonContainer", "wait 1", "tap CancelButton", "wait 1", "screen", "tap EventButtonContainer", "wait 1", "tap OkButton", "wait 5", "screen"));
+		Assert.Contains("tap EventButtonContainer  \"Street Food Week\"", screens[1]);
+		Assert.Contains("tap EventButtonContainer  \"Back to the city\"", screens[2]);
+		Assert.DoesNotContain("[over]", screens[2]);
+		Assert.Contains("\"Season 2 Goals\"", screens[3]);
+		Assert.Contains("tap EventButtonContainer  \"Street Food Week\"", screens[3]);
+	}
+
+	// Another player's saved progress ranks first; at the event's end the player, second, collects the second tier's liquor.
+	[Fact]
+	public void AtTheEventsEndTheFinalRankingGrantsTheRewardOfThePlayersTier()
+	{
+		ScreensAndPlotPointTests.PlayHostOn(_data, "wait 2", "tap EventButtonContainer", "wait 1", "tap OkButton", "wait 5");
+		string saves = Path.Combine(_data, "Backend.json");
+		File.WriteAllText(saves, File.ReadAllText(saves).Replace("\"players\":{", "\"players\":{\"android/other-device\":{\"uid\":99,\"savedAt\":1,\"gameService\":\"\","
+			+ "\"data\":{\"user\":\"{\\\"user\\\":{\\\"userData\\\":{\\\"eventSummaryState\\\":{\\\"eventID\\\":\\\"streetfood1\\\",\\\"progress\\\":900.0}}}}\"}},"));
+		Operator("\"startDate\":-1440,\"expireDate\":-1");
+		string[] screens = Screens(ScreensAndPlotPointTests.PlayHostOn(_data, "wait 3", "tap EventButtonContainer", "wait 2", "tap CollectButton", "wait 3",
+			"tap RewardsButton", "wait 2", "screen", "tap ContinueButton", "wait 3"));
+		Assert.Contains("[over] RewardTierDialog", screens[1]);
+		Assert.Contains("\"Rank 2\"", screens[1]);
+		Assert.InRange(double.Parse(Regex.Match(File.ReadAllText(Path.Combine(_data, "localStore_progress.json")), "\"liquors\":([0-9.]+)").Groups[1].Value,
+			System.Globalization.CultureInfo.InvariantCulture), 5, 10);
+	}
+}
