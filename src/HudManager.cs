@@ -235,6 +235,14 @@ public class HudManager : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// The HUD's settings button: opens the settings dialog.
+    /// </summary>
+    public void HandleSettingsButtonPressed()
+    {
+        ScreenManager.instance.ShowDialogAsync<SettingsDialog>(DialogConstants.SETTINGS_DIALOG, true, false, dialog => dialog.Setup());
+    }
+
     public void PlayBusinessButtonGlow()
     {
         PlayGlow(_businessScreenButton);

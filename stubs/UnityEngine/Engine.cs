@@ -239,12 +239,12 @@ namespace UnityEngine
 
 	public static class SystemInfo
 	{
-		// stable for this machine: a hash of its machine id (or its name where it has none)
+		// each data folder is its own device: a hash of this machine's id (or its name where it has none) and the folder
 		public static string deviceUniqueIdentifier
 		{
 			get
 			{
-				string id = File.Exists("/etc/machine-id") ? File.ReadAllText("/etc/machine-id").Trim() : Environment.MachineName;
+				string id = (File.Exists("/etc/machine-id") ? File.ReadAllText("/etc/machine-id").Trim() : Environment.MachineName) + Application.persistentDataPath;
 				using (var sha = System.Security.Cryptography.SHA1.Create())
 					return string.Concat(sha.ComputeHash(System.Text.Encoding.UTF8.GetBytes(id)).Select(b => b.ToString("x2")));
 			}

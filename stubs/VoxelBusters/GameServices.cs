@@ -1,8 +1,9 @@
 // Stand-in for VoxelBusters Native Plugins' game services (VoxelBusters.NativePlugins: GameServices, LocalUser,
-// Achievement): the device's game-centre account is a local player, signed in on request, whose achievement
-// progress is kept in memory.
+// Achievement): the device's game-centre account is a local player, signed in on request (the sign-in kept in the
+// device's data folder), whose achievement progress is kept in memory.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 
 namespace VoxelBusters.NativePlugins
@@ -31,10 +32,13 @@ namespace VoxelBusters.NativePlugins
 
 		public delegate void SignOutCompletion(bool success, string error);
 
-		public bool IsAuthenticated { get; private set; }
+		// Signed in until the player signs out: the device keeps the sign-in with its data (the host's data folder).
+		public bool IsAuthenticated => File.Exists(SignInFile);
 
 		// The player's id on the game services, known once signed in.
-		public string Identifier { get; private set; }
+		public string Identifier => IsAuthenticated ? File.ReadAllText(SignInFile) : null;
+
+		static string SignInFile => Path.Combine(UnityEngine.Application.persistentDataPath, "GameServicesSignIn.txt");
 
 		// Signs in the account running the game on this machine; its id is made from the account name.
 		public void Authenticate(AuthenticationCompletion onCompletion)
@@ -45,15 +49,13 @@ namespace VoxelBusters.NativePlugins
 			{
 				hash = (hash ^ c) * 1099511628211UL;
 			}
-			Identifier = "G:" + (hash % 10000000000UL).ToString("D10");
-			IsAuthenticated = true;
+			File.WriteAllText(SignInFile, "G:" + (hash % 10000000000UL).ToString("D10"));
 			onCompletion?.Invoke(true, null);
 		}
 
 		public void SignOut(SignOutCompletion onCompletion)
 		{
-			IsAuthenticated = false;
-			Identifier = null;
+			File.Delete(SignInFile);
 			onCompletion?.Invoke(true, null);
 		}
 	}
@@ -82,6 +84,7 @@ namespace VoxelBusters.NativePlugins
 			{
 				_achievements.Add(globalID, new Achievement(globalID, progress));
 			}
+			Console.WriteLine("[device] achievement " + globalID + ": " + _achievements[globalID].PercentageCompleted + "%");
 			onCompletion?.Invoke(true, null);
 		}
 
