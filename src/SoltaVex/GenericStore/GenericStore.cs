@@ -411,8 +411,10 @@ namespace SoltaVex.GenericStore
 				gsObject.AfterLoad();
 			_isDirty = false;
 
+			// The load method is the backend's (by device or by game-services id), whichever copy was kept.
+			LoadResult remoteResult = results.FirstOrDefault(result => result.service.isRemote);
 			if (onComplete != null)
-				onComplete(preferred.method, reportedError);
+				onComplete(remoteResult != null ? remoteResult.method : preferred.method, reportedError);
 		}
 
 		#endregion
