@@ -22,7 +22,8 @@ public sealed class BackendServer : IDisposable
 	// what a route does
 	public enum Route
 	{
-		Plain,          // success, nothing held for it (game settings, friends list, user identification)
+		Plain,          // success, nothing held for it (game settings, user identification)
+		Friends,        // the players among the Facebook friends the game lists: by app id, their season and user data
 		Events,         // the analytics server: each event of the posted batch goes to the log
 		AssetVersion,   // the version of the online asset bundles this server offers: none
 		ServerTime,     // the server's clock (UTC)
@@ -209,6 +210,8 @@ public sealed class BackendServer : IDisposable
 			case Route.Leaderboard:
 			case Route.EventResults:
 				return Leaderboard(kind == Route.EventResults);
+			case Route.Friends:
+				return Friends(fields);
 			case Route.GameService:
 				return GameService(fields);
 			case Route.LinkGameService:
@@ -337,6 +340,26 @@ public sealed class BackendServer : IDisposable
 		reply["bucketData"].SetJsonType(JsonType.Array);
 		foreach (JsonData entry in entries) reply["bucketData"].Add(entry);
 		return reply.ToJson();
+	}
+
+	// the players whose saved Facebook app id is among the request's friends ("[id,...]"), under that id
+	string Friends(Dictionary<string, string> fields)
+	{
+		var ids = new HashSet<string>();
+		foreach (JsonData id in JsonMapper.ToObject(Field(fields, "friendList"))) ids.Add(id.ToJson().Trim('"'));
+		var friends = new JsonData();
+		friends.SetJsonType(JsonType.Object);
+		lock (_lock)
+			foreach (KeyValuePair<string, Player> p in _players)
+			{
+				JsonData appId = p.Key == p.Value.key ? Saved(p.Value, "user", "user", "userData", "facebookConnectState", "facebookAppId") : null;
+				if (appId == null || !ids.Contains((string)appId)) continue;
+				var friend = new JsonData();
+				friend["season"] = (int)Number(Saved(p.Value, "progress", "progress"), "season");
+				friend["userData"] = Saved(p.Value, "user", "user", "userData");
+				friends[(string)appId] = friend;
+			}
+		return Reply("friendInfo", friends);
 	}
 
 	// the player a game-services id is linked to, with what a device shows of its save before taking it

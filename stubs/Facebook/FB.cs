@@ -1,10 +1,13 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity): a sign-in stand-in on this machine. Init succeeds,
-// log-in signs in a local user (FB.LocalUser) with the friends a test gives it (none by default), and Graph
-// calls ("/me", "/me/friends", "/{id}") answer from that user. No request leaves the machine; results arrive
+// log-in signs in the device's local user (FB.LocalUser) with the friends a test gives it and, where the host names
+// a users file (FB.usersFile, in the server's folder), every other user who logged in on a device of that server;
+// Graph calls ("/me", "/me/friends", "/{id}") answer from that user. No request leaves the machine; results arrive
 // on a later frame, as from the SDK.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using LitJson;
 
 namespace Facebook.Unity
 {
@@ -113,9 +116,14 @@ namespace Facebook.Unity
 		public static bool LimitAppEventUsage { get; set; }
 		public static string GraphApiVersion => "v3.1";
 
-		// The user who signs in on this machine: named after the account running the game, with an app-scoped id
-		// made from that name. A test may replace it or add friends.
-		public static FacebookUser LocalUser { get; set; } = new FacebookUser(MakeUserId(Environment.UserName), Environment.UserName);
+		// The user who signs in on this device: named after the account running the game and the device's data folder,
+		// with an app-scoped id made from the device's id. A test may replace it or add friends.
+		public static FacebookUser LocalUser { get; set; } = new FacebookUser(MakeUserId(UnityEngine.SystemInfo.deviceUniqueIdentifier),
+			Environment.UserName + " (" + Path.GetFileName(UnityEngine.Application.persistentDataPath) + ")");
+
+		// The users who logged in on the devices of one server, by id: a setting of the host, none by default. They
+		// are one another's friends.
+		public static string usersFile { get; set; }
 
 		// How many times the app reported itself activated.
 		public static int appActivations { get; private set; }
@@ -147,6 +155,7 @@ namespace Facebook.Unity
 			RequireInit();
 			List<string> granted = (permissions ?? Enumerable.Empty<string>()).Distinct().ToList();
 			AccessToken.CurrentAccessToken = new AccessToken(Guid.NewGuid().ToString("N"), LocalUser.id, granted);
+			JoinUsers(true);
 			var result = new Dictionary<string, object>
 			{
 				{ "user_id", LocalUser.id },
@@ -238,6 +247,7 @@ namespace Facebook.Unity
 				}
 			}
 
+			JoinUsers(false);
 			string[] segments = path.Trim('/').Split('/');
 			FacebookUser user = segments[0] == "me" ? LocalUser : LocalUser.friends.FirstOrDefault(f => f.id == segments[0]);
 			if (user == null)
@@ -253,6 +263,28 @@ namespace Facebook.Unity
 				return new StandInResult(FriendsPage(user, path, parameters));
 			}
 			return new StandInResult(null, "Unknown path components: " + path);
+		}
+
+		// The other users of the users file become the local user's friends; on log-in the local user joins them.
+		static void JoinUsers(bool logIn)
+		{
+			if (string.IsNullOrEmpty(usersFile))
+			{
+				return;
+			}
+			var users = File.Exists(usersFile) ? JsonMapper.ToObject<Dictionary<string, string>>(File.ReadAllText(usersFile)) : new Dictionary<string, string>();
+			if (logIn && !users.ContainsKey(LocalUser.id))
+			{
+				users[LocalUser.id] = LocalUser.name;
+				File.WriteAllText(usersFile, JsonMapper.ToJson(users));
+			}
+			foreach (KeyValuePair<string, string> user in users)
+			{
+				if (user.Key != LocalUser.id && LocalUser.friends.All(f => f.id != user.Key))
+				{
+					LocalUser.friends.Add(new FacebookUser(user.Key, user.Value));
+				}
+			}
 		}
 
 		// One page of the user's friends, with paging links in the Graph form when more pages exist.
