@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using Xunit;
+
+/// <summary>
+/// The settings dialog from the HUD, a second device linked through game services and Facebook friends on one
+/// server, played through the host as a player plays them.
+/// </summary>
+public class SettingsDeviceAndFriendsTests : IDisposable
+{
+	readonly string _a = Folder(), _b = Folder();
+
+	static string Folder() => Path.Combine(Path.GetTempPath(), "t-device-" + Guid.NewGuid().ToString("N"));
+
+	public void Dispose()
+	{
+		foreach (string folder in new[] { _a, _b })
+			if (Directory.Exists(folder)) Directory.Delete(folder, true);
+	}
+
+	// the host on data folder b, with a's folder as the backend's
+	static string PlayOnServerOf(string a, string b, params string[] commands) =>
+		ScreensAndPlotPointTests.PlayHostOn(b + " --server " + a, commands);
+
+	static string Last(string played) => played.Substring(played.LastIndexOf("> screen", StringComparison.Ordinal));
+
+	[Fact]
+	public void TheHudSettingsButtonOpensTheSettingsDialog()
+	{
+		string played = ScreensAndPlotPointTests.PlayHostOn(_a, "tap SettingsButton", "wait 1", "screen");
+		Assert.Contains("[over] SettingsDialog", Last(played));
+	}
+
+	// Device B signs in with A's game-services account, keeps A's save and restarts into it; its next start, still
+	// signed in, neither links nor resets again.
+	[Fact]
+	public void ASecondDeviceLoadsTheLinkedSaveOnceAndKeepsIt()
+	{
+		ScreensAndPlotPointTests.PlayHostOn(_a, "tap SettingsButton", "wait 1", "tap AndroidGameServicesButton", "wait 2");
+		string linked = PlayOnServerOf(_a, _b, "wait 10", "tap SettingsButton", "wait 1", "tap AndroidGameServicesButton", "wait 2",
+			"tap RemoteButton", "wait 2", "tap LinkDeviceSuccessDialog/OkButton", "wait 5");
+		Assert.Contains("\"loadedFrom\":\"GAME_SERVICE\",\"dataSource\":\"REMOTE\"", linked);
+		string next = PlayOnServerOf(_a, _b, "wait 12", "screen");
+		Assert.DoesNotContain("LinkDeviceSuccessDialog", next);
+		Assert.Contains("\"user\":{\"uid\":1,", next);
+	}
+
+	// Two devices logged in to Facebook on one server: the second finds the first among its friends.
+	[Fact]
+	public void DevicesLoggedInToFacebookOnOneServerAreFriends()
+	{
+		string[] logIn = { "tap FacebookConnectButton", "wait 1", "tap FacebookPromptDialog/Button", "wait 1", "tap YesButton", "wait 2", "screen" };
+		ScreensAndPlotPointTests.PlayHostOn(_a, logIn);
+		string friends = Last(PlayOnServerOf(_a, _b, logIn));
+		Assert.Contains("[over] FacebookFriendsDialog", friends);
+		Assert.Contains("(" + Path.GetFileName(_a) + ")", friends);
+	}
+}
