@@ -4,10 +4,11 @@
 // given a file, on disk) and returns it on load. What the game's operator sets on the server (the running event
 // and its teaser, news, credits granted to a player, the global promo, the offer wall sale) comes from the
 // operator file, when one is given; without it there is none. What the server works out from what players send
-// (leaderboards from their saved event progress, usernames, game-services links) it works out from the saves it
-// holds. It checks no signature and holds no purchases: a receipt check always answers verified=false. A route it
-// was not told of is PATH_NOT_FOUND. The analytics server is not rebuilt either: a route of kind Events
-// takes the batches the analytics logger posts and logs each event.
+// (leaderboards from their saved event progress, usernames, game-services links, the players among a
+// player's Facebook friends) it works out from the saves it holds. It checks no signature and holds no purchases:
+// a receipt check always answers verified=false. A route it was not told of is PATH_NOT_FOUND. The analytics
+// server is not rebuilt either: a route of kind Events takes the batches the analytics logger posts and logs each
+// event.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
