@@ -11,12 +11,14 @@ public class EventLeaveAndRankingTests : IDisposable
 {
 	readonly string _data = Path.Combine(Path.GetTempPath(), "t-event-" + Guid.NewGuid().ToString("N"));
 
-	// A first start played through the intro, its saves moved on to the second season (which the event requires),
+	// A first start played through the intro and the season's tutorial, its saves moved on to the second season (which the event requires),
 	// and the operator's event running.
 	public EventLeaveAndRankingTests()
 	{
 		ScreensAndPlotPointTests.PlayHostOn(_data, "tap NextButton", "wait 1.5", "tap NextButton", "wait 2", "tap AcceptButton",
-			"wait 1.5", "tap GoButton", "wait 1", "tap TextPanel", "tap TextPanel", "wait 1", "tap TextPanel", "wait 1");
+			"wait 1.5", "tap GoButton", "wait 1", "tap TextPanel", "tap TextPanel", "wait 1", "tap TextPanel", "wait 1",
+			"tap Canvas/ScreenManager/MapScreen/MapScroller/MapContainer/BusinessList/MapPanelItemRight(Clone)/BuyButton #2", "wait 1.5",
+			"tap ContinueButton", "wait 10", "tap CollectButton", "wait 2");
 		foreach (string save in new[] { "localStore_progress.json", "Backend.json" })
 		{
 			string file = Path.Combine(_data, save);
@@ -54,7 +56,7 @@ public class EventLeaveAndRankingTests : IDisposable
 		File.WriteAllText(saves, File.ReadAllText(saves).Replace("\"players\":{", "\"players\":{\"android/other-device\":{\"uid\":99,\"savedAt\":1,\"gameService\":\"\","
 			+ "\"data\":{\"user\":\"{\\\"user\\\":{\\\"userData\\\":{\\\"eventSummaryState\\\":{\\\"eventID\\\":\\\"streetfood1\\\",\\\"progress\\\":900.0}}}}\"}},"));
 		Operator("\"startDate\":-1440,\"expireDate\":-1");
-		string[] screens = Screens(ScreensAndPlotPointTests.PlayHostOn(_data, "wait 3", "tap EventButtonContainer", "wait 2", "tap CollectButton", "wait 3",
+		string[] screens = Screens(ScreensAndPlotPointTests.PlayHostOn(_data, "wait 3", "tap EventButtonContainer", "wait 2", "tap EventCompleteDialog/CollectButton", "wait 3",
 			"tap RewardsButton", "wait 2", "screen", "tap ContinueButton", "wait 3"));
 		Assert.Contains("[over] RewardTierDialog", screens[1]);
 		Assert.Contains("\"Rank 2\"", screens[1]);
