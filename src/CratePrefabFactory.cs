@@ -61,7 +61,7 @@ public class CratePrefabFactory : CardFactory<CrateItemDataBase>
         CurrencyPileCardDisplay display = card.GetComponent<CurrencyPileCardDisplay>();
         if (display != null)
         {
-            display.Setup(data.GetCurrencyType(), data.GetRewardItemQuantity(), UserData.current.contentMode);
+            display.Setup(data.GetCurrencyType(), data.generatedQuantity, UserData.current.contentMode);
         }
         return card;
     }

@@ -792,7 +792,9 @@ public class ScreenManager : MonoBehaviour
             {
                 if (item != null)
                 {
-                    item.RewardPlayer(item.GetRewardItemQuantity(), source, subsource, itemType, itemName, 0);
+                    // Drawn once and whole, so the card and the trunkOpened report show what was given.
+                    item.generatedQuantity = Math.Floor(item.GetRewardItemQuantity());
+                    item.RewardPlayer(item.generatedQuantity, source, subsource, itemType, itemName, 0);
                 }
             }
 

@@ -254,7 +254,8 @@ public class SeasonService : ServiceBase, IResettable
                 {
                     if (item != null)
                     {
-                        item.RewardPlayer(item.GetRewardItemQuantity(), source, subsource, "Crate Reward", crateData.name, 0);
+                        item.generatedQuantity = Math.Floor(item.GetRewardItemQuantity());
+                        item.RewardPlayer(item.generatedQuantity, source, subsource, "Crate Reward", crateData.name, 0);
                     }
                 }
             }
