@@ -436,9 +436,13 @@ public partial class UserData : GSObject
         get { return currentUserDataProgress.finaleBossState; }
     }
 
+    /// <summary>
+    /// The device's notifications are the permanent progress's (as the legacy save converts them),
+    /// whatever content is played or before the start sets it.
+    /// </summary>
     public NotificationState notificationState
     {
-        get { return currentUserDataProgress.notificationState; }
+        get { return permanentUserDataProgress.notificationState; }
     }
 
     public GoalState easyGoalState
