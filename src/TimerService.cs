@@ -173,7 +173,8 @@ public class TimerService : ServiceBase, IResettable
             if (_instance == null)
             {
                 _instance = FindObjectOfType<TimerService>();
-                ((IResettable)_instance).RegisterForReset();
+                // None is left to find once the scene is torn down at the quit.
+                if (_instance != null) ((IResettable)_instance).RegisterForReset();
             }
 
             return _instance;
