@@ -173,8 +173,7 @@ public class TimerService : ServiceBase, IResettable
             if (_instance == null)
             {
                 _instance = FindObjectOfType<TimerService>();
-                // None is left to find once the scene is torn down at the quit.
-                if (_instance != null) ((IResettable)_instance).RegisterForReset();
+                ((IResettable)_instance).RegisterForReset();
             }
 
             return _instance;

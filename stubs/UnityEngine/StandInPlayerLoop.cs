@@ -156,8 +156,10 @@ namespace UnityEngine.StandIn
 			hasQuit = true;
 			foreach (MonoBehaviour mb in Snapshot())
 				if (mb.gameObject != null && mb.gameObject.activeInHierarchy) Messages.Send(mb, "OnApplicationQuit");
-			foreach (Object o in Object.LiveSnapshot())
-				if (o is GameObject go && go.transform._parent == null) Object.DestroyImmediate(go);
+			// the loaded scene's objects go first, then those kept across loads (DontDestroyOnLoad), as Unity unloads them
+			foreach (bool kept in new[] { false, true })
+				foreach (Object o in Object.LiveSnapshot())
+					if (o is GameObject go && go.transform._parent == null && go._dontDestroyOnLoad == kept) Object.DestroyImmediate(go);
 		}
 
 		// single-mode scene load: every root GameObject that is not DontDestroyOnLoad goes
