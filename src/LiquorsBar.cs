@@ -59,6 +59,11 @@ public class LiquorsBar : MonoBehaviour, ILootTarget, ICurrencyBar
         {
             _originalTextColor = _liquorsAmount.color;
         }
+        // The add button opens the store.
+        if (_addLiquorButton != null)
+        {
+            _addLiquorButton.GetComponent<Button>().onClick.AddListener(() => ScreenManager.instance.ShowScreen(ScreenID.Store));
+        }
     }
 
     public void Initialize()
