@@ -214,6 +214,11 @@ public class Business : BusinessBase, IUpgradeable, IEconomyBindingProvider
         double cost = activeBusinessData != null ? activeBusinessData.autoCollectCost.Evaluate() : 0;
         UserData.current.RemoveCurrency(UserData.Currency.Cash, cost, true, "Auto Collect", dataName);
         hasAutoCollect = true;
+        // Cory's list of automated businesses, which the store's time skips follow, takes it at once.
+        if (CoryManager.instance != null)
+        {
+            CoryManager.instance.AddToAutomatedBusinesses(businessData);
+        }
 
         if (onAutoCollectPurchased != null)
         {
