@@ -32,6 +32,7 @@ public class HelpDialog : DialogBase
 	{
 		_title.text = UILocalizationSettings.main.helpDialogTitle.GetLocalized();
 		_supportButtonText.text = UILocalizationSettings.main.helpDialogSupportButton.GetLocalized();
+		_restorePurchasesButtonText.text = UILocalizationSettings.main.helpDialogRestorePurchasesButton.GetLocalized();
 		_adTrackingButtonText.text = UILocalizationSettings.main.helpDialogAdTrackingLabel.GetLocalized();
 		// Applies the saved opt-out to the Facebook SDK before the label is built, so the label
 		// matches the stored choice.
