@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using Xunit;
+
+/// <summary>
+/// Played by typed commands on the built host: the map after two renovations in a row, and the store's lists on
+/// every visit, right after an automation.
+/// </summary>
+public class RenovationAndStoreListTests
+{
+	const string Diner = "tap MapPanelItemLeft(Clone)/BuyButton";
+	const string Renovate = "tap Canvas/ScreenManager/BusinessUpgradeScreen/Scroller/Content/ActiveBusinessList/BusinessUpgradePanelItem(Clone)/Renovate/Button #2";
+
+	// The first start played to the Corner Shop, then a start after it with the operator's gift: what the commands show.
+	static string[] PlayWithGift(params string[] commands)
+	{
+		string data = Path.Combine(Path.GetTempPath(), "t-renovation-" + Guid.NewGuid().ToString("N"));
+		try
+		{
+			ScreensAndPlotPointTests.PlayHostOn(data, "tap NextButton", "wait 1.5", "tap NextButton", "wait 2", "tap AcceptButton",
+				"wait 1.5", "tap GoButton", "wait 1", "tap TextPanel", "tap TextPanel", "wait 1", "tap TextPanel", "wait 1",
+				"tap Canvas/ScreenManager/MapScreen/MapScroller/MapContainer/BusinessList/MapPanelItemRight(Clone)/BuyButton #2", "wait 1.5", "tap ContinueButton");
+			File.WriteAllText(Path.Combine(data, "Operator.json"), "{\"credits\":{\"1\":{\"gift1\":{\"message\":\"Gift\",\"creditItems\":"
+				+ "{\"cash\":1000000,\"liquor\":50,\"card\":{\"card\":\"diner\",\"amount\":10}}}}}}");
+			string[] commandsAfterGift = new string[commands.Length + 2];
+			commandsAfterGift[0] = "wait 2";
+			commandsAfterGift[1] = "tap OkButtonHolder";
+			commands.CopyTo(commandsAfterGift, 2);
+			return ScreensAndPlotPointTests.PlayHostOn(data, commandsAfterGift).Split(new[] { "> screen" }, StringSplitOptions.None);
+		}
+		finally
+		{
+			Directory.Delete(data, true);
+		}
+	}
+
+	// The second renovation's display ends, so the map comes back with its HUD and the doubled payout.
+	[Fact]
+	public void TwoRenovationsInARowReturnToTheMap()
+	{
+		string[] screens = PlayWithGift("wait 1", Diner, "wait 1.5", "tap ContinueButton", "wait 1", "tap BusinessScreenButton", "wait 1",
+			Renovate, "wait 1", "tap UpgradeButton", "wait 5", "tap BusinessScreenButton", "wait 1", Renovate, "wait 1", "tap UpgradeButton", "wait 5", "screen");
+		Assert.Contains("[screen] MapScreen", screens[1]);
+		Assert.Contains("tap BusinessScreenButton", screens[1]);
+		Assert.Contains("\"120\"", screens[1]);
+	}
+
+	// An automation shows the time skips at once, and a second visit lists every card again.
+	[Fact]
+	public void StoreListsItsCardsOnEveryVisitRightAfterAnAutomation()
+	{
+		string[] screens = PlayWithGift("wait 1", "tap AutoCollectBuyButton", "wait 1.5", "tap BuyAutoCollectDialog/BuyButton", "wait 3",
+			"tap StoreScreenButton", "wait 1", "screen", "tap CloseButton", "wait 1", "tap StoreScreenButton", "wait 1", "screen");
+		for (int visit = 1; visit <= 2; visit++)
+			foreach (string card in new[] { "TrunkCard(Clone) #3", "StoreCharacterCard(Clone) #3", "PurchasableHashCoinCard(Clone) #3", "TimeSkipCard(Clone) #2" })
+				Assert.Contains(card, screens[visit]);
+	}
+}
