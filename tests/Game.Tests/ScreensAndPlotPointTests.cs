@@ -628,7 +628,7 @@ public class ScreensAndPlotPointTests : IDisposable
 		string[] screens = played.Split(new[] { "> screen" }, StringSplitOptions.None);
 		Assert.Contains("[screen] CharacterScreen", screens[1]);
 		Assert.Contains("CharacterCard(Clone) #1  \"JULIAN\"", screens[1]);
-		Assert.Contains("Characters Owned: 3/3", screens[2]);
+		Assert.Contains("Characters Owned: 3/4", screens[2]);
 		Assert.Contains("tap BubblesSlot", screens[2]);
 		Assert.Contains("TrunkCard(Clone) #1  \"Bronze Crate\"", screens[3]);
 		Assert.Contains("StoreCharacterCard(Clone) #1", screens[3]);
