@@ -11,7 +11,7 @@ public class RenovationAndStoreListTests
 	const string Diner = "tap MapPanelItemLeft(Clone)/BuyButton";
 	const string Renovate = "tap Canvas/ScreenManager/BusinessUpgradeScreen/Scroller/Content/ActiveBusinessList/BusinessUpgradePanelItem(Clone)/Renovate/Button #2";
 
-	// The first start played to the Corner Shop, then a start after it with the operator's gift: what the commands show.
+	// The first start played to the Corner Shop's first collect (the season's tutorial), then a start after it with the operator's gift: what the commands show.
 	static string[] PlayWithGift(params string[] commands)
 	{
 		string data = Path.Combine(Path.GetTempPath(), "t-renovation-" + Guid.NewGuid().ToString("N"));
@@ -19,7 +19,8 @@ public class RenovationAndStoreListTests
 		{
 			ScreensAndPlotPointTests.PlayHostOn(data, "tap NextButton", "wait 1.5", "tap NextButton", "wait 2", "tap AcceptButton",
 				"wait 1.5", "tap GoButton", "wait 1", "tap TextPanel", "tap TextPanel", "wait 1", "tap TextPanel", "wait 1",
-				"tap Canvas/ScreenManager/MapScreen/MapScroller/MapContainer/BusinessList/MapPanelItemRight(Clone)/BuyButton #2", "wait 1.5", "tap ContinueButton");
+				"tap Canvas/ScreenManager/MapScreen/MapScroller/MapContainer/BusinessList/MapPanelItemRight(Clone)/BuyButton #2", "wait 1.5", "tap ContinueButton",
+				"wait 10", "tap CollectButton", "wait 2");
 			File.WriteAllText(Path.Combine(data, "Operator.json"), "{\"credits\":{\"1\":{\"gift1\":{\"message\":\"Gift\",\"creditItems\":"
 				+ "{\"cash\":1000000,\"liquor\":50,\"card\":{\"card\":\"diner\",\"amount\":10}}}}}}");
 			string[] commandsAfterGift = new string[commands.Length + 2];
