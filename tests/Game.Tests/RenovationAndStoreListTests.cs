@@ -55,4 +55,24 @@ public class RenovationAndStoreListTests
 			foreach (string card in new[] { "TrunkCard(Clone) #3", "StoreCharacterCard(Clone) #3", "PurchasableHashCoinCard(Clone) #3", "TimeSkipCard(Clone) #2" })
 				Assert.Contains(card, screens[visit]);
 	}
+
+	// Lenny's unlock by the operator's gift of his shards plays his reveal to its end: the map's buttons come back, and the
+	// gallery counts him.
+	[Fact]
+	public void LennysUnlockReturnsToTheMapAndTheGalleryCountsHim()
+	{
+		string data = Path.Combine(Path.GetTempPath(), "t-lenny-" + Guid.NewGuid().ToString("N"));
+		ScreensAndPlotPointTests.PlayHostOn(data, "tap NextButton", "wait 1.5", "tap NextButton", "wait 2", "tap AcceptButton", "wait 1.5", "tap GoButton",
+			"wait 1", "tap TextPanel", "tap TextPanel", "wait 1", "tap TextPanel", "wait 1",
+			"tap Canvas/ScreenManager/MapScreen/MapScroller/MapContainer/BusinessList/MapPanelItemRight(Clone)/BuyButton #2", "wait 1.5", "tap ContinueButton",
+			"wait 10", "tap CollectButton", "wait 2");
+		File.WriteAllText(Path.Combine(data, "Operator.json"),
+			"{\"credits\":{\"1\":{\"gift1\":{\"message\":\"Gift\",\"creditItems\":{\"shard\":{\"shard\":\"lennyshards\",\"amount\":10}}}}}}");
+		string[] screens = ScreensAndPlotPointTests.PlayHostOn(data, "wait 2", "tap OkButtonHolder", "wait 1", "tap CharacterScreenButton", "wait 1",
+			"tap LockedCharacterShardsCard(Clone)", "wait 1", "tap CloseButton", "wait 10", "screen", "tap SwagScreenButton", "wait 1", "screen")
+			.Replace("\r", "").Split(new[] { "> screen" }, StringSplitOptions.None);
+		Directory.Delete(data, true);
+		Assert.Contains("tap MultiBuyButton\n", screens[1]);
+		Assert.Contains("\"Characters Owned: 4/4\"", screens[2]);
+	}
 }
