@@ -9,19 +9,21 @@ using Xunit;
 public class RenovationAndStoreListTests
 {
 	const string Diner = "tap MapPanelItemLeft(Clone)/BuyButton";
+	const string Gift = "{\"cash\":1000000,\"liquor\":50,\"card\":{\"card\":\"diner\",\"amount\":10}}";
 	const string Renovate = "tap Canvas/ScreenManager/BusinessUpgradeScreen/Scroller/Content/ActiveBusinessList/BusinessUpgradePanelItem(Clone)/Renovate/Button #2";
 
-	// The first start played to the Corner Shop, then a start after it with the operator's gift: what the commands show.
-	static string[] PlayWithGift(params string[] commands)
+	// The first start played to the Corner Shop's first collect (the end of its intro), then a start after it with the operator's gift: what the commands show.
+	static string[] PlayWithGift(string gift, params string[] commands)
 	{
 		string data = Path.Combine(Path.GetTempPath(), "t-renovation-" + Guid.NewGuid().ToString("N"));
 		try
 		{
 			ScreensAndPlotPointTests.PlayHostOn(data, "tap NextButton", "wait 1.5", "tap NextButton", "wait 2", "tap AcceptButton",
 				"wait 1.5", "tap GoButton", "wait 1", "tap TextPanel", "tap TextPanel", "wait 1", "tap TextPanel", "wait 1",
-				"tap Canvas/ScreenManager/MapScreen/MapScroller/MapContainer/BusinessList/MapPanelItemRight(Clone)/BuyButton #2", "wait 1.5", "tap ContinueButton");
+				"tap Canvas/ScreenManager/MapScreen/MapScroller/MapContainer/BusinessList/MapPanelItemRight(Clone)/BuyButton #2", "wait 1.5", "tap ContinueButton",
+				"wait 10", "tap CollectButton", "wait 2");
 			File.WriteAllText(Path.Combine(data, "Operator.json"), "{\"credits\":{\"1\":{\"gift1\":{\"message\":\"Gift\",\"creditItems\":"
-				+ "{\"cash\":1000000,\"liquor\":50,\"card\":{\"card\":\"diner\",\"amount\":10}}}}}}");
+				+ gift + "}}}}");
 			string[] commandsAfterGift = new string[commands.Length + 2];
 			commandsAfterGift[0] = "wait 2";
 			commandsAfterGift[1] = "tap OkButtonHolder";
@@ -38,7 +40,7 @@ public class RenovationAndStoreListTests
 	[Fact]
 	public void TwoRenovationsInARowReturnToTheMap()
 	{
-		string[] screens = PlayWithGift("wait 1", Diner, "wait 1.5", "tap ContinueButton", "wait 1", "tap BusinessScreenButton", "wait 1",
+		string[] screens = PlayWithGift(Gift, "wait 1", Diner, "wait 1.5", "tap ContinueButton", "wait 1", "tap BusinessScreenButton", "wait 1",
 			Renovate, "wait 1", "tap UpgradeButton", "wait 5", "tap BusinessScreenButton", "wait 1", Renovate, "wait 1", "tap UpgradeButton", "wait 5", "screen");
 		Assert.Contains("[screen] MapScreen", screens[1]);
 		Assert.Contains("tap BusinessScreenButton", screens[1]);
@@ -49,7 +51,7 @@ public class RenovationAndStoreListTests
 	[Fact]
 	public void StoreListsItsCardsOnEveryVisitRightAfterAnAutomation()
 	{
-		string[] screens = PlayWithGift("wait 1", "tap AutoCollectBuyButton", "wait 1.5", "tap BuyAutoCollectDialog/BuyButton", "wait 3",
+		string[] screens = PlayWithGift(Gift, "wait 1", "tap AutoCollectBuyButton", "wait 1.5", "tap BuyAutoCollectDialog/BuyButton", "wait 3",
 			"tap StoreScreenButton", "wait 1", "screen", "tap CloseButton", "wait 1", "tap StoreScreenButton", "wait 1", "screen");
 		for (int visit = 1; visit <= 2; visit++)
 			foreach (string card in new[] { "TrunkCard(Clone) #3", "StoreCharacterCard(Clone) #3", "PurchasableHashCoinCard(Clone) #3", "TimeSkipCard(Clone) #2" })
@@ -61,18 +63,9 @@ public class RenovationAndStoreListTests
 	[Fact]
 	public void LennysUnlockReturnsToTheMapAndTheGalleryCountsHim()
 	{
-		string data = Path.Combine(Path.GetTempPath(), "t-lenny-" + Guid.NewGuid().ToString("N"));
-		ScreensAndPlotPointTests.PlayHostOn(data, "tap NextButton", "wait 1.5", "tap NextButton", "wait 2", "tap AcceptButton", "wait 1.5", "tap GoButton",
-			"wait 1", "tap TextPanel", "tap TextPanel", "wait 1", "tap TextPanel", "wait 1",
-			"tap Canvas/ScreenManager/MapScreen/MapScroller/MapContainer/BusinessList/MapPanelItemRight(Clone)/BuyButton #2", "wait 1.5", "tap ContinueButton",
-			"wait 10", "tap CollectButton", "wait 2");
-		File.WriteAllText(Path.Combine(data, "Operator.json"),
-			"{\"credits\":{\"1\":{\"gift1\":{\"message\":\"Gift\",\"creditItems\":{\"shard\":{\"shard\":\"lennyshards\",\"amount\":10}}}}}}");
-		string[] screens = ScreensAndPlotPointTests.PlayHostOn(data, "wait 2", "tap OkButtonHolder", "wait 1", "tap CharacterScreenButton", "wait 1",
-			"tap LockedCharacterShardsCard(Clone)", "wait 1", "tap CloseButton", "wait 10", "screen", "tap SwagScreenButton", "wait 1", "screen")
-			.Replace("\r", "").Split(new[] { "> screen" }, StringSplitOptions.None);
-		Directory.Delete(data, true);
-		Assert.Contains("tap MultiBuyButton\n", screens[1]);
+		string[] screens = PlayWithGift("{\"shard\":{\"shard\":\"lennyshards\",\"amount\":10}}", "wait 1", "tap CharacterScreenButton", "wait 1",
+			"tap LockedCharacterShardsCard(Clone)", "wait 1", "tap CloseButton", "wait 10", "screen", "tap SwagScreenButton", "wait 1", "screen");
+		Assert.Contains("tap MultiBuyButton\n", screens[1].Replace("\r", ""));
 		Assert.Contains("\"Characters Owned: 4/4\"", screens[2]);
 	}
 }
