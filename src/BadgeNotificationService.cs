@@ -100,13 +100,14 @@ public class BadgeNotificationService : ServiceBase, IResettable {
 
 	/// <summary>
 	/// Found in the scene on first access and then registered for reset, so Reset makes the next
-	/// access look it up again. Null while none exists, as after the services are destroyed.
+	/// access look it up again. An instance must exist in the scene, or RegisterForReset is called
+	/// on null.
 	/// </summary>
 	public static BadgeNotificationService instance {
 		get {
 			if (_instance == null) {
 				_instance = GameObject.FindObjectOfType<BadgeNotificationService>();
-				if (_instance != null) _instance.RegisterForReset();
+				_instance.RegisterForReset();
 			}
 			return _instance;
 		}
