@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 /// <summary>
@@ -50,7 +51,8 @@ public class SettingsDeviceAndFriendsTests : IDisposable
 	public void DevicesLoggedInToFacebookOnOneServerAreFriends()
 	{
 		string[] logIn = { "tap FacebookConnectButton", "wait 1", "tap FacebookPromptDialog/Button", "wait 1", "tap YesButton", "wait 2", "screen" };
-		ScreensAndPlotPointTests.PlayHostOn(_a, logIn);
+		// A's save, with its Facebook id, reaches the server by the game's periodic save (every 10 s), not by the race at its quit.
+		ScreensAndPlotPointTests.PlayHostOn(_a, logIn.Concat(new[] { "wait 10" }).ToArray());
 		string friends = Last(PlayOnServerOf(_a, _b, logIn));
 		Assert.Contains("[over] FacebookFriendsDialog", friends);
 		Assert.Contains("(" + Path.GetFileName(_a) + ")", friends);
