@@ -1021,18 +1021,19 @@ public class MapPanelItem : MonoBehaviour, ICameraCrewParent
         }
 
         // The button shows only for a built business that allows auto-collect, does not already
-        // have it, and has no sparkle or goal plot point pending. A positive minimum goal also
-        // requires the player's goal to reach it.
+        // have it, and has no sparkle, goal plot point pending or plot point active (a tutorial
+        // may wait on this business's collect). A positive minimum goal also requires the
+        // player's goal to reach it.
         if (null != _autoCollectBuyButton && null != activeBusinessData)
         {
             // If minimum goal is > 0, status depends on player's goal too
             if (activeBusinessData.autoCollectMinimumGoal > 0)
             {
-                _autoCollectBuyButton.gameObject.SetActive(!_business.hasAutoCollect && _business.isBuilt && activeBusinessData.canAutoCollect && UserData.current.goal >= activeBusinessData.autoCollectMinimumGoal && !_inSparkleSequence && !GoalService.instance.goalPlotPointPending);
+                _autoCollectBuyButton.gameObject.SetActive(!_business.hasAutoCollect && _business.isBuilt && activeBusinessData.canAutoCollect && UserData.current.goal >= activeBusinessData.autoCollectMinimumGoal && !_inSparkleSequence && !GoalService.instance.goalPlotPointPending && PlotPointDialog.activePlotPointCount <= 0);
             }
             else
             {
-                _autoCollectBuyButton.gameObject.SetActive(!_business.hasAutoCollect && _business.isBuilt && activeBusinessData.canAutoCollect && !_inSparkleSequence && !GoalService.instance.goalPlotPointPending);
+                _autoCollectBuyButton.gameObject.SetActive(!_business.hasAutoCollect && _business.isBuilt && activeBusinessData.canAutoCollect && !_inSparkleSequence && !GoalService.instance.goalPlotPointPending && PlotPointDialog.activePlotPointCount <= 0);
             }
         }
 

@@ -48,6 +48,7 @@ public class TimeSkipList : MonoBehaviour
 	public void OnScreenEnter()
 	{
 		RefreshTimeSkipList();
+		RefreshNotifications();
 	}
 
 	public void RefreshNotifications()

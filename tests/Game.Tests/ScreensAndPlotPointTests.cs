@@ -573,6 +573,20 @@ public class ScreensAndPlotPointTests : IDisposable
 		}
 	}
 
+	// While the season's tutorial waits on the Corner Shop's first collect, the shop's automation is not offered (an
+	// automated shop never shows its collect, so the tutorial would wait for good); after the collect it is.
+	[Fact]
+	public void ScreensAndPlotPointShopsAutomationWaitsForTheTutorialsCollect()
+	{
+		string[] screens = PlayHost("tap NextButton", "wait 1.5", "tap NextButton", "wait 2", "tap AcceptButton", "wait 1.5", "tap GoButton",
+			"wait 1", "tap TextPanel", "tap TextPanel", "wait 1", "tap TextPanel", "wait 1",
+			"tap Canvas/ScreenManager/MapScreen/MapScroller/MapContainer/BusinessList/MapPanelItemRight(Clone)/BuyButton #2", "wait 1.5",
+			"tap ContinueButton", "wait 2", "screen", "tap CollectButton", "wait 2", "screen").Split(new[] { "> screen" }, StringSplitOptions.None);
+		Assert.Contains("tap CollectButton", screens[1]);
+		Assert.DoesNotContain("AutoCollectBuyButton", screens[1]);
+		Assert.Contains("tap AutoCollectBuyButton", screens[2]);
+	}
+
 	// A start and a quit print no exception and no error: the map's screens wait hidden until the services are up,
 	// so its event button finds the event service; at the quit the services gone are not looked up again.
 	[Fact]
