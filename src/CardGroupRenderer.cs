@@ -12,6 +12,11 @@ public class CardGroupRenderer : MonoBehaviour
 
     private readonly List<GameObject> _cards = new List<GameObject>();
 
+    /// <summary>
+    /// The rewards as the cards show them (after the fallback), each holding the quantity drawn for its card.
+    /// </summary>
+    public List<CrateItemDataBase> shownRewards { get; } = new List<CrateItemDataBase>();
+
     public void Render(IEnumerable<CrateItemDataBase> rewards, UserProgressData userProgressData = null, CrateItemFallbackGenerator fallbackGenerator = null)
     {
         Clear();
@@ -41,6 +46,7 @@ public class CardGroupRenderer : MonoBehaviour
             cardStack.transform.SetParent(container, false);
             cardStack.gameObject.SetActive(true);
             _cards.Add(cardStack.gameObject);
+            shownRewards.Add(shownReward);
         }
     }
 
@@ -55,6 +61,7 @@ public class CardGroupRenderer : MonoBehaviour
             }
         }
         _cards.Clear();
+        shownRewards.Clear();
     }
 
     private void OnDestroy()

@@ -319,7 +319,7 @@ public class EventController : MonoBehaviour
 					// Rewards are granted when the tier dialog closes, not when it opens.
 					System.Action<DialogBase> dialogClose = (dialogBase) =>
 					{
-						CollectLeaderboardRewards(worldPoints, results, tier);
+						CollectLeaderboardRewards(worldPoints, results, tier, dialog.shownRewards);
 					};
 
 					dialog.onClosed += dialogClose;
@@ -341,19 +341,18 @@ public class EventController : MonoBehaviour
 		}
 	}
 
-	private void CollectLeaderboardRewards(Vector2[] worldPoints, LeaderboardResults results, ActiveRewardTier tier)
+	private void CollectLeaderboardRewards(Vector2[] worldPoints, LeaderboardResults results, ActiveRewardTier tier, List<CrateItemDataBase> shownRewards)
 	{
 		var rewardDataList = new List<CrateItemDataBase>();
 		if (tier.rewardTier.hasReward)
 		{
 			var particleCounter = 0;
-			foreach (var tieredReward in tier.rewardTier.rewardTier)
+			foreach (var shownReward in shownRewards)
 			{
-				var rewardData = tieredReward.GetReward().GenerateReward();
-				// The fallback may replace the generated reward based on permanent progress.
-				rewardData = DataManager.instance.leaderboardConfigurationData.crateItemFallbackGenerator.GenerateFallback(rewardData,
-					UserData.current.permanentUserDataProgress);
-				var quantity = rewardData.GetRewardItemQuantity();
+				// Each reward as the tier dialog showed it (the fallback applied on permanent progress),
+				// credited the whole quantity its card showed (and reported).
+				var quantity = shownReward.generatedQuantity = Math.Floor(shownReward.generatedQuantity);
+				var rewardData = shownReward.GenerateReward();
 				rewardData.RewardPlayer(quantity, "Event Reward", UserData.current.eventSummaryState.eventID);
 				rewardDataList.Add(rewardData);
 				// Only the first worldPoints.Length rewards get particle effects. The remaining

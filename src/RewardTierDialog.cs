@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -11,6 +12,8 @@ public class RewardTierDialog : DialogBase
     [SerializeField] private CardGroupRenderer _cardGroupRenderer = default;
     [SerializeField] private Image _backgroundImage = default;
     
+    public List<CrateItemDataBase> shownRewards { get { return _cardGroupRenderer.shownRewards; } }
+
     public void Setup(RewardTier rewardTier, LeaderboardResults results)
     {
         // Quantities are generated before GetRewards is read, so the cards show them.

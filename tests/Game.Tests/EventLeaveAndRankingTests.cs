@@ -47,7 +47,8 @@ public class EventLeaveAndRankingTests : IDisposable
 		Assert.Contains("tap EventButtonContainer  \"Street Food Week\"", screens[3]);
 	}
 
-	// Another player's saved progress ranks first; at the event's end the player, second, collects the second tier's liquor.
+	// Another player's saved progress ranks first; at the event's end the player, second, collects the second tier's liquor:
+	// the whole amount its dialog shows.
 	[Fact]
 	public void AtTheEventsEndTheFinalRankingGrantsTheRewardOfThePlayersTier()
 	{
@@ -60,7 +61,7 @@ public class EventLeaveAndRankingTests : IDisposable
 			"tap RewardsButton", "wait 2", "screen", "tap ContinueButton", "wait 3"));
 		Assert.Contains("[over] RewardTierDialog", screens[1]);
 		Assert.Contains("\"Rank 2\"", screens[1]);
-		Assert.InRange(double.Parse(Regex.Match(File.ReadAllText(Path.Combine(_data, "localStore_progress.json")), "\"liquors\":([0-9.]+)").Groups[1].Value,
-			System.Globalization.CultureInfo.InvariantCulture), 5, 10);
+		Assert.Equal(Regex.Match(screens[1], "\"x([0-9]+)\"").Groups[1].Value + ".0",
+			Regex.Match(File.ReadAllText(Path.Combine(_data, "localStore_progress.json")), "\"liquors\":([0-9.]+)").Groups[1].Value);
 	}
 }
