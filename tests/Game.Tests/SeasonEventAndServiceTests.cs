@@ -740,6 +740,7 @@ public class SeasonEventAndServiceTests : IDisposable
 			Assert.Contains("[over] CreditDialog", screens[2]);
 			Assert.Contains("[over] SeasonalPromoDialog", screens[3]);
 			Assert.Contains("\"Weekend sale\"", screens[3]);
+			Assert.Contains("for only $2.99!\"", screens[3]);
 		}
 		finally
 		{
