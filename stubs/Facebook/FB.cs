@@ -3,6 +3,7 @@
 // a users file (FB.usersFile, in the server's folder), every other user who logged in on a device of that server;
 // Graph calls ("/me", "/me/friends", "/{id}") answer from that user. No request leaves the machine; results arrive
 // on a later frame, as from the SDK.
+// The device keeps the log-in in its data folder until log-out.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -135,12 +136,19 @@ namespace Facebook.Unity
 			{
 				hash = (hash ^ c) * 1099511628211UL;
 			}
-			return (hash % 1000000000000000UL).ToString("D15");
+			// 15 digits, never starting with 0, as a Facebook id (the game sends ids as JSON numbers)
+			return (hash % 900000000000000UL + 100000000000000UL).ToString();
 		}
+
+		static string LogInFile => Path.Combine(UnityEngine.Application.persistentDataPath, "FacebookLogIn.txt");
 
 		public static void Init(InitDelegate onInitComplete = null)
 		{
 			IsInitialized = true;
+			if (File.Exists(LogInFile))
+			{
+				AccessToken.CurrentAccessToken = new AccessToken(Guid.NewGuid().ToString("N"), LocalUser.id, File.ReadAllLines(LogInFile));
+			}
 			onInitComplete?.Invoke();
 		}
 
@@ -155,6 +163,7 @@ namespace Facebook.Unity
 			RequireInit();
 			List<string> granted = (permissions ?? Enumerable.Empty<string>()).Distinct().ToList();
 			AccessToken.CurrentAccessToken = new AccessToken(Guid.NewGuid().ToString("N"), LocalUser.id, granted);
+			File.WriteAllLines(LogInFile, granted);
 			JoinUsers(true);
 			var result = new Dictionary<string, object>
 			{
@@ -168,6 +177,7 @@ namespace Facebook.Unity
 		public static void LogOut()
 		{
 			AccessToken.CurrentAccessToken = null;
+			File.Delete(LogInFile);
 		}
 
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)

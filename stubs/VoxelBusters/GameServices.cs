@@ -1,6 +1,6 @@
 // Stand-in for VoxelBusters Native Plugins' game services (VoxelBusters.NativePlugins: GameServices, LocalUser,
 // Achievement): the device's game-centre account is a local player, signed in on request (the sign-in kept in the
-// device's data folder), whose achievement progress is kept in memory.
+// device's data folder), whose achievement progress the device keeps there too.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -64,7 +64,11 @@ namespace VoxelBusters.NativePlugins
 	{
 		const string NOT_AUTHENTICATED = "The local user is not authenticated.";
 
-		readonly Dictionary<string, Achievement> _achievements = new Dictionary<string, Achievement>();
+		readonly Dictionary<string, Achievement> _achievements = File.Exists(AchievementsFile)
+			? File.ReadAllLines(AchievementsFile).Select(line => line.Split(' ')).ToDictionary(p => p[0], p => new Achievement(p[0], double.Parse(p[1])))
+			: new Dictionary<string, Achievement>();
+
+		static string AchievementsFile => Path.Combine(UnityEngine.Application.persistentDataPath, "GameServicesAchievements.txt");
 
 		public LocalUser LocalUser { get; } = new LocalUser();
 
@@ -84,6 +88,7 @@ namespace VoxelBusters.NativePlugins
 			{
 				_achievements.Add(globalID, new Achievement(globalID, progress));
 			}
+			File.WriteAllLines(AchievementsFile, _achievements.Values.Select(a => a.GlobalIdentifier + " " + a.PercentageCompleted));
 			Console.WriteLine("[device] achievement " + globalID + ": " + _achievements[globalID].PercentageCompleted + "%");
 			onCompletion?.Invoke(true, null);
 		}

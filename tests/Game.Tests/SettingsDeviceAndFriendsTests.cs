@@ -32,21 +32,24 @@ public class SettingsDeviceAndFriendsTests : IDisposable
 		Assert.Contains("[over] SettingsDialog", Last(played));
 	}
 
-	// Device B signs in with A's game-services account, keeps A's save and restarts into it; its next start, still
-	// signed in, neither links nor resets again.
+	// Device B signs in with A's game-services account, keeps A's save and restarts into it, and is awarded the season's
+	// achievement; its next start, still signed in, neither links nor resets nor reports the achievement again.
 	[Fact]
 	public void ASecondDeviceLoadsTheLinkedSaveOnceAndKeepsIt()
 	{
 		ScreensAndPlotPointTests.PlayHostOn(_a, "tap SettingsButton", "wait 1", "tap AndroidGameServicesButton", "wait 2");
 		string linked = PlayOnServerOf(_a, _b, "wait 10", "tap SettingsButton", "wait 1", "tap AndroidGameServicesButton", "wait 2",
-			"tap RemoteButton", "wait 2", "tap LinkDeviceSuccessDialog/OkButton", "wait 5");
+			"tap RemoteButton", "wait 2", "tap LinkDeviceSuccessDialog/OkButton", "wait 12");
 		Assert.Contains("\"loadedFrom\":\"GAME_SERVICE\",\"dataSource\":\"REMOTE\"", linked);
+		Assert.Contains("[device] achievement season1: 100%", linked);
 		string next = PlayOnServerOf(_a, _b, "wait 12", "screen");
 		Assert.DoesNotContain("LinkDeviceSuccessDialog", next);
+		Assert.DoesNotContain("[device] achievement", next);
 		Assert.Contains("\"user\":{\"uid\":1,", next);
 	}
 
-	// Two devices logged in to Facebook on one server: the second finds the first among its friends.
+	// Two devices logged in to Facebook on one server: the second finds the first among its friends; the first, started
+	// again, is still logged in.
 	[Fact]
 	public void DevicesLoggedInToFacebookOnOneServerAreFriends()
 	{
@@ -56,5 +59,6 @@ public class SettingsDeviceAndFriendsTests : IDisposable
 		string friends = Last(PlayOnServerOf(_a, _b, logIn));
 		Assert.Contains("[over] FacebookFriendsDialog", friends);
 		Assert.Contains("(" + Path.GetFileName(_a) + ")", friends);
+		Assert.Contains("tap FacebookLogoutButton", Last(ScreensAndPlotPointTests.PlayHostOn(_a, "tap SettingsButton", "wait 1", "screen")));
 	}
 }
