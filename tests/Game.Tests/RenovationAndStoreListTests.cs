@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
@@ -56,6 +58,26 @@ public class RenovationAndStoreListTests
 		for (int visit = 1; visit <= 2; visit++)
 			foreach (string card in new[] { "TrunkCard(Clone) #3", "StoreCharacterCard(Clone) #3", "PurchasableHashCoinCard(Clone) #3", "TimeSkipCard(Clone) #2" })
 				Assert.Contains(card, screens[visit]);
+	}
+
+	// The first goal's plot point sends the player to the store's free crate; once it is closed, its notification popup
+	// asks, and its yes leaves the device the free crate's notification at its next opening. The starter pack, opened
+	// from the HUD, leaves its reminder and last chance.
+	[Fact]
+	public void FirstGoalLeadsToTheFreeCrateWhosePopupSchedulesItsNotification()
+	{
+		var claim = new List<string> { "wait 1", "tap EasyGoal/ClaimButton", "wait 2", "tap GoalClaimedDialog/ClaimButton", "wait 2", "tap Crowbar", "wait 1" };
+		for (int i = 0; i < 9; i++) claim.AddRange(new[] { "tap TapArea", "wait 1" });
+		claim.AddRange(new[] { "tap TextPanel", "wait 1", "tap CloseButton", "wait 1", "tap TextPanel", "wait 1", "tap StoreScreenButton", "wait 2",
+			"tap TimerTrunkCard(Clone)", "wait 1", "tap Crowbar", "wait 1" });
+		for (int i = 0; i < 6; i++) claim.AddRange(new[] { "tap TapArea", "wait 1" });
+		claim.AddRange(new[] { "screen", "tap YesButton", "wait 6", "tap CloseButton", "wait 1", "tap PromoAttract/Container", "wait 1" });
+		string[] screens = PlayWithGift(Gift, claim.ToArray());
+		Assert.Contains("[over] NotificationPermissionsDialog\n  \"Notifications\"\n  \"Want a note when your next free crate is ready?\"", screens[1].Replace("\r", ""));
+		TimeSpan at = TimeSpan.Parse(Regex.Match(screens[1], @"\[device\] notification TimerTrunk at ([0-9]+:[0-9]+:[0-9]+)").Groups[1].Value);
+		Assert.InRange(((at - DateTime.Now.AddHours(4).TimeOfDay).TotalMinutes + 36 * 60) % (24 * 60) - 12 * 60, -5, 5);
+		Assert.Contains("[device] notification PromoReminder at ", screens[1]);
+		Assert.Contains("[device] notification PromoLastChance at ", screens[1]);
 	}
 
 	// Lenny's unlock by the operator's gift of his shards plays his reveal to its end: the map's buttons come back, and the

@@ -19,13 +19,20 @@ namespace SoltaVex.RalleTo.Features.PlotPoints.Actions.Overlay
 
         public override IEnumerator Perform(IPlotPointDelegate plotPoint)
         {
-            // Taps are blocked and restored in the same frame, and complete is already true before
-            // the wait. WaitUntil therefore returns on its first check.
+            // Taps are blocked while the permission dialog asks; its yes schedules the named
+            // notification at the time its configuration gives. The step ends when it closes.
             plotPoint.ignoreTaps = true;
             bool complete = false;
 
-            plotPoint.ignoreTaps = false;
-            complete = true;
+            ScreenManager.instance.ShowDialogAsync<NotificationPermissionsDialog>(DialogConstants.NOTIFICATION_PERMISSIONS_DIALOG, true, false, dialog =>
+            {
+                dialog.Initialize(_text.GetLocalized(), _notificationName, DataManager.instance.notificationConfigurationData.GetNotificationTimeFunc(_notificationName));
+                dialog.onClosed += closedDialog =>
+                {
+                    plotPoint.ignoreTaps = false;
+                    complete = true;
+                };
+            });
 
             yield return new WaitUntil(() => complete);
         }
