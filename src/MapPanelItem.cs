@@ -165,6 +165,7 @@ public class MapPanelItem : MonoBehaviour, ICameraCrewParent
     private MapPanelBusinessUpgradeController _displayController;
 
     private bool _inSparkleSequence;
+    private bool _inPlotPoint;
 
     private bool _updateDisplayAtEndOfFrame;
     private bool _showCustomerEffectOnUpdateDisplay;
@@ -443,6 +444,13 @@ public class MapPanelItem : MonoBehaviour, ICameraCrewParent
         // Refreshed every frame, because breakpoint progress is read from the business rather than
         // pushed by an event.
         _levelProgressBar.progress = _business.NextBreakpointProgressRatio();
+
+        // The end of a plot point redraws the tile, so the automation it hid comes back.
+        bool inPlotPoint = PlotPointDialog.activePlotPointCount > 0;
+        if (_inPlotPoint && !inPlotPoint) {
+            UpdateDisplay(false);
+        }
+        _inPlotPoint = inPlotPoint;
 
         // While any plot point is active, the collect button is hidden unless it is the button the
         // plot point points at. Otherwise it is only ever switched on here, and only when

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 /// <summary>
@@ -12,7 +13,8 @@ public class RenovationAndStoreListTests
 	const string Gift = "{\"cash\":1000000,\"liquor\":50,\"card\":{\"card\":\"diner\",\"amount\":10}}";
 	const string Renovate = "tap Canvas/ScreenManager/BusinessUpgradeScreen/Scroller/Content/ActiveBusinessList/BusinessUpgradePanelItem(Clone)/Renovate/Button #2";
 
-	// The first start played to the Corner Shop's first collect (the end of its intro), then a start after it with the operator's gift: what the commands show.
+	// The first start played to the Corner Shop's first collect (the end of its intro), then a start after it with the operator's gift, taken
+	// once the costume tutorial is played: what the commands show.
 	static string[] PlayWithGift(string gift, params string[] commands)
 	{
 		string data = Path.Combine(Path.GetTempPath(), "t-renovation-" + Guid.NewGuid().ToString("N"));
@@ -24,10 +26,8 @@ public class RenovationAndStoreListTests
 				"wait 10", "tap CollectButton", "wait 2");
 			File.WriteAllText(Path.Combine(data, "Operator.json"), "{\"credits\":{\"1\":{\"gift1\":{\"message\":\"Gift\",\"creditItems\":"
 				+ gift + "}}}}");
-			string[] commandsAfterGift = new string[commands.Length + 2];
-			commandsAfterGift[0] = "wait 2";
-			commandsAfterGift[1] = "tap OkButtonHolder";
-			commands.CopyTo(commandsAfterGift, 2);
+			string[] commandsAfterGift = new[] { "wait 2" }.Concat(ScreensAndPlotPointTests.CostumeTutorial).Concat(new[] { "tap OkButtonHolder" })
+				.Concat(commands).ToArray();
 			return ScreensAndPlotPointTests.PlayHostOn(data, commandsAfterGift).Split(new[] { "> screen" }, StringSplitOptions.None);
 		}
 		finally

@@ -573,6 +573,12 @@ public class ScreensAndPlotPointTests : IDisposable
 		}
 	}
 
+	// The costume tutorial that the start after the first plays, to its end: its text, the characters' button, Julian's card, his
+	// suit's card, its last text, then back to the map.
+	internal static readonly string[] CostumeTutorial = { "tap TextPanel", "tap CharacterScreenButton", "wait 1",
+		"tap Canvas/ScreenManager/CharacterScreen/Scroller/Content/CharacterList/CharacterCard(Clone) #1", "wait 1", "tap CostumeCard_PagedElement1",
+		"tap TextPanel", "tap UpgradeCharacterCardDialog/CloseButton", "tap CloseButton", "wait 1" };
+
 	// While the season's tutorial waits on the Corner Shop's first collect, the shop's automation is not offered (an
 	// automated shop never shows its collect, so the tutorial would wait for good); after the collect it is.
 	[Fact]

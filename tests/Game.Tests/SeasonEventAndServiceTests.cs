@@ -718,9 +718,11 @@ public class SeasonEventAndServiceTests : IDisposable
 
 	// The operator's news, credit and promo as a player meets them on the start after the first (played through the
 	// season's tutorial, to the shop's first collect): the forced news
-	// (waited for inside the start-up sequence), then the credit queued behind it, then the HUD's promo.
+	// (waited for inside the start-up sequence), then the costume tutorial (the first season is its season), then the credit
+	// queued behind it, then the HUD's promo. The tutorial hands Julian his suit, its finger leads to the suit's card in his
+	// dialog, whose tap ends it, and the map's buttons come back.
 	[Fact]
-	public void OperatorsForcedNewsThenCreditThenPromoShowOnTheNextStart()
+	public void OperatorsForcedNewsThenTheCostumeTutorialThenCreditThenPromoShowOnTheNextStart()
 	{
 		string data = Path.Combine(Path.GetTempPath(), "t-operator-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(data);
@@ -734,13 +736,18 @@ public class SeasonEventAndServiceTests : IDisposable
 				"tap Canvas/ScreenManager/MapScreen/MapScroller/MapContainer/BusinessList/MapPanelItemRight(Clone)/BuyButton #2", "wait 1.5",
 				"tap ContinueButton", "wait 10", "tap CollectButton", "wait 2");
 			File.WriteAllText(Path.Combine(data, "Operator.json"), "{" + news + ",\"credits\":{\"1\":{\"sorry1\":{\"message\":\"Sorry\",\"creditItems\":{\"hashCoins\":50}}}}}");
-			string[] screens = ScreensAndPlotPointTests.PlayHostOn(data, "wait 1", "screen", "tap CloseButton", "wait 1", "screen",
+			string[] screens = ScreensAndPlotPointTests.PlayHostOn(data, "wait 1", "screen", "tap CloseButton", "wait 1", "screen", "tap TextPanel",
+				"tap CharacterScreenButton", "wait 1", "tap Canvas/ScreenManager/CharacterScreen/Scroller/Content/CharacterList/CharacterCard(Clone) #1", "wait 1",
+				"screen", "tap CostumeCard_PagedElement1", "tap TextPanel", "tap UpgradeCharacterCardDialog/CloseButton", "tap CloseButton", "wait 1", "screen",
 				"tap OkButtonHolder", "wait 1", "tap Container", "wait 1", "screen").Split(new[] { "> screen" }, StringSplitOptions.None);
 			Assert.Contains("[over] NewsDialog\n  \"Street food week\"", screens[1]);
-			Assert.Contains("[over] CreditDialog", screens[2]);
-			Assert.Contains("[over] SeasonalPromoDialog", screens[3]);
-			Assert.Contains("\"Weekend sale\"", screens[3]);
-			Assert.Contains("for only $2.99!\"", screens[3]);
+			Assert.Contains("tap TextPanel  \"Julian\"  \"A new suit! Let's go and try it on.\"", screens[2]);
+			Assert.Contains("tap CostumeCard_PagedElement1  \"SHARP SUIT\"  \"Common\"  \"1\"  \"0/2\"  (finger)", screens[3]);
+			Assert.Contains("[over] CreditDialog", screens[4]);
+			Assert.Contains("tap AutoCollectBuyButton", screens[4]);
+			Assert.Contains("[over] SeasonalPromoDialog", screens[5]);
+			Assert.Contains("\"Weekend sale\"", screens[5]);
+			Assert.Contains("for only $2.99!\"", screens[5]);
 		}
 		finally
 		{
