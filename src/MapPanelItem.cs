@@ -445,9 +445,9 @@ public class MapPanelItem : MonoBehaviour, ICameraCrewParent
         // pushed by an event.
         _levelProgressBar.progress = _business.NextBreakpointProgressRatio();
 
-        // The end of a plot point redraws the tile, so the automation it hid comes back.
+        // The start and the end of a plot point redraw the tile, so the automation hides during it.
         bool inPlotPoint = PlotPointDialog.activePlotPointCount > 0;
-        if (_inPlotPoint && !inPlotPoint) {
+        if (_inPlotPoint != inPlotPoint) {
             UpdateDisplay(false);
         }
         _inPlotPoint = inPlotPoint;

@@ -370,6 +370,15 @@ public class NewsService : ServiceBase
 		/// </summary>
 		public void StartRequest(Action onComplete)
 		{
+			// a second request completes at once and leaves the active one and its callback alone
+			if (_coroutine != null)
+			{
+				if (onComplete != null)
+				{
+					onComplete();
+				}
+				return;
+			}
 			// save callback
 			_onComplete = onComplete;
 			if (_canMakeRequest)

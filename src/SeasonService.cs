@@ -429,7 +429,7 @@ public class SeasonService : ServiceBase, IResettable
     }
 
     /// <summary>
-    /// Once the main game reaches the shards season, grants the tutorial shards and plays the
+    /// Once the main game reaches the shards season, grants the tutorial shards once and plays the
     /// shards tutorial. onSequenceEnd runs when it is over, or at once when it does not run.
     /// </summary>
     public void TryRunShardsFTUE(Action onSequenceEnd)
@@ -450,10 +450,11 @@ public class SeasonService : ServiceBase, IResettable
         {
             shardReward.RewardPlayer(shardReward.GetRewardItemQuantity(), "FTUE", "Shards FTUE");
         }
+        // Marked seen with its grant, so a quit during its texts does not grant the shards again.
+        UserData.current.hasSeenShardsFTUE = true;
 
         PlotPointDialog.ShowOverlaySequence(configuration.shardsFTUEData, null, () =>
         {
-            UserData.current.hasSeenShardsFTUE = true;
             onSequenceEnd();
         }, true);
     }

@@ -59,24 +59,30 @@ public class EventLeaveAndRankingTests : IDisposable
 	}
 
 	// Another player's saved progress ranks first; at the event's end the player, second, collects the second tier's liquor:
-	// the whole amount its dialog shows. That start, the one after the costume tutorial's, plays the shards tutorial first
+	// the whole amount its dialog shows. That player is also a Facebook friend of the player, who logged in: the final
+	// results' Friends tab lists him with his score. That start, the one after the costume tutorial's, plays the shards tutorial first
 	// (the second season is its season), not the costume's again: Lenny's shards are credited, and his card counts them.
 	[Fact]
 	public void AfterTheShardsTutorialTheEventsFinalRankingGrantsTheRewardOfThePlayersTier()
 	{
-		SecondStart("tap EventButtonContainer", "wait 1", "tap OkButton", "wait 5");
+		File.WriteAllText(Path.Combine(_data, "Facebook.json"), "{\"123456789012345\":\"Other\"}");
+		SecondStart("tap FacebookConnectButton", "wait 1", "tap FacebookPromptDialog/Button", "wait 1", "tap YesButton", "wait 2", "tap CloseButton", "wait 1",
+			"tap EventButtonContainer", "wait 1", "tap OkButton", "wait 5");
 		string saves = Path.Combine(_data, "Backend.json");
 		File.WriteAllText(saves, File.ReadAllText(saves).Replace("\"players\":{", "\"players\":{\"android/other-device\":{\"uid\":99,\"savedAt\":1,\"gameService\":\"\","
-			+ "\"data\":{\"user\":\"{\\\"user\\\":{\\\"userData\\\":{\\\"eventSummaryState\\\":{\\\"eventID\\\":\\\"streetfood1\\\",\\\"progress\\\":900.0}}}}\"}},"));
+			+ "\"data\":{\"user\":\"{\\\"user\\\":{\\\"userData\\\":{\\\"eventSummaryState\\\":{\\\"~type\\\":\\\"EventSummaryState, Game\\\",\\\"~guid\\\":\\\"other\\\","
+			+ "\\\"eventID\\\":\\\"streetfood1\\\",\\\"progress\\\":900.0},"
+			+ "\\\"facebookConnectState\\\":{\\\"facebookAppId\\\":\\\"123456789012345\\\"}}}}\"}},"));
 		Operator("\"startDate\":-1440,\"expireDate\":-1");
 		string[] screens = Screens(ScreensAndPlotPointTests.PlayHostOn(_data, "wait 3", "screen", "tap TextPanel", "tap CharacterScreenButton", "wait 1", "screen",
 			"tap TextPanel", "tap CloseButton", "wait 1", "tap EventButtonContainer", "wait 2", "tap EventCompleteDialog/CollectButton", "wait 3",
-			"tap RewardsButton", "wait 2", "screen", "tap ContinueButton", "wait 3"));
+			"tap FriendsTab", "wait 2", "screen", "tap RewardsButton", "wait 2", "screen", "tap ContinueButton", "wait 3"));
 		Assert.Contains("tap TextPanel  \"Julian\"  \"Lenny's shards!", screens[1]);
 		Assert.InRange(int.Parse(Regex.Match(screens[2], "\"LENNY\"  \"([0-9]+)/10\"").Groups[1].Value), 5, 10);
-		Assert.Contains("[over] RewardTierDialog", screens[3]);
-		Assert.Contains("\"Rank 2\"", screens[3]);
-		Assert.Equal(Regex.Match(screens[3], "\"x([0-9]+)\"").Groups[1].Value + ".0",
+		Assert.Contains("\"#1\"\n  \"Other\"\n  \"900\"", screens[3].Replace("\r", ""));
+		Assert.Contains("[over] RewardTierDialog", screens[4]);
+		Assert.Contains("\"Rank 2\"", screens[4]);
+		Assert.Equal(Regex.Match(screens[4], "\"x([0-9]+)\"").Groups[1].Value + ".0",
 			Regex.Match(File.ReadAllText(Path.Combine(_data, "localStore_progress.json")), "\"liquors\":([0-9.]+)").Groups[1].Value);
 	}
 }

@@ -580,17 +580,31 @@ public class ScreensAndPlotPointTests : IDisposable
 		"tap TextPanel", "tap UpgradeCharacterCardDialog/CloseButton", "tap CloseButton", "wait 1" };
 
 	// While the season's tutorial waits on the Corner Shop's first collect, the shop's automation is not offered (an
-	// automated shop never shows its collect, so the tutorial would wait for good); after the collect it is.
+	// automated shop never shows its collect, so the tutorial would wait for good); after the collect it is. A player who
+	// quits before the collect replays the tutorial at the next start, with the shop built before it: no automation either.
 	[Fact]
 	public void ScreensAndPlotPointShopsAutomationWaitsForTheTutorialsCollect()
 	{
-		string[] screens = PlayHost("tap NextButton", "wait 1.5", "tap NextButton", "wait 2", "tap AcceptButton", "wait 1.5", "tap GoButton",
-			"wait 1", "tap TextPanel", "tap TextPanel", "wait 1", "tap TextPanel", "wait 1",
-			"tap Canvas/ScreenManager/MapScreen/MapScroller/MapContainer/BusinessList/MapPanelItemRight(Clone)/BuyButton #2", "wait 1.5",
-			"tap ContinueButton", "wait 2", "screen", "tap CollectButton", "wait 2", "screen").Split(new[] { "> screen" }, StringSplitOptions.None);
-		Assert.Contains("tap CollectButton", screens[1]);
-		Assert.DoesNotContain("AutoCollectBuyButton", screens[1]);
-		Assert.Contains("tap AutoCollectBuyButton", screens[2]);
+		string data = Path.Combine(Path.GetTempPath(), "t-trap-" + Guid.NewGuid().ToString("N"));
+		string[] intro = { "tap NextButton", "wait 1.5", "tap NextButton", "wait 2", "tap AcceptButton", "wait 1.5", "tap GoButton",
+			"wait 1", "tap TextPanel", "tap TextPanel", "wait 1", "tap TextPanel", "wait 1" };
+		try
+		{
+			string first = PlayHostOn(data, intro.Concat(new[] {
+				"tap Canvas/ScreenManager/MapScreen/MapScroller/MapContainer/BusinessList/MapPanelItemRight(Clone)/BuyButton #2", "wait 1.5",
+				"tap ContinueButton", "wait 2", "screen" }).ToArray());
+			string[] screens = PlayHostOn(data, intro.Concat(new[] { "screen", "tap CollectButton", "wait 2", "screen" }).ToArray())
+				.Split(new[] { "> screen" }, StringSplitOptions.None);
+			Assert.Contains("tap CollectButton", first);
+			Assert.DoesNotContain("AutoCollectBuyButton", first);
+			Assert.Contains("tap CollectButton", screens[1]);
+			Assert.DoesNotContain("AutoCollectBuyButton", screens[1]);
+			Assert.Contains("tap AutoCollectBuyButton", screens[2]);
+		}
+		finally
+		{
+			Directory.Delete(data, true);
+		}
 	}
 
 	// A start and a quit print no exception and no error: the map's screens wait hidden until the services are up,

@@ -419,7 +419,7 @@ public class SeasonEventAndServiceTests : IDisposable
 	}
 
 	[Fact]
-	public void TheShippedSeasonalPromoTurnsNewOnceTheFirstGoalIsDone()
+	public void TheShippedSeasonalPromoTurnsNewOnceTheFirstGoalIsDoneThoughTheOperatorsPromoWasClosed()
 	{
 		AssetBundle data = Shipped("data");
 		DataManager.instance.Set("allPermanentSeasonsData", data.LoadAsset<SeasonDataSortedList>("SeasonDataList.asset").SeasonData.ToArray());
@@ -430,6 +430,8 @@ public class SeasonEventAndServiceTests : IDisposable
 		PromoService promos = Scene<PromoService>();
 		var promo = (SeasonalPromoData)data.LoadAsset<PromoData>("StarterPackPromo.asset");
 		Assert.False(promo.IsCriteriaMet(UserData.current.currentUserDataProgress, SeasonService.instance.currentSeasonData));
+		// The operator's promo 0 closed for good, as its dialog dismisses it, leaves the season's own promo as it was.
+		promos.DismissPromo(data.LoadAsset<GlobalPromoConfigurationData>("GlobalPromoConfigurationData.asset").GetPromoData(0));
 
 		UserData.current.easyGoalState.CompleteGoalIndex(0);
 		promos.Refresh();
@@ -717,16 +719,16 @@ public class SeasonEventAndServiceTests : IDisposable
 	}
 
 	// The operator's news, credit and promo as a player meets them on the start after the first (played through the
-	// season's tutorial, to the shop's first collect): the forced news
+	// season's tutorial, to the shop's first collect): the forced news, read and closed
 	// (waited for inside the start-up sequence), then the costume tutorial (the first season is its season), then the credit
-	// queued behind it, then the HUD's promo. The tutorial hands Julian his suit, its finger leads to the suit's card in his
+	// of Lenny's shards queued behind it, then the HUD's promo. The tutorial hands Julian his suit, its finger leads to the suit's card in his
 	// dialog, whose tap ends it, and the map's buttons come back.
 	[Fact]
 	public void OperatorsForcedNewsThenTheCostumeTutorialThenCreditThenPromoShowOnTheNextStart()
 	{
 		string data = Path.Combine(Path.GetTempPath(), "t-operator-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(data);
-		string news = "\"news\":[{\"newsId\":1,\"forceView\":true,\"imageUrl\":\"\",\"body\":\"Street food week\",\"urlText\":\"\",\"url\":\"\"}],"
+		string news = "\"news\":[{\"newsId\":1,\"forceView\":true,\"imageUrl\":\"\",\"body\":\"Street food week\",\"urlText\":\"Read more\",\"url\":\"http://www.studio.example/news\"}],"
 			+ "\"globalPromo\":{\"main\":{\"title\":\"Weekend sale\",\"promoId\":0,\"dateStart\":-60,\"dateEnd\":2880}}";
 		try
 		{
@@ -735,8 +737,8 @@ public class SeasonEventAndServiceTests : IDisposable
 				"wait 1.5", "tap GoButton", "wait 1", "tap TextPanel", "tap TextPanel", "wait 1", "tap TextPanel", "wait 1",
 				"tap Canvas/ScreenManager/MapScreen/MapScroller/MapContainer/BusinessList/MapPanelItemRight(Clone)/BuyButton #2", "wait 1.5",
 				"tap ContinueButton", "wait 10", "tap CollectButton", "wait 2");
-			File.WriteAllText(Path.Combine(data, "Operator.json"), "{" + news + ",\"credits\":{\"1\":{\"sorry1\":{\"message\":\"Sorry\",\"creditItems\":{\"hashCoins\":50}}}}}");
-			string[] screens = ScreensAndPlotPointTests.PlayHostOn(data, "wait 1", "screen", "tap CloseButton", "wait 1", "screen", "tap TextPanel",
+			File.WriteAllText(Path.Combine(data, "Operator.json"), "{" + news + ",\"credits\":{\"1\":{\"sorry1\":{\"message\":\"Sorry\",\"creditItems\":{\"shard\":{\"shard\":\"lennyshards\",\"amount\":7}}}}}}");
+			string[] screens = ScreensAndPlotPointTests.PlayHostOn(data, "wait 1", "screen", "tap UrlButton", "wait 1", "tap CloseButton", "wait 1", "screen", "tap TextPanel",
 				"tap CharacterScreenButton", "wait 1", "tap Canvas/ScreenManager/CharacterScreen/Scroller/Content/CharacterList/CharacterCard(Clone) #1", "wait 1",
 				"screen", "tap CostumeCard_PagedElement1", "tap TextPanel", "tap UpgradeCharacterCardDialog/CloseButton", "tap CloseButton", "wait 1", "screen",
 				"tap OkButtonHolder", "wait 1", "tap Container", "wait 1", "screen").Split(new[] { "> screen" }, StringSplitOptions.None);
@@ -744,6 +746,7 @@ public class SeasonEventAndServiceTests : IDisposable
 			Assert.Contains("tap TextPanel  \"Julian\"  \"A new suit! Let's go and try it on.\"", screens[2]);
 			Assert.Contains("tap CostumeCard_PagedElement1  \"SHARP SUIT\"  \"Common\"  \"1\"  \"0/2\"  (finger)", screens[3]);
 			Assert.Contains("[over] CreditDialog", screens[4]);
+			Assert.Contains("\"7 Lenny Shards\"", screens[4]);
 			Assert.Contains("tap AutoCollectBuyButton", screens[4]);
 			Assert.Contains("[over] SeasonalPromoDialog", screens[5]);
 			Assert.Contains("\"Weekend sale\"", screens[5]);
