@@ -794,9 +794,13 @@ public class ScreenManager : MonoBehaviour
                 {
                     // Drawn once and whole, so the card and the trunkOpened report show what was given.
                     item.generatedQuantity = Math.Floor(item.GetRewardItemQuantity());
+                    item.RewardPlayer(item.generatedQuantity, source, subsource, itemType, itemName, 0);
                     // The liquor crate's liquor also gets the friends' bonus that its card shows beside it.
-                    bool friendsBonus = item is LiquorsCrateItemData && CrateData.IsLaheysLiquorCrate(crateData);
-                    item.RewardPlayer(item.generatedQuantity + (friendsBonus ? DataManager.instance.facebookFriendsConfigurationData.liquorBonus : 0), source, subsource, itemType, itemName, 0);
+                    int friendsBonus = item is LiquorsCrateItemData && CrateData.IsLaheysLiquorCrate(crateData) ? DataManager.instance.facebookFriendsConfigurationData.liquorBonus : 0;
+                    if (friendsBonus > 0)
+                    {
+                        item.RewardPlayer(friendsBonus, source, subsource, itemType, itemName, 0);
+                    }
                 }
             }
 
