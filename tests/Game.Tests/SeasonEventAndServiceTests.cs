@@ -1001,7 +1001,8 @@ public class SeasonEventAndServiceTests : IDisposable
 		{
 			if (clock.Elapsed > limit) return false;
 			PlayerLoop.Tick();
-			System.Threading.Thread.Sleep(2);
+			// a frame's time, so the game's request timeouts count real time, as on a device
+			System.Threading.Thread.Sleep((int)(PlayerLoop.frameTime * 1000));
 		}
 		return true;
 	}
