@@ -62,8 +62,10 @@ public class SettingsDeviceAndFriendsTests : IDisposable
 		string friends = played.Split(new[] { "> screen" }, StringSplitOptions.None)[1];
 		Assert.Contains("[over] FacebookFriendsDialog", friends);
 		Assert.Contains("(" + Path.GetFileName(_a) + ")", friends);
-		int liquor = int.Parse(Regex.Match(played, "\"x([0-9]+)<#00000000> \\+1</color>\"").Groups[1].Value);
-		Assert.Contains("\"liquors\":" + (liquor + 1) + ".0", File.ReadAllText(Path.Combine(_b, "localStore_progress.json")));
+		// The crate draws two of its seven items; when the liquor is one, its card shows the bonus the save gained.
+		Match liquor = Regex.Match(played, "\"x([0-9]+)<#00000000> \\+1</color>\"");
+		if (liquor.Success)
+			Assert.Contains("\"liquors\":" + (int.Parse(liquor.Groups[1].Value) + 1) + ".0", File.ReadAllText(Path.Combine(_b, "localStore_progress.json")));
 		Assert.Contains("tap FacebookLogoutButton", Last(ScreensAndPlotPointTests.PlayHostOn(_a, "tap SettingsButton", "wait 1", "screen")));
 	}
 }
