@@ -362,6 +362,22 @@ public class SeasonEventAndServiceTests : IDisposable
 		Assert.Equal(7, UserData.current.liquors);
 	}
 
+	// The store's liquor crate (the timer crate) credits its liquor with the friends' bonus its card shows: one friend, one more.
+	[Fact]
+	public void TheLiquorCrateCreditsItsLiquorWithTheFriendsBonus()
+	{
+		DataManager.instance.Set("facebookFriendsConfigurationData", Shipped("data").LoadAsset<FacebookFriendsConfigurationData>("FacebookFriendsSettings.asset"));
+		DataManager.instance.Set("audioConfigurationData", Asset<AudioConfigurationData>());
+		Scene<EconomyService>();
+		DialogPrefab<CrateDialog>("CrateDialog");
+		CrateCardRevealArt();
+		UserData.current.facebookConnectState.friendsCount = 1;
+
+		ScreenManager.instance.RewardAndShowCrateDialog(WeightedLiquorCrate().Set("_crateType", CrateType.Timer), "Store", "Timer", "Crate Reward");
+		Assert.True(PlayerLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<CrateDialog>() != null, 10));
+		Assert.Equal(8, UserData.current.liquors);
+	}
+
 	[Fact]
 	public void TheShippedFirstSeasonEndsIntoTheSecondWithItsCashAndGoals()
 	{

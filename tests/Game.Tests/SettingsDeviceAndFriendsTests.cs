@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
@@ -49,23 +48,17 @@ public class SettingsDeviceAndFriendsTests : IDisposable
 		Assert.Contains("\"user\":{\"uid\":1,", next);
 	}
 
-	// Two devices logged in to Facebook on one server: the second finds the first among its friends, and its store's free
-	// crate gives the liquor its card shows with the friend's bonus; the first, started again, is still logged in.
+	// Two devices logged in to Facebook on one server: the second finds the first among its friends; the first, started
+	// again, is still logged in.
 	[Fact]
 	public void DevicesLoggedInToFacebookOnOneServerAreFriends()
 	{
 		string[] logIn = { "tap FacebookConnectButton", "wait 1", "tap FacebookPromptDialog/Button", "wait 1", "tap YesButton", "wait 2", "screen" };
 		// A's save, with its Facebook id, reaches the server by the game's periodic save (every 10 s), not by the race at its quit.
 		ScreensAndPlotPointTests.PlayHostOn(_a, logIn.Concat(new[] { "wait 10" }).ToArray());
-		string[] crate = { "tap CloseButton", "wait 1", "tap StoreScreenButton", "wait 2", "tap TimerTrunkCard(Clone)", "wait 1", "tap Crowbar", "wait 1" };
-		string played = PlayOnServerOf(_a, _b, logIn.Concat(crate).Concat(Enumerable.Repeat(new[] { "tap TapArea", "wait 1", "screen" }, 6).SelectMany(c => c)).ToArray());
-		string friends = played.Split(new[] { "> screen" }, StringSplitOptions.None)[1];
+		string friends = Last(PlayOnServerOf(_a, _b, logIn));
 		Assert.Contains("[over] FacebookFriendsDialog", friends);
 		Assert.Contains("(" + Path.GetFileName(_a) + ")", friends);
-		// The crate draws two of its seven items; when the liquor is one, its card shows the bonus the save gained.
-		Match liquor = Regex.Match(played, "\"x([0-9]+)<#00000000> \\+1</color>\"");
-		if (liquor.Success)
-			Assert.Contains("\"liquors\":" + (int.Parse(liquor.Groups[1].Value) + 1) + ".0", File.ReadAllText(Path.Combine(_b, "localStore_progress.json")));
 		Assert.Contains("tap FacebookLogoutButton", Last(ScreensAndPlotPointTests.PlayHostOn(_a, "tap SettingsButton", "wait 1", "screen")));
 	}
 }
