@@ -453,10 +453,7 @@ public class SeasonService : ServiceBase, IResettable
         // Marked seen with its grant, so a quit during its texts does not grant the shards again.
         UserData.current.hasSeenShardsFTUE = true;
 
-        PlotPointDialog.ShowOverlaySequence(configuration.shardsFTUEData, null, () =>
-        {
-            onSequenceEnd();
-        }, true);
+        PlotPointDialog.ShowOverlaySequence(configuration.shardsFTUEData, null, onSequenceEnd, true);
     }
 
     #endregion
