@@ -107,10 +107,15 @@ public abstract class AbstractLeaderboard<T, K, J, I> : MonoBehaviour, ILeaderbo
 
     private void HandleLeaderboardPlayersLoaded(LeaderboardResults results)
     {
+        HandleLeaderboardPlayersLoaded(results, true);
+    }
+
+    private void HandleLeaderboardPlayersLoaded(LeaderboardResults results, bool enabled)
+    {
         // isLoaded is set and listeners notified even when the scroller cannot be set up.
         if (CanSetupLeaderboardScroller())
         {
-            DisplayEntries(results, true);
+            DisplayEntries(results, enabled);
         }
         _isLoaded = true;
 
@@ -173,7 +178,7 @@ public abstract class AbstractLeaderboard<T, K, J, I> : MonoBehaviour, ILeaderbo
         // Skips the player-provider step, but results go through the same handler. This means
         // isLoaded and onLoadComplete fire again.
         GetLeaderboardService().RequestLeaderboardEntries(
-            (K playerProvider, LeaderboardResults results) => { HandleLeaderboardPlayersLoaded(results); }, 
+            (K playerProvider, LeaderboardResults results) => { HandleLeaderboardPlayersLoaded(results, enabled); }, 
             HandleRequestLeaderboardPlayersError, _dateTargets);
     }
 
