@@ -114,6 +114,8 @@ public abstract class AbstractLeaderboardPanel : MonoBehaviour, IHideable, SRF.U
     private AbstractPlayer _player;
     [NonSerialized]
     private LeaderboardEntryRenderData _entryRenderData;
+    [NonSerialized]
+    private Type _panelType = Type.PlayerList;
 
     #endregion
 
@@ -177,7 +179,7 @@ public abstract class AbstractLeaderboardPanel : MonoBehaviour, IHideable, SRF.U
     }
 
     private void OnEventProgressChanged() {
-        RenderPlayer(_player);
+        RenderPlayer(_player, _panelType);
     }
 
     /// <summary>
@@ -202,8 +204,10 @@ public abstract class AbstractLeaderboardPanel : MonoBehaviour, IHideable, SRF.U
         }
 
         _entryRenderData = entryRenderData;
+        _panelType = panelType;
         _entryRenderData.entry.OnEventProgressChanged += OnEventProgressChanged;
 
+        _rankContainer.SetActive(true);
         int rank = entryRenderData.rank;
         // A rank of -1 hides the rank text.
         if (rank == -1) {
