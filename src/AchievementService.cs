@@ -164,8 +164,14 @@ public class AchievementService : ServiceBase, IResettable
         }
         else
         {
-            // The id stays at the head of the queue, and this callback sends no further report.
+            // The id is removed without being marked unlocked, so it can be queued again later; the
+            // next queued id, if any, is reported.
             Debug.LogWarningFormat("Received error trying to report achievement progress: {0}", error);
+
+            _pendingUnlocks.Dequeue();
+
+            if(_pendingUnlocks.Count > 0)
+                NPBinding.GameServices.ReportProgressWithGlobalID(_pendingUnlocks.Peek(), 100, this.OnAchievementProgressReported);
         }
     }
 
