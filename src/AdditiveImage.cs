@@ -23,8 +23,23 @@ public class AdditiveImage : Image
     {
         // Each rebuild makes a new material copy, so the additive color never touches the shared
         // material. The color goes to the shader's _AdditiveColor property.
+        DestroyModifiedMaterial();
         _modifiedMaterial = Instantiate(base.GetModifiedMaterial(baseMaterial));
         _modifiedMaterial.SetColor("_AdditiveColor", _additiveColor);
         return _modifiedMaterial;
+    }
+
+    protected override void OnDestroy()
+    {
+        DestroyModifiedMaterial();
+        base.OnDestroy();
+    }
+
+    private void DestroyModifiedMaterial()
+    {
+        if (_modifiedMaterial == null) { return; }
+        if (Application.isPlaying) { Destroy(_modifiedMaterial); }
+        else { DestroyImmediate(_modifiedMaterial); }
+        _modifiedMaterial = null;
     }
 }
