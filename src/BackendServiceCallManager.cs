@@ -948,15 +948,15 @@ public class BackendServiceCallManager : IResettable
     /// <param name="dateTime">The DateTime to convert.</param>
     /// <returns>A server representative date.</returns>
     public static string DateTimeToServerTimeString(DateTime dateTime) {
-        return dateTime.ToString(SERVER_DATE_FORMAT);
+        return dateTime.ToString(SERVER_DATE_FORMAT, System.Globalization.CultureInfo.InvariantCulture);
     }
 
     static DateTime ParseServerDate(string serverDate, bool setUtc) {
         DateTime result;
-        // A null provider means the current culture. Its date and time separators stand in for "/"
-        // and ":" in the format, and the same holds in DateTimeToServerTimeString. A failed parse
+        // The invariant culture keeps "/" and ":" in the format as written, and the same holds in
+        // DateTimeToServerTimeString. A failed parse
         // yields DateTime.MinValue, which callers must test for.
-        if (DateTime.TryParseExact(serverDate, SERVER_DATE_FORMAT, null, System.Globalization.DateTimeStyles.None, out result)) {
+        if (DateTime.TryParseExact(serverDate, SERVER_DATE_FORMAT, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out result)) {
             if (setUtc)
                 result = new DateTime(result.Ticks, DateTimeKind.Utc);
             return result;
