@@ -383,6 +383,13 @@ public class BadgeNotificationService : ServiceBase, IResettable {
         this.UpdateTrunkStatus();
     }
 
+	private void HandleTrunkTimer() {
+		this.UpdateTrunkStatus();
+		if (this.OnAffordableItemChanged != null) {
+			this.OnAffordableItemChanged();
+		}
+	}
+
     /// <summary>
     /// A timed trunk is ready once lastCrateCollectTime plus the interval has passed. With a 3600 s
     /// interval and a collection 1200 s ago, span is 2400 s, so a trigger calls this again in 2400
@@ -398,9 +405,9 @@ public class BadgeNotificationService : ServiceBase, IResettable {
 	            this._hasTimedTrunks = false;
 				// edit it if it exists, otherwise create it
 	            if (this._timerTrunks != null) {
-					TimerService.instance.AmendTrigger(this._timerTrunks, TimerService.instance.now, TimerService.instance.now.AddSeconds(span.TotalSeconds), this.UpdateTrunkStatus);
+					TimerService.instance.AmendTrigger(this._timerTrunks, TimerService.instance.now, TimerService.instance.now.AddSeconds(span.TotalSeconds), this.HandleTrunkTimer);
 				} else {
-					this._timerTrunks = TimerService.instance.CreateTrigger(TimerService.instance.now, TimerService.instance.now.AddSeconds(span.TotalSeconds), this.UpdateTrunkStatus);
+					this._timerTrunks = TimerService.instance.CreateTrigger(TimerService.instance.now, TimerService.instance.now.AddSeconds(span.TotalSeconds), this.HandleTrunkTimer);
 					this._timerTrunks.id = "TRUNK TIMER";
 				}
 	        }
