@@ -119,7 +119,7 @@ public class BasePromoConfigurationData : ScriptableObject, IEnumerable
     /// </summary>
     public T GetPromoData<T>(System.Predicate<T> predicate) where T : PromoData
     {
-        var matches = _promoData.FindAll(match => match.asset.GetType() == typeof(T));
+        var matches = _promoData.FindAll(match => match.asset != null && match.asset.GetType() == typeof(T));
         var result = matches.Find(match => predicate(match.asset as T));
         return result != null ? result.asset as T : null;
     }
