@@ -35,6 +35,7 @@ public class BossFightCompleteEvent : TPBMentorEvent
         base.AddEventData(data);
 
         data["result"]        = _result;
+        data["time_remaining"] = _timeRemaining;
         data["tap_power_base"] = _tapPowerAmountBase;
         data["tap_power_exp"]  = _tapPowerAmountExp;
         data["reward"]        = _reward;
