@@ -58,12 +58,12 @@ public class BreakpointCurrencyReward : BreakpointRewardBase {
         Canvas canvas = GetComponentInParent<Canvas>();
         RectTransform canvasRectTransform = canvas.transform as RectTransform;
         Bounds rectBounds = RectTransformUtility.CalculateRelativeRectTransformBounds(canvasRectTransform, rectTransform);
-        float minX = Mathf.Abs(rectBounds.center.x) + Mathf.Abs(rectBounds.extents.x);
-        float maxX = minX + rectTransform.rect.width;
+        float minX = rectBounds.center.x - rectBounds.extents.x;
+        float maxX = rectBounds.center.x + rectBounds.extents.x;
 
-        if (minX > canvasRectTransform.rect.width / 2) {
+        if (minX < -canvasRectTransform.rect.width / 2) {
 
-            float overSize = minX - (canvasRectTransform.rect.width / 2) + _insetPixels;
+            float overSize = -(canvasRectTransform.rect.width / 2) - minX + _insetPixels;
             Vector2 leftAdjust = rectTransform.anchoredPosition;
             leftAdjust.x += overSize;
             rectTransform.anchoredPosition = leftAdjust;
@@ -71,7 +71,7 @@ public class BreakpointCurrencyReward : BreakpointRewardBase {
         } else if (maxX > canvasRectTransform.rect.width / 2) {
 
             Vector2 rightAdjust = rectTransform.anchoredPosition;
-            rightAdjust.x -= _insetPixels;
+            rightAdjust.x -= maxX - (canvasRectTransform.rect.width / 2) + _insetPixels;
             rectTransform.anchoredPosition = rightAdjust;
         }
 
