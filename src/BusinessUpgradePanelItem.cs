@@ -204,8 +204,11 @@ public class BusinessUpgradePanelItem : MonoBehaviour, IDuplicatable
         if (_useAnimatedPrefabAsFlatPrefab)
         {
             yield return new WaitForEndOfFrame();
+            _businessAnimator.enabled = true;
             _businessAnimator.SetBool(_hashIsUpgrade, false);
             _businessAnimator.SetInteger(_hashLevel, business.GetUpgradeLevel());
+            yield return null;
+            DisableAnimators();
         }
         else
         {
@@ -346,6 +349,7 @@ public class BusinessUpgradePanelItem : MonoBehaviour, IDuplicatable
 
     void OnDestroy()
     {
+        if (_business == null) return;
         var animationParent = ScreenManager.instance.GetBusinessUpgradePrefab(business.businessData, false);
         if (null != animationParent)
         {
