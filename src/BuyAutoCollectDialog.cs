@@ -124,10 +124,10 @@ public class BuyAutoCollectDialog : DialogBase, IDuplicatable, IConfirmPurchaseD
         else if (!_activeBusinessData.doesMeetAutoCollectRequirements)
         {
             var requiredCharacter = _activeBusinessData.requiredCharacter;
-            var isUnlocked = UserData.current.IsUnlocked(UpgradeableType.Character, requiredCharacter);
+            var isUnlocked = requiredCharacter != null && UserData.current.IsUnlocked(UpgradeableType.Character, requiredCharacter);
             // A locked character gets int.MaxValue, so no card count makes hasEnoughCards true.
             var requiredCards = isUnlocked ? UserData.current.GetUpgradeableFromData<Character>(UpgradeableType.Character, requiredCharacter).GetUpgradeCosts().cards : int.MaxValue;
-            var hasEnoughCards = UserData.current.cards.GetCardAmount(requiredCharacter.GetLegacyCardType()) >= requiredCards;
+            var hasEnoughCards = requiredCharacter != null && UserData.current.cards.GetCardAmount(requiredCharacter.GetLegacyCardType()) >= requiredCards;
             if (isUnlocked && !hasEnoughCards)
             {
                 _onClickAction = GoToCharacterUpgradeScreen;
@@ -138,7 +138,7 @@ public class BuyAutoCollectDialog : DialogBase, IDuplicatable, IConfirmPurchaseD
                 _onClickAction = GoToCharacterUpgradeScreen;
                 needsUpgrade = true;
             }
-            else if (!isUnlocked)
+            else if (!isUnlocked && requiredCharacter != null)
             {
                 _onClickAction = GoToStoreTrunkSection;
                 needsUnlock = true;
