@@ -181,9 +181,16 @@ public static class CSVUtility
 		List<string> result = new List<string>();
 		string current = string.Empty;
 		bool inQuotes = false;
-		foreach (char c in text)
+		for (int i = 0; i < text.Length; i++)
         {
-			if (c == '\"')
+			char c = text[i];
+			if (c == '\"' && inQuotes && i + 1 < text.Length && text[i + 1] == '\"')
+            {
+				// Keep the doubled quote so UnescapeCSV collapses it.
+				current += "\"\"";
+				i++;
+			}
+            else if (c == '\"')
             {
 				inQuotes = !inQuotes;
 			}
