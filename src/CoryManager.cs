@@ -243,7 +243,7 @@ public class CoryManager : MonoBehaviour {
 	}
 
 	public bool IsAnimatingOnBusiness (BusinessData businessData) {
-		return _automatedBusinesses != null && _index > 0 && _index < _automatedBusinesses.Length && 
+		return _automatedBusinesses != null && _index >= 0 && _index < _automatedBusinesses.Length && 
 		       _automatedBusinesses[_index] == businessData;
 	}
 	
