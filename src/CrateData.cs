@@ -641,7 +641,7 @@ public class CrateData : ScriptableObject
             }
 
             if(max.Count > 1)
-                max.Sort();
+                max.Sort((a, b) => b.CompareTo(a));
 
             int loop = max.Count;
             if(loop > numberOfRewards)
@@ -679,7 +679,7 @@ public class CrateData : ScriptableObject
             }
 
             if(max.Count > 1)
-                max.Sort();
+                max.Sort((a, b) => b.CompareTo(a));
 
             int loop = max.Count;
             if(loop > numberOfRewards)
