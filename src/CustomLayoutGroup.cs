@@ -80,6 +80,12 @@ public class CustomLayoutGroup : MonoBehaviour
         UpdateContents();
     }
 
+    private static bool IsPlaced(RectTransform child)
+    {
+        var layoutElement = child.GetComponent<LayoutElement>();
+        return child.gameObject.activeInHierarchy && layoutElement != null && !layoutElement.ignoreLayout;
+    }
+
     /// <summary>
     /// Places each active child that has a LayoutElement without ignoreLayout, in sibling order,
     /// through anchoredPosition. Placement starts at (0,0) and steps by the child's scaled size
@@ -168,9 +174,9 @@ public class CustomLayoutGroup : MonoBehaviour
                 {
                     case ContentLayout.LeftToRight:
                     {
-                        // Starts a new row when this child would reach or pass the right edge. The
-                        // row drops by this child's own scaled height plus spacing.
-                        if(startPosition.x + (size * modifiedScale.x) >= _rectTransform.rect.width)
+                        // Starts a new row when this child, not first in its row, would reach or
+                        // pass the right edge. The row drops by this child's own scaled height plus spacing.
+                        if(startPosition.x > 0 && startPosition.x + (size * modifiedScale.x) >= _rectTransform.rect.width)
                         {
                             startPosition.x = 0;
                             startPosition.y -= height * modifiedScale.y;
@@ -290,11 +296,13 @@ public class CustomLayoutGroup : MonoBehaviour
                         {
                             var offset = new Vector2(delta / 2.0f, 0.0f);
 
-                            // This shifts every child, including inactive ones and those the
-                            // placement loop skipped.
+                            // This shifts every child the placement loop placed.
                             foreach(RectTransform child in transform)
                             {
-                                child.anchoredPosition += offset;
+                                if(IsPlaced(child))
+                                {
+                                    child.anchoredPosition += offset;
+                                }
                             }
                         }
                         break;
@@ -310,7 +318,10 @@ public class CustomLayoutGroup : MonoBehaviour
 
                             foreach(RectTransform child in transform)
                             {
-                                child.anchoredPosition += offset;
+                                if(IsPlaced(child))
+                                {
+                                    child.anchoredPosition += offset;
+                                }
                             }
                         }
                         break;
