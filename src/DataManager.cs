@@ -264,7 +264,7 @@ public class DataManager : IResettable
 				if (UserData.current.contentMode == UserData.Content.Permanent)
 					return allPermanentCostumesData;
 				else
-					return null;
+					return allEventCostumesData;
 			}
 		}
 
