@@ -119,14 +119,13 @@ public abstract class DeviceTransformBase : MonoBehaviour
 
         if(_width.enabled)
         {
-            // The other axis is written back from rect.height. That equals sizeDelta.y only when
-            // the anchors don't stretch vertically.
-            rectTransform.sizeDelta = new Vector2(_width.Evaluate(rectTransform.sizeDelta.x), rectTransform.rect.height);
+            // The other axis keeps its current sizeDelta value.
+            rectTransform.sizeDelta = new Vector2(_width.Evaluate(rectTransform.sizeDelta.x), rectTransform.sizeDelta.y);
         }
 
         if(_height.enabled)
         {
-            rectTransform.sizeDelta = new Vector2(rectTransform.rect.width, _height.Evaluate(rectTransform.sizeDelta.y));
+            rectTransform.sizeDelta = new Vector2(rectTransform.sizeDelta.x, _height.Evaluate(rectTransform.sizeDelta.y));
         }
 
         // offsetMin holds left and bottom, offsetMax holds right and top. These run after width
