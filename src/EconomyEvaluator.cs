@@ -33,7 +33,7 @@ public static class EconomyEvaluator
 	        variable.ResetWorkingValue();
 
 	    // Ascending rank: lower ranks apply first, and later modifiers see their results.
-	    modifiers.Sort((x, y) => (x.priority == null || y.priority == null) ? 1 : x.priority.rank - y.priority.rank);
+	    modifiers.Sort((x, y) => x.priority == null ? (y.priority == null ? 0 : 1) : (y.priority == null ? -1 : x.priority.rank - y.priority.rank));
 
         foreach (EconomyModifier modifier in modifiers)
 	    {
