@@ -127,7 +127,7 @@ public class EconomyObject: ScriptableObject, IEconomyEvaluable, IEconomyBindabl
     public void Unbind(EconomyService service)
     {
         IEconomyBindingProvider provider = (_bindingProviderContainer as IEconomyBindingProviderContainer).GetEconomyBindingProvider();
-        if (provider != null)
+        if (provider is INotifyPropertyChanged)
         {
             (provider as INotifyPropertyChanged).PropertyChanged -= HandlePropertyChanged;
         }
