@@ -53,6 +53,7 @@ public class ErrorReportingService : ServiceBase, IResettable {
 	}
 
 	protected override void OnDestroy() {
+		Application.logMessageReceived -= this.HandleLogMessageReceived;
 	}
 
 	#endregion
