@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using SoltaVex.Services.AssetManagement;
 
 /// <summary>
@@ -13,7 +14,7 @@ public class EventBadgeData : ScriptableObject
     private EventBadge[] _badges;
 
     /// <summary>
-    /// Parsed on every read with DateTime.TryParse under the current culture.
+    /// Parsed on every read with DateTime.TryParse under the invariant culture (month before day).
     /// </summary>
     [Tooltip("MM/dd/YYYY hh:mm:ss AM")]
     [SerializeField]
@@ -28,7 +29,7 @@ public class EventBadgeData : ScriptableObject
             // If the string can't be parsed, the result is DateTime.MinValue, because TryParse
             // overwrites the initial value on failure.
             DateTime startTime = DateTime.MaxValue;
-            DateTime.TryParse(_badgeVisibilityStartTime, out startTime);
+            DateTime.TryParse(_badgeVisibilityStartTime, CultureInfo.InvariantCulture, DateTimeStyles.None, out startTime);
             return startTime; 
         }
     }
@@ -36,7 +37,7 @@ public class EventBadgeData : ScriptableObject
     public DateTime badgeVisibilityEndTime { 
         get { 
             DateTime stopTime = DateTime.MaxValue;
-            DateTime.TryParse(_badgeVisibilityEndTime, out stopTime);
+            DateTime.TryParse(_badgeVisibilityEndTime, CultureInfo.InvariantCulture, DateTimeStyles.None, out stopTime);
             return stopTime; 
         }
     }
