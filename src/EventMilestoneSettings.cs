@@ -116,9 +116,9 @@ public class EventMilestoneSettings : ScriptableObject
         for (int i = 0; i < milestones.thresholds.Count; i++)
         {
             var threshold = milestones.thresholds[i];
-            // Both comparisons are inclusive. A value landing exactly on a threshold fires it, and
-            // a later rise from that same value fires it again.
-            if (onThresholdPassed != null && currentValue >= threshold.requiredAmount && _lastGoalValue <= threshold.requiredAmount)
+            // A value landing exactly on a threshold fires it, and a later change from that same
+            // value does not fire it again.
+            if (onThresholdPassed != null && currentValue >= threshold.requiredAmount && _lastGoalValue < threshold.requiredAmount)
             {
                 onThresholdPassed(threshold);
             }
