@@ -189,9 +189,11 @@ public class EventService : StateMachineService<EventGameState>, IResettable {
         // teaser reply) lead to a single EvalulateState call.
         yield return null;
 
-        EvalulateState();
-
-        _evaluateStateCoroutine = null;
+        try {
+            EvalulateState();
+        } finally {
+            _evaluateStateCoroutine = null;
+        }
     }
 
     public EventState EvalulateState() {
