@@ -109,6 +109,10 @@ public class FacebookConnectService : ServiceBase {
         FacebookConnectServiceError serviceError = null;
         bool hasError = false;
 
+        yield return new WaitUntil(() => {
+            return _requestFacebookProfileCoroutine == null;
+        });
+
         // The empty success callback is intended: the wait below polls _userProfileData directly,
         // so a profile that is already cached also ends it.
         RequestUsersFacebookProfile(
@@ -166,6 +170,7 @@ public class FacebookConnectService : ServiceBase {
             var hasError = false;
             paginator.OnPageLoadedError += () => {
                 hasError = true;
+                _friendsProfileData = null;
 
                 var error = new FacebookConnectServiceError(
                     "Error loading page of facebook friends.",
@@ -739,6 +744,10 @@ public class FacebookConnectService : ServiceBase {
 
         // With a cached profile, no login or query is made and the wait below passes at once.
         if (_userProfileData == null) {
+            yield return new WaitUntil(() => {
+                return !_isLoggingIn;
+            });
+
             RequestLogIn(() => {
 
                 //Make query if public_profile permission is active
