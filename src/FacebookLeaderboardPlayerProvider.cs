@@ -91,6 +91,22 @@ public class FacebookLeaderboardPlayerProvider : AbstractLeaderboardPlayerProvid
 				}
 			);
 
+			if(hasError)
+			{
+				if(onError != null)
+				{
+					try
+					{
+						onError(new FacebookLeaderboardServiceError(connectError, "Error Requesting backend friends."));
+					}
+					catch(System.Exception onErrorException)
+					{
+						Debug.LogErrorFormat("There was an error requesting Facebook players. \n{0}", onErrorException);
+					}
+				}
+				yield break;
+			}
+
 			List<AbstractFacebookPlayer> players = FacebookLeaderboardUtils.GenerateFacebookPlayers(profileDataList, tpbUsers);
 			
 			if (onComplete != null)
