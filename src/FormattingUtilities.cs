@@ -169,7 +169,7 @@ public static class FormattingUtilities
         // E.g. 2 places gives precision 100 and a smallest step of 0.01. Anything below one step,
         // including 0 and negatives, is raised to it, so 0 shows as "0.01".
         var precision = (int)Math.Pow(10, decimalPlaces);
-        var smallestIncrement = 1f / precision;
+        var smallestIncrement = 1d / precision;
         if(percentage < smallestIncrement)
         {
             percentage = smallestIncrement;
