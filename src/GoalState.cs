@@ -143,6 +143,7 @@ public class GoalState : GSObject
         cardsCollected = 0;
         businessUpgradesCompleted = 0;
         characterUpgradesCompleted = 0;
+        costumeUpgradesCompleted = 0;
         currentDynamicCashCollectRequired = 0;
         tradesCompleted = 0;
         customersPurchased = 0;
