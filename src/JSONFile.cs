@@ -30,13 +30,15 @@ public class JSONFile<T>
 	{
 		try
 		{
-			// Creating a missing file here means a later Load reads "{}" instead of calling
-			// CustomCreate again.
-			bool exists = ValidateFile();
+			// A missing file is only created here when no CustomCreate is given, so a later
+			// Load calls CustomCreate again until the caller saves.
+			ValidateDirectory();
+			bool exists = File.Exists(Path);
 			if(exists == false && CustomCreate != null)
 			{
 				return CustomCreate();
 			}
+			ValidateFile();
 			// When the file was missing and no CustomCreate is given, this reads the "{}" just
 			// written, giving a default-filled object.
 			string data = File.ReadAllText(Path);
