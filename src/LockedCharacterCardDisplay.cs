@@ -47,7 +47,7 @@ public class LockedCharacterCardDisplay : MonoBehaviour, ICardDisplay, IDuplicat
     {
         GameObject visualDuplicate = GameObject.Instantiate(this.gameObject) as GameObject;
         ICardDisplay newDisplay = visualDuplicate.GetComponent<ICardDisplay>();
-        GameObject.Destroy(newDisplay.gameObject);
+        GameObject.Destroy(newDisplay as Component);
         
         return visualDuplicate;
     }
