@@ -1699,10 +1699,20 @@ public class MapScreen : ScreenBase
 
     public void ShowAllBusinessUpgradeFloatingText(List<UpgradePerkType> upgradePerkTypes, Character character = null)
     {
+        StartCoroutine(ShowAllBusinessUpgradeFloatingTextSequence(upgradePerkTypes, character));
+    }
+
+    private IEnumerator ShowAllBusinessUpgradeFloatingTextSequence(List<UpgradePerkType> upgradePerkTypes, Character character)
+    {
         for(int i = 0; i < SeasonService.instance.currentSeasonData.activeBusinesses.Count; i++)
         {
             MapPanelItem mapPanel = _mapBusinessList.GetMapPanelItem(SeasonService.instance.currentSeasonData.activeBusinesses[i].businessData as BusinessData);
             ShowUpgradeFloatingText(upgradePerkTypes, mapPanel, character);
+
+            while (this.isFloatingTextActive())
+            {
+                yield return null;
+            }
         }
     }
 
@@ -1741,6 +1751,8 @@ public class MapScreen : ScreenBase
                 _scrollCompleteCallback = null;
             }
         }
+
+        SequenceService.instance.delaySequence = true;
 
         // Converted to content space, which is what ScrollToCenter works in.
         Vector3 targetPosition = _mapScroller.content.InverseTransformPoint(gameObject.transform.position);
