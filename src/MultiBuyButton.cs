@@ -25,6 +25,11 @@ public class MultiBuyButton : MonoBehaviour
         UpdateImage();
     }
 
+    void OnDestroy()
+    {
+        MultiBuyService.instance.OnMultiBuyStateChanged -= UpdateImage;
+    }
+
     public void OnButtonPressed()
     {
         MultiBuyService.instance.Next();
