@@ -35,6 +35,10 @@ public class NewsButton : MonoBehaviour
 	{
 		UpdateNotification();
 	}
+	private void Update()
+	{
+		UpdateNotification();
+	}
 	private void UpdateNotification()
 	{
 		// Reflects only whether the highest news id has been seen.
