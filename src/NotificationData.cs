@@ -41,7 +41,7 @@ public class NotificationData : ScriptableObject
 
 		// Cross platform properties
 		notification.SoundName = _soundName;
-		notification.AlertBody = _androidContent.GetLocalized();
+		notification.AlertBody = (Application.platform == RuntimePlatform.IPhonePlayer ? _iosContent : _androidContent).GetLocalized();
 
 		// Android specific properties
 		var androidProperties = new CrossPlatformNotification.AndroidSpecificProperties();
