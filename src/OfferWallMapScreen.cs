@@ -122,9 +122,12 @@ public class OfferWallMapScreen : MonoBehaviour
 
     private void OnDestroy()
     {
-        if (_visibilityInSetting && ScreenManager.instance != null)
+        if (BaseGameController.instance != null)
         {
             BaseGameController.instance.onApplicationPause -= OnPause;
+        }
+        if (ScreenManager.instance != null)
+        {
             ScreenManager.instance.onScreenTransitionFinished -= OnScreenTransitionFinished;
         }
     }
