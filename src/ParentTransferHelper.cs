@@ -47,7 +47,7 @@ public class ParentTransferHelper : MonoBehaviour
 			_target.SetSiblingIndex(_oldSiblingIndex);
 			_ownership[target] = null;
 		}
-		else if (_ownership[target] != this && _ownership[target]._oldParent == _reparentedTo)
+		else if (_ownership[target] != this && _ownership[target] != null && _ownership[target]._oldParent == _reparentedTo)
 		{
 			// A later transfer moved the target out of this parent, so this hands over the
 			// original parent and index. The newer helper then restores the target straight back.
