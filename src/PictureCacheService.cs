@@ -122,7 +122,7 @@ public class PictureCacheService : ServiceBase
         _currentRequests--;
 
 		// Check for errors
-		if(www.isNetworkError)
+		if(www.isNetworkError || www.isHttpError)
 		{
 			if(_pictureRequestCallbacks.ContainsKey(pictureUrl))
 			{
