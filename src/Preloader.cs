@@ -676,15 +676,20 @@ public class Preloader : MonoBehaviour, IResettable
     }
 
     /// <summary>
-    /// Bundles load one at a time in the configured order. The loop moves on after a reported
-    /// error, and the settings asset is released after this pass.
+    /// Bundles load one at a time in the configured order. The pass stops after a reported
+    /// error, and the settings asset is released only after a complete pass.
     /// </summary>
     IEnumerator LoadAssetBundles()
     {
         IEnumerable<string> assetBundlesToLoad = _assetDownloadSettings.GetBundlesToLoad();
+        bool loadFailed = false;
         foreach (string assetBundle in assetBundlesToLoad)
         {
-            yield return AssetManager.Instance.LoadBundle(assetBundle, null, ShowErrorDialog);
+            yield return AssetManager.Instance.LoadBundle(assetBundle, null, (Exception e) => { loadFailed = true; ShowErrorDialog(e); });
+            if (loadFailed)
+            {
+                yield break;
+            }
         }
 
         Resources.UnloadAsset(_assetDownloadSettings);
