@@ -93,9 +93,8 @@ public class RandomCharacterCrateItemData : CrateItemDataBase
     {
         if (_lastGeneratedReward != null)
         {
-            // The caller's contentMode is dropped, and the generated item always receives
-            // UserData.Content.None.
-            _lastGeneratedReward.RewardPlayer(quantity, source, subsource, itemType, itemName, itemAmount, UserData.Content.None);
+            // The caller's contentMode is passed on to the generated item.
+            _lastGeneratedReward.RewardPlayer(quantity, source, subsource, itemType, itemName, itemAmount, contentMode);
         }
         else
         {
