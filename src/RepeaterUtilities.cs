@@ -89,7 +89,7 @@ public static class RepeaterUtilities {
 			{
 				var repeaterData = characterData.characterRoleData as RepeaterData;
 				var baseCollectTime = repeaterData.baseCollectTime;
-				var reductionMultiplier = characterData.GetTimerReductionMultiplier(characterData.level);
+				var reductionMultiplier = characterData.GetTimerReductionMultiplier(GetCharacter(characterData, contentMode).level);
 				var reducedCollectTime = baseCollectTime.TotalSeconds / reductionMultiplier;
 				var collectTimeUtc = GetRepeaterStartTimeUtc(characterData, contentMode).AddSeconds(reducedCollectTime);
 				remainingTime = collectTimeUtc - TimerService.instance.utcNow;
