@@ -149,6 +149,7 @@ public class RewardTrackerDisplay : MonoBehaviour
                 StopCoroutine(_progressCoroutine);
             }
             _progressCoroutine = null;
+            _isAnimatingRewardProgress = false;
             
             _isSetup = false;
         }
