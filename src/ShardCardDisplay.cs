@@ -186,7 +186,7 @@ public class ShardCardDisplay : UpgradableCardDisplay, ICardDisplay, IDuplicatab
     {
         GameObject visualDuplicate = GameObject.Instantiate(this.gameObject) as GameObject;
         ICardDisplay newDisplay = visualDuplicate.GetComponent<ICardDisplay>();
-        GameObject.Destroy(newDisplay.gameObject);
+        GameObject.Destroy(newDisplay as Component);
         
         return visualDuplicate;
     }
