@@ -88,9 +88,12 @@ using UnityEngine;
 
         public void OnBeforeSerialize()
         {
-            // providerType must be set before serialization; it is dereferenced here without a
-            // check.
-            _providerTypeName = providerType.AssemblyQualifiedName;
+            // When providerType is null (for example, the stored name no longer resolves), the
+            // stored name is kept as it is.
+            if (providerType != null)
+            {
+                _providerTypeName = providerType.AssemblyQualifiedName;
+            }
 
         }
 
