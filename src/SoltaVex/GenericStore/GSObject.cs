@@ -79,7 +79,7 @@ namespace SoltaVex.GenericStore
 
         public void SetListProperty<T>(string listProperty, List<T> list)
         {
-            data[listProperty] = list;
+            data[listProperty] = (list == null || list is List<object>) ? (object)list : list.Cast<object>().ToList();
             HashSet<object> hashSet = GetHashSetForProperty(listProperty, false);
             if (hashSet != null)
             {
