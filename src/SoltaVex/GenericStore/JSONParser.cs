@@ -37,12 +37,12 @@ namespace SoltaVex.GenericStore
 					}
 				} else {
 					Type type = target.GetType ();
-					FieldInfo fieldInfo = type.GetField(propertyOrField);
+					FieldInfo fieldInfo = type.GetField(propertyOrField, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
 					PropertyInfo propertyInfo = type.GetProperty(propertyOrField);
 					if ((fieldInfo != null && typeof(IList).IsAssignableFrom(fieldInfo.FieldType)) || (propertyInfo != null && typeof(IList).IsAssignableFrom(propertyInfo.PropertyType))) {
-						IList list = Activator.CreateInstance(fieldInfo.FieldType) as IList;
-						foreach (object objToInsert in obj as List<object>) {
-							list.Add (objToInsert);
+						IList list = Activator.CreateInstance(fieldInfo != null ? fieldInfo.FieldType : propertyInfo.PropertyType) as IList;
+						foreach (ReferenceOrValue refOrVal in obj as List<ReferenceOrValue>) {
+							list.Add (refOrVal.referenceGuid != null ? parser._deserializingObjectReferences[refOrVal.referenceGuid] : refOrVal.value);
 						}
 						obj = list;
 					}
@@ -231,10 +231,10 @@ namespace SoltaVex.GenericStore
 							serializedObjects.Add (Serialize (obj as Dictionary<string, object>));
 						} else if (obj is GSObject) {
 							serializedObjects.Add(SerializeGSObject(obj as GSObject));
-						} else if (kvp.Value == null) {
-							values[kvp.Key] = new Dictionary<string, object> () {
+						} else if (obj == null) {
+							serializedObjects.Add (new Dictionary<string, object> () {
 								{"~null", true}
-							};
+							});
 						} else if ((obj is ValueType) || (obj is string)) {
 							serializedObjects.Add (obj);
 						} else {
