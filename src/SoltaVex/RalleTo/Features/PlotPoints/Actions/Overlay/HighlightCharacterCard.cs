@@ -61,6 +61,10 @@ namespace SoltaVex.RalleTo.Features.PlotPoints.Actions.Overlay
                     plotPoint.ignoreTaps = true;
                     button.onClick.AddListener(StopGlow);
                 }
+                else
+                {
+                    complete = true;
+                }
 
                 while(!complete)
                 {
