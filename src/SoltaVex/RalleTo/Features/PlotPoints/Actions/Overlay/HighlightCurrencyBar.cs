@@ -21,8 +21,7 @@ namespace SoltaVex.RalleTo.Features.PlotPoints.Actions.Overlay
             GameObject currencyBarPrefab3 = null;
 
             // One variable is shared by all bars. After the glow setup it holds the last Animator
-            // assigned, so StopGlow sends "Normal" to that bar only. With All, that is the hash
-            // coin bar.
+            // assigned, so StopGlow looks up each bar's Animator itself to send "Normal".
             Animator animator = null;
 
             bool complete = false;
@@ -30,8 +29,12 @@ namespace SoltaVex.RalleTo.Features.PlotPoints.Actions.Overlay
             // a Button onClick listener.
             System.Action StopGlow = delegate ()
             {
-                if(null != animator)
-                    animator.SetTrigger("Normal");
+                foreach(GameObject bar in new[] { currencyBarPrefab, currencyBarPrefab2, currencyBarPrefab3 })
+                {
+                    Animator barAnimator = bar != null ? bar.GetComponent<Animator>() : null;
+                    if(null != barAnimator)
+                        barAnimator.SetTrigger("Normal");
+                }
                 plotPoint.ignoreTaps = false;
                 complete = true;
             };
