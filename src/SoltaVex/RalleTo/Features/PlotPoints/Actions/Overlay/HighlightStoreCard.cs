@@ -113,7 +113,7 @@ namespace SoltaVex.RalleTo.Features.PlotPoints.Actions.Overlay
                 }
             }
 
-            while (!complete)
+            while (buttons != null && !complete)
             {
                 yield return null;
             }
@@ -130,7 +130,7 @@ namespace SoltaVex.RalleTo.Features.PlotPoints.Actions.Overlay
                 }
             }
 
-            // Cleanup runs only after the tap. The floating finger reference is nulled so later
+            // Cleanup runs after the tap, or at once when no card was found. The floating finger reference is nulled so later
             // steps do not see a destroyed object.
             if (PlotPointDialog.dimScreen != null)
             {
