@@ -40,7 +40,7 @@ namespace SoltaVex.RalleTo.Features.PlotPoints.Actions.Overlay
             } while (eventDialog == null);
 
             //Configure the floating hand positioning (get original/duplicated references, apply custom positioning for this dialog)
-            var dimScreen = PlotPointDialog.dimScreen.GetComponent<DimScreen>();
+            var dimScreen = PlotPointDialog.dimScreen != null ? PlotPointDialog.dimScreen.GetComponent<DimScreen>() : null;
             // Only the leave dialog is handled; any other dialog choice leaves the button null and
             // ends the step.
             if (_eventDialog == ActionableEventDialogs.LeaveDialog)
