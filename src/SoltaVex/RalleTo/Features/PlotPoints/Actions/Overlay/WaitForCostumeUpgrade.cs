@@ -24,6 +24,7 @@ namespace SoltaVex.RalleTo.Features.PlotPoints.Actions.Overlay
 			if (costume == null)
 			{
 				Debug.LogError("WaitForCostumeUpgrade was set to a Costume the user does not have: " + _costumeDataAssetReference.asset.name);
+				yield break;
 			}
 			Action<IUpgradeable> listener = null;
 			listener = (IUpgradeable upgraded) =>
