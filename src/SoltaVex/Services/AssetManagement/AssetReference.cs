@@ -82,6 +82,7 @@ namespace SoltaVex.Services.AssetManagement
 				{
 					if(!AssetManager.Instance.IsBundleDownloaded(bundleToCheck))
 					{
+						_isLoading = false;
 						throw new System.IO.FileNotFoundException(bundleToCheck + " could not be found in the downloaded bundles list during AssetReference<T>.Load");
 					}
 
