@@ -54,7 +54,10 @@ namespace SoltaVex.Services.AssetManagement
 			{
 				return;
 			}
-			Resources.UnloadAsset(_cachedAsset);
+			if(!(_cachedAsset is GameObject) && !(_cachedAsset is Component))
+			{
+				Resources.UnloadAsset(_cachedAsset);
+			}
 			base.Unload();
 		}
 	}
