@@ -21,6 +21,7 @@ namespace SoltaVex.Services.Localization
                 if (guid != null)
                 {
                     bool couldGetFromLookUp = _lookUp.TryGetValue(guid, out value);
+                    value = value ?? System.String.Empty;
                     // An absent key and a key mapped to an empty string are treated the same:
                     // neither counts as a usable value.
                     bool foundWasEmpty = System.String.IsNullOrEmpty(value);
