@@ -431,7 +431,15 @@ namespace SoltaVex.Services.Mentor
             {
                 // A body is judged only if it has both keys. Their values are parsed from text as
                 // booleans, so anything other than true or false throws.
-                Hashtable responseData = JsonMapper.ToObject<Hashtable>(response);
+                Hashtable responseData;
+                try
+                {
+                    responseData = JsonMapper.ToObject<Hashtable>(response);
+                }
+                catch (Exception)
+                {
+                    return false;
+                }
                 if (responseData != null)
                 {
                     if (responseData.ContainsKey("authentication") && responseData.ContainsKey("success"))
