@@ -14,7 +14,7 @@ namespace SoltaVex.Simulator
             // Available whenever the goal service reports a claimable goal.
             available = GoalService.instance.hasClaimableGoal;
 
-            return old;
+            return old != available;
         }
 
         public override void Perform()
