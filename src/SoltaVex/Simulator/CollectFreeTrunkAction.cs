@@ -27,7 +27,7 @@ namespace SoltaVex.Simulator
                 }
             }
 
-            return old;
+            return old != available;
         }
 
         public override void Perform()
