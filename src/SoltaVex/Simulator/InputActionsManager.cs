@@ -83,6 +83,12 @@ namespace SoltaVex.Simulator
             UserData.current.onGlobalBonusChanged -= HandleGlobalBonusChanged;
             UserData.current.onFreeCrateCollected -= HandleFreeCrateCollected;
             GoalService.instance.onGoalReady -= HandleGoalReady;
+
+            if (_cashBuyTimer != null)
+            {
+                TimerService.instance.DeleteEventRequest(_cashBuyTimer);
+                _cashBuyTimer = null;
+            }
         }
 
         public bool IsActive()
