@@ -15,7 +15,7 @@ namespace SoltaVex.Simulator
             // Ads can be watched only while no ad bonus is active.
             available = !DataManager.instance.adBonusData.IsBonusActive();
 
-            return old;
+            return old != available;
         }
 
         public override void Perform()
