@@ -90,9 +90,11 @@ public abstract class SpriteRankLootType : LootType {
         }
 
         // Assign sprites based on rank divvying.
+        double carriedAmount = 0;
         foreach (RankDivvyInfo info in divvy) {
 
-            double amountRemainingForRank = info.amountForRank;
+            double amountRemainingForRank = info.amountForRank + carriedAmount;
+            carriedAmount = 0;
             // Each sprite gets a floored equal share, and the remainder goes to the last sprite.
             // For example, 250 over 3 sprites gives 83, 83 and 84.
             double amountPerSpriteForRank = Math.Floor(info.amountForRank / info.count);
@@ -110,6 +112,8 @@ public abstract class SpriteRankLootType : LootType {
                 LootSprite lastSprite = rewardToSprite.LastOrDefault();
                 if (lastSprite != null) {
                     lastSprite.amountOrData = (double)lastSprite.amountOrData + amountRemainingForRank;
+                } else {
+                    carriedAmount = amountRemainingForRank;
                 }
             }
         }
