@@ -35,6 +35,15 @@ public class Tab : Toggle
         onValueChanged.RemoveListener(HandleValueChanged);
     }
 
+    protected override void OnDestroy()
+    {
+        if (BadgeNotificationService.instance != null)
+        {
+            BadgeNotificationService.instance.OnAffordableItemChanged -= AffordableItemChanged;
+        }
+        base.OnDestroy();
+    }
+
     /// <summary>
     /// Adds a handler on every call, so call it once. BadgeNotificationService.instance must exist
     /// by then.
