@@ -201,6 +201,17 @@ public class ThirdPartyAnalyticsMediationService : ServiceBase
             // keeps the one stored earlier.
             LocallyStoreKochavaAttribution(attributionPayload);
         }
+        else
+        {
+            attributionPayload = new AnalyticsAttributionPayLoad(
+                localKochavaCountryCode,
+                localKochavaIdentifiers,
+                localKochavaDeviceUa,
+                localKochavaOriginIp,
+                retrievedKochavaDeviceId,
+                localKochavaDeviceModel,
+                localKochavaDeviceOs);
+        }
         Debug.Log("Kochava attribution: " + Kochava.Tracker.GetAttribution());
 
         // Identifiers are read from storage, so ones saved by an earlier run count here, as does
@@ -220,11 +231,12 @@ public class ThirdPartyAnalyticsMediationService : ServiceBase
     {
         var payload = new AnalyticsAttributionPayLoad();
         // This exact response means the tracker has no attribution. Storing UNKNOWN stops
-        // identifiers from reading as empty, while the payload stays at its default.
+        // identifiers from reading as empty, while the payload holds only the device id.
         bool noAttribution = attribution == "{\"attribution\":false}";
         if (noAttribution || string.IsNullOrEmpty(attribution))
         {
             localKochavaIdentifiers = AnalyticsAttributionPayLoad.UNKNOWN;;
+            payload = new AnalyticsAttributionPayLoad(kochavaId: kochavaDeviceId);
         }
         else
         {
