@@ -359,7 +359,7 @@ public class TimerService : ServiceBase, IResettable
         // is initialized.
         if (_lostFocusTime != DateTime.MinValue && DataManager.instance != null && DataManager.instance.isInitialized)
         {
-            return DateTime.Now > _lostFocusTime.AddSeconds(DataManager.instance.coreConfigurationData.maxGamePauseTime);
+            return DateTime.Now + _serverOffset > _lostFocusTime.AddSeconds(DataManager.instance.coreConfigurationData.maxGamePauseTime);
         }
 
         return false;
@@ -467,7 +467,7 @@ public class TimerService : ServiceBase, IResettable
                     TimeSpan lastOffset = _serverOffset;
                     //Set server offset as the distance from our current local and the new serverTime we just
                     //retreived
-                    _serverOffset = upper - DateTime.UtcNow;
+                    _serverOffset = serverTime - DateTime.UtcNow;
                         
                     //Calculate the time distance (delatServerOffset) from our previous calculation of diference
                     //between local and server time and the one we just calculated above (_serverOffset)
