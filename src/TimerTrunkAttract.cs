@@ -147,6 +147,11 @@ public class TimerTrunkAttract : MonoBehaviour
     {
         // Clearing the field lets TryActivate register a new trigger if time still remains.
         _crateReadyTrigger = null;
+        // The component may have been destroyed while the trigger was pending.
+        if (this == null)
+        {
+            return;
+        }
         TryActivate(ScreenManager.instance.currentScreenID);
     }
 
