@@ -212,7 +212,7 @@ public class ToggleableQuaternion : ToggleableSetting<Quaternion>
 
 	public override Quaternion Evaluate(Quaternion inputValue, bool flip = false)
 	{
-		// Additive and Multiplicative read _value directly, so flip only changes Override.
+		// flip negates the stored angles for every behaviour.
 		Vector3 effectiveValue = flip ? -_value.eulerAngles : _value.eulerAngles;
 
 		Quaternion resultValue = Quaternion.identity;
@@ -223,13 +223,13 @@ public class ToggleableQuaternion : ToggleableSetting<Quaternion>
 				resultValue.eulerAngles = effectiveValue;
 				return resultValue;
 			case ToggleableSettingBehaviour.Additive:
-				resultValue.eulerAngles = inputValue.eulerAngles + _value.eulerAngles;
+				resultValue.eulerAngles = inputValue.eulerAngles + effectiveValue;
 				return resultValue;
 			case ToggleableSettingBehaviour.Multiplicative:
 				// eulerAngles reads back in 0 to 360, so an input of -30 degrees scales as 330.
 				// Times 2 gives 660, the same as 300.
 				Vector3 scaledAngles = inputValue.eulerAngles;
-				scaledAngles.Scale(_value.eulerAngles);
+				scaledAngles.Scale(effectiveValue);
 				resultValue.eulerAngles = scaledAngles;
 				return resultValue;
 			default:
