@@ -24,7 +24,7 @@ public class TradableCharacterCardDisplay : NonInteractableCharacterCardDisplay,
     
     public override void Setup(IProgressData progressData)
     {
-        base.Setup(progressData, CardProgressDisplayMode.PROGRESS_BAR);
+        Setup(progressData, CardProgressDisplayMode.PROGRESS_BAR);
     }
 
     #region ITradableCardDisplay
