@@ -157,7 +157,7 @@ public class TradeService : ServiceBase, IResettable
         bool cachedSeasonExists = _dynaimcTradeDataCaches.ContainsKey(contentMode);
         bool isCurrentSeasonCached = cachedSeasonExists && _dynaimcTradeDataCaches[contentMode].seasonIndex == userProgressData.seasonIndex;
 
-        // An existing cache object is reused. Update clears it, destroying the previously stored
+        // An existing cache object is reused. Update clears it, destroying the previously generated
         // objects, before it stores the new list.
         if (!isCurrentSeasonCached)
         {
@@ -174,9 +174,11 @@ public class TradeService : ServiceBase, IResettable
             }
 
             List<TradeData> tradeDatas = GenerateTradeData(SeasonService.instance.currentSeasonData, dynamicTradeDatas);
+            int generatedCount = tradeDatas.Count;
             // Static trades come after the generated ones in the combined list.
             tradeDatas.AddRange(staticTradeDatas);
             dynamicTradeDataCache.Update(userProgressData.seasonIndex, tradeDatas);
+            dynamicTradeDataCache.generatedCount = generatedCount;
 
             return tradeDatas;
         }
@@ -474,6 +476,7 @@ public class TradeService : ServiceBase, IResettable
     private class DynamicTradeDataCache
     {
         public int seasonIndex;
+        public int generatedCount;
         public List<TradeData> tradeDatas;
 
         public DynamicTradeDataCache()
@@ -486,11 +489,12 @@ public class TradeService : ServiceBase, IResettable
             seasonIndex = -1; // invalid season, for un-cached datas
             if (tradeDatas != null)
             {
-                foreach(TradeData tradeData in tradeDatas)
+                for (int i = 0; i < generatedCount; i++)
                 {
-                    Destroy(tradeData);
+                    Destroy(tradeDatas[i]);
                 }
 
+                generatedCount = 0;
                 tradeDatas.Clear();
             }
         }
