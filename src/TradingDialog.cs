@@ -33,6 +33,7 @@ public class TradingDialog : DialogBase
     Action _yesCallback;
     Action _noCallback;
     Action _cancelCallback;
+    bool _yesPressed;
 
     [System.Serializable]
     private class UpgradeablePrefab
@@ -79,6 +80,7 @@ public class TradingDialog : DialogBase
         _yesCallback = yesCallback;
         _noCallback = noCallback;
         _cancelCallback = cancelCallback;
+        _yesPressed = false;
 
         // Cash, hash coins, liquor and cards can each change affordability. These handlers must be
         // removed in OnClosed, or the closed dialog stays subscribed to the user data.
@@ -137,6 +139,8 @@ public class TradingDialog : DialogBase
     /// </summary>
     public void HandleYesButtonPress()
     {
+        if (_yesPressed) { return; }
+        _yesPressed = true;
         _yesCallback?.Invoke();
         ScreenManager.instance.ShowDialogAsync<TradeCompleteDialog>("TradeCompleteDialog", true, false, (TradeCompleteDialog dialog) =>
         {
