@@ -119,8 +119,8 @@ public class UpgradeCostumeDialog : DialogBase, IDuplicatable
             {
                 // Current and next aggregates let each row preview the upgrade; at level 2 they
                 // combine perks up to level 2 and up to level 3.
-                UpgradePerk currentPerksAggregate = UpgradePerkUtilities.CombineAdditivePerks<UpgradePerk>(currentBonusData.GetPerksUpToUpgradeLevel(currentLevel), false);
-                UpgradePerk nextPerksAggregate = UpgradePerkUtilities.CombineAdditivePerks<UpgradePerk>(currentBonusData.GetPerksUpToUpgradeLevel(currentLevel + 1), false);
+                UpgradePerk currentPerksAggregate = UpgradePerkUtilities.CombineAdditivePerks<UpgradePerk>(currentBonusData.GetPerksUpToUpgradeLevel(currentLevel), true);
+                UpgradePerk nextPerksAggregate = UpgradePerkUtilities.CombineAdditivePerks<UpgradePerk>(currentBonusData.GetPerksUpToUpgradeLevel(currentLevel + 1), true);
                 // Tap bonuses always get a tap power row; other bonuses get payout and speed rows
                 // only where the multiplier is above 1 now or at the next level, so a 1 to 1
                 // payout adds no row.
