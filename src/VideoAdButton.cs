@@ -64,6 +64,7 @@ public class VideoAdButton : MonoBehaviour, IAdMediationDelegate
     public void OnDestroy()
     {
         Unsubscribe();
+        UserData.current.onContentChanged -= OnContentChangedHandler;
     }
 
     private void Subscribe()
