@@ -24,8 +24,8 @@ public class BonusListingDialog : DialogBase
             _costumeData = costume.costumeData;
             // Each bonus's perks up to the given level are merged additively into a single
             // UpgradePerk.
-            _currentPerks = _costumeData.bonuses.Select(x => UpgradePerkUtilities.CombineAdditivePerks<UpgradePerk>(x.GetPerksUpToUpgradeLevel(costume.level), false)).ToList();
-            _nextPerks = _costumeData.bonuses.Select(x => UpgradePerkUtilities.CombineAdditivePerks<UpgradePerk>(x.GetPerksUpToUpgradeLevel(costume.level + 1), false)).ToList();
+            _currentPerks = _costumeData.bonuses.Select(x => UpgradePerkUtilities.CombineAdditivePerks<UpgradePerk>(x.GetPerksUpToUpgradeLevel(costume.level), true)).ToList();
+            _nextPerks = _costumeData.bonuses.Select(x => UpgradePerkUtilities.CombineAdditivePerks<UpgradePerk>(x.GetPerksUpToUpgradeLevel(costume.level + 1), true)).ToList();
         }
 
         public CharacterData characterData

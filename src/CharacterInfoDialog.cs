@@ -73,7 +73,7 @@ public class CharacterInfoDialog : DialogBase
     {
         // Combines all of the bonus's perks up to level 1 into one value before the multipliers
         // are checked.
-        var perk = UpgradePerkUtilities.CombineAdditivePerks<UpgradePerk>(bonus.GetPerksUpToUpgradeLevel(PROGRESS_FIRST_LEVEL));
+        var perk = UpgradePerkUtilities.CombineAdditivePerks<UpgradePerk>(bonus.GetPerksUpToUpgradeLevel(PROGRESS_FIRST_LEVEL), true);
 
         // A click bonus always gives a single tap-power row and skips the multiplier checks.
         if (bonus.businessInfluence == BusinessInfluence.Click)

@@ -105,10 +105,10 @@ public class NewCostumeDialog : DialogBase
         var currentUpgradeLevel = _costume.GetUpgradeLevel();
         foreach (var role in _costume.costumeData.bonuses)
         {
-            var currentLevelPerk = UpgradePerkUtilities.CombineAdditivePerks(role.GetPerksUpToUpgradeLevel(currentUpgradeLevel));
+            var currentLevelPerk = UpgradePerkUtilities.CombineAdditivePerks(role.GetPerksUpToUpgradeLevel(currentUpgradeLevel), true);
             // The next level is the current one plus one. For example, level 3 lists perks up to 3
             // and up to 4 side by side.
-            var nextLevelPerk = UpgradePerkUtilities.CombineAdditivePerks(role.GetPerksUpToUpgradeLevel(currentUpgradeLevel+1));
+            var nextLevelPerk = UpgradePerkUtilities.CombineAdditivePerks(role.GetPerksUpToUpgradeLevel(currentUpgradeLevel+1), true);
 
             // Global bonuses only ever show tap power. Business bonuses show payout and speed.
             if (role.businessInfluence == BusinessInfluence.Global)

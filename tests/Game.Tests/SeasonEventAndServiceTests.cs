@@ -738,7 +738,8 @@ public class SeasonEventAndServiceTests : IDisposable
 	// season's tutorial, to the shop's first collect): the forced news, read and closed
 	// (waited for inside the start-up sequence), then the costume tutorial (the first season is its season), then the credit
 	// of Lenny's shards queued behind it, then the HUD's promo. The tutorial hands Julian his suit, its finger leads to the suit's card in his
-	// dialog, whose tap ends it, and the map's buttons come back.
+	// dialog, whose tap ends it; its costume bonuses list the suit's payout (x1, then x1.5 at the next level), and the map's
+	// buttons come back.
 	[Fact]
 	public void OperatorsForcedNewsThenTheCostumeTutorialThenCreditThenPromoShowOnTheNextStart()
 	{
@@ -756,17 +757,19 @@ public class SeasonEventAndServiceTests : IDisposable
 			File.WriteAllText(Path.Combine(data, "Operator.json"), "{" + news + ",\"credits\":{\"1\":{\"sorry1\":{\"message\":\"Sorry\",\"creditItems\":{\"shard\":{\"shard\":\"lennyshards\",\"amount\":7}}}}}}");
 			string[] screens = ScreensAndPlotPointTests.PlayHostOn(data, "wait 1", "screen", "tap UrlButton", "wait 1", "tap CloseButton", "wait 1", "screen", "tap TextPanel",
 				"tap CharacterScreenButton", "wait 1", "tap Canvas/ScreenManager/CharacterScreen/Scroller/Content/CharacterList/CharacterCard(Clone) #1", "wait 1",
-				"screen", "tap CostumeCard_PagedElement1", "tap TextPanel", "tap UpgradeCharacterCardDialog/CloseButton", "tap CloseButton", "wait 1", "screen",
+				"screen", "tap CostumeCard_PagedElement1", "tap TextPanel", "tap CostumeBonusesButton", "wait 1", "screen", "tap BonusListingDialog/CloseButton",
+				"tap UpgradeCharacterCardDialog/CloseButton", "tap CloseButton", "wait 1", "screen",
 				"tap OkButtonHolder", "wait 1", "tap Container", "wait 1", "screen").Split(new[] { "> screen" }, StringSplitOptions.None);
 			Assert.Contains("[over] NewsDialog\n  \"Street food week\"", screens[1]);
 			Assert.Contains("tap TextPanel  \"Julian\"  \"A new suit! Let's go and try it on.\"", screens[2]);
 			Assert.Contains("tap CostumeCard_PagedElement1  \"SHARP SUIT\"  \"Common\"  \"1\"  \"0/2\"  (finger)", screens[3]);
-			Assert.Contains("[over] CreditDialog", screens[4]);
-			Assert.Contains("\"7 Lenny Shards\"", screens[4]);
-			Assert.Contains("tap AutoCollectBuyButton", screens[4]);
-			Assert.Contains("[over] SeasonalPromoDialog", screens[5]);
-			Assert.Contains("\"Weekend sale\"", screens[5]);
-			Assert.Contains("for only $2.99!\"", screens[5]);
+			Assert.Contains("\"SHARP SUIT\"\n  \"x1\"\n  \"x1.5\"", screens[4]);
+			Assert.Contains("[over] CreditDialog", screens[5]);
+			Assert.Contains("\"7 Lenny Shards\"", screens[5]);
+			Assert.Contains("tap AutoCollectBuyButton", screens[5]);
+			Assert.Contains("[over] SeasonalPromoDialog", screens[6]);
+			Assert.Contains("\"Weekend sale\"", screens[6]);
+			Assert.Contains("for only $2.99!\"", screens[6]);
 		}
 		finally
 		{
