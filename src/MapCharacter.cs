@@ -96,6 +96,7 @@ public class MapCharacter : MonoBehaviour
 		}
 
 		UserData.current.onCharacterAdded -= HandleCharacterAdded;
+		UserData.current.onContentChanged -= HandleContentChanged;
 		if(characterData != null)
 		{
 			characterData.onCostumeEquip -= HandleCostumeEquipped;
