@@ -78,9 +78,10 @@ public class RewardTrackerDisplay : MonoBehaviour
 
         // Unity stops coroutines when the object is disabled. A handle left from before would make
         // AnimateProgress think a sequence is still running and never start a new one. The dialog
-        // wait died the same way, so its flag is cleared too.
+        // wait and the reward animation died the same way, so their flags are cleared too.
         _progressCoroutine = null;
         _isWaitingForDialogs = false;
+        _isAnimatingRewardProgress = false;
     }
 
     /// <summary>
