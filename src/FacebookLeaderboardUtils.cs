@@ -98,7 +98,7 @@ public class FacebookLeaderboardUtils
                             {
                                 JsonData eventData = userData["eventSummaryState"];
 
-                                userEventData = (object)new JSONParser().RootDeserialize<JsonData>(eventData) as EventSummaryState;
+                                userEventData = new JSONParser().RootDeserialize<JsonData>(eventData) as EventSummaryState;
                             }
                         }
                     }

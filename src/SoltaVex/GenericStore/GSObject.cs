@@ -42,7 +42,7 @@ namespace SoltaVex.GenericStore
 
         public void ClearListProperty(string listProperty)
         {
-            List<object> list = (!data.ContainsKey(listProperty)) ? (object)(data[listProperty] = new List<object>()) as List<object> : (data[listProperty] as List<object>);
+            List<object> list = (!data.ContainsKey(listProperty)) ? (data[listProperty] = new List<object>()) as List<object> : (data[listProperty] as List<object>);
             list.Clear();
             HashSet<object> hashSet = GetHashSetForProperty(listProperty, false);
             if (hashSet != null)
@@ -53,7 +53,7 @@ namespace SoltaVex.GenericStore
 
         public void AddItemToListProperty<T>(T item, string listProperty)
         {
-            List<object> list = (!data.ContainsKey(listProperty)) ? (object)(data[listProperty] = new List<object>()) as List<object> : (data[listProperty] as List<object>);
+            List<object> list = (!data.ContainsKey(listProperty)) ? (data[listProperty] = new List<object>()) as List<object> : (data[listProperty] as List<object>);
             list.Add(item);
             HashSet<object> hashSet = GetHashSetForProperty(listProperty, false);
             if (hashSet != null)
@@ -118,7 +118,7 @@ namespace SoltaVex.GenericStore
         private HashSet<object> GetHashSetForProperty(string listProperty, bool create) {
             if (!_listPropertyLookup.ContainsKey(listProperty)) {
                 if (create) {
-                    List<object> list = (data.ContainsKey(listProperty) ? data[listProperty] : (object)(data[listProperty] = new List<object>())) as List<object>;
+                    List<object> list = (data.ContainsKey(listProperty) ? data[listProperty] : (data[listProperty] = new List<object>())) as List<object>;
                     _listPropertyLookup.Add(listProperty, new HashSet<object>(list));
                 } else {
                     return null;
