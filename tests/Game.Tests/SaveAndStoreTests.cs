@@ -103,6 +103,8 @@ public class SaveAndStoreTests
 			Assert.NotNull(held);
 			Assert.Equal(1, held.level);
 			Assert.Single(again.permanentUserDataProgress.characters);
+			// Only GSObjects are made from a save's type names.
+			Assert.Throws<FormatException>(() => new JSONParser().RootDeserialize(SoltaVex.ThirdParty.LitJson.JsonMapper.ToObject("{\"~type\":\"System.Text.StringBuilder\",\"~guid\":\"g\"}")));
 		}
 		dataManager.Set("allPermanentCharactersData", oldCharacters).Set("allEventCharactersData", oldEventCharacters);
 		GenericStore.instance.Reset();

@@ -114,7 +114,8 @@ namespace SoltaVex.GenericStore
 							}
 
 						} else {
-							instance = Activator.CreateInstance (type);
+							// Only GSObjects are written with a type name, so no other type is made from the data.
+							throw new FormatException ("Saved data names a type that is no GSObject: " + typeName);
 						}
 
 						foreach (object obj in dictionary.Keys) {
