@@ -4,9 +4,8 @@ using UnityEngine.UI;
 public class ContentSpecificEnabler : MonoBehaviour 
 {
 	/// <summary>
-	/// UpdateState casts this enum to UserData.Content and compares them, so Permanent (0) and
-	/// TimeLimitedEvent (1) rely on matching numeric values there. All (-1) is checked before the
-	/// cast.
+	/// UpdateState compares this enum with UserData.Content by name, as their numbers differ (that
+	/// enum starts with None). All (-1) is checked before the comparison.
 	/// </summary>
 	private enum AllowedContentType 
 	{
@@ -56,8 +55,10 @@ public class ContentSpecificEnabler : MonoBehaviour
 	protected void OnDisable()
 	{
 		// Unsubscribing both here and in OnDestroy is harmless, because removing a handler that is
-		// not attached leaves a C# event unchanged.
-		UserData.current.onContentChanged -= onContentChanged;
+		// not attached leaves a C# event unchanged. An object that UpdateState turned off keeps
+		// its handler, so the allowed content turns it on again.
+		if (gameObject.activeSelf)
+			UserData.current.onContentChanged -= onContentChanged;
 	}
 
 	/// <summary>
@@ -65,7 +66,8 @@ public class ContentSpecificEnabler : MonoBehaviour
 	/// </summary>
 	protected void OnEnable()
 	{
-		// subscribing to our content change event:
+		// subscribing to our content change event (once, as a handler kept while off stays attached):
+		UserData.current.onContentChanged -= onContentChanged;
 		UserData.current.onContentChanged += onContentChanged;
 
 		// displaying/hiding our content based on the current game mode:
@@ -102,7 +104,7 @@ public class ContentSpecificEnabler : MonoBehaviour
 
 		if (UserData.current != null)
 		{
-			if(_allowedContent == AllowedContentType.All  || ((UserData.Content)_allowedContent) == _displayContext)
+			if(_allowedContent == AllowedContentType.All  || _allowedContent.ToString() == _displayContext.ToString())
             {
 				// With an image set and no children, only the Image is toggled and the GameObject
 				// stays active. Otherwise the whole GameObject is toggled.
@@ -183,9 +185,8 @@ public class ContentSpecificEnabler : MonoBehaviour
 				}
 				else
 				{
-					// Deactivating runs OnDisable, which unsubscribes. Later content changes
-					// cannot reactivate this object; only an outside enable or
-					// SetContextAndUpdateState can.
+					// OnDisable keeps the handler, so a later content change can reactivate this
+					// object.
 					gameObject.SetActive(false);
 				}
 			}
