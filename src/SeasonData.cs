@@ -432,11 +432,12 @@ public class SeasonData : ScriptableObject
         _bossDataForEventsAssetReference.Unload();
         _endSeasonPlotPointSequenceDataAssetReference.Unload();
 
+        // The businesses' content is released while their references still hold them.
+        UnloadActiveBusinessData();
         UnloadAssetReferences(_activeBusinessesAssetReference);
         UnloadAssetReferences(_availableTradeDataAssetReference);
 
         UnloadGoalTargetData();
-        UnloadActiveBusinessData();
 
         foreach (var crateData in _storeTrunkCrates)
         {

@@ -282,7 +282,13 @@ public class SeasonEventAndServiceTests : IDisposable
 		var boss = Asset<FinaleBossData>().Set("_duration", 30f).Set("_rewardBars", new List<FinaleBossData.RewardBar> { bar });
 		var bossReference = new AssetReferenceFinaleBossData();
 		bossReference.Set("_path", "Boss").Set("_cachedAsset", boss);
-		SeasonData first = Season(new[] { lastGoal }, 0).Set("_finaleBossDataAssetReference", bossReference);
+		// The ended season's business: its content is released with the season.
+		var shopReference = new AssetReferenceBusinessData();
+		shopReference.Set("_cachedAsset", Asset<BusinessData>());
+		var activeShop = new AssetReferenceActiveBusinessData();
+		activeShop.Set("_cachedAsset", Asset<ActiveBusinessData>().Set("_businessDataAssetReference", shopReference));
+		SeasonData first = Season(new[] { lastGoal }, 0).Set("_finaleBossDataAssetReference", bossReference)
+			.Set("_activeBusinessesAssetReference", new[] { activeShop });
 		// The next season's trade: the player's trader gives liquor for cash.
 		CharacterData trader = Asset<CharacterData>().Set("_specialCharacter", SpecialCharacter.Ricky);
 		UserData.current.AddUpgradeable(new Character(trader), false);
@@ -332,6 +338,7 @@ public class SeasonEventAndServiceTests : IDisposable
 		Assert.True(PlayerLoop.RunUntil(() => UserData.current.seasonIndex == 1, 300));
 
 		Assert.Same(second, seasons.currentSeasonData);
+		Assert.False(shopReference.IsAssetLoaded);
 		Assert.False(seasons.bossFightPending);
 		Assert.Equal(500, UserData.current.cash);
 		Assert.False(goals.IsGoalCompleted(GoalType.Easy, 0));
