@@ -227,6 +227,16 @@ public class InfrastructureTests
 			Assert.True(RunInRealTime(() => loaded || error != null));
 			Assert.Null(error);
 			Assert.True(AssetManager.Instance.HasAsset(LocalizationMetaData.FILENAME));
+
+			// a newer version whose manifest can't be fetched while connected forces the update: the kept manifest is not used
+			using (var backend = new LocalHttpServer(new Dictionary<string, string>()))
+			{
+				UseBackendRoot(backend.root);
+				Assert.Equal(true, TestConnection());
+				initialized = false;
+				Run(AssetManager.Instance.Initialize(() => initialized = true, e => error = e, "1.3.0"), () => initialized || error != null);
+				Assert.IsType<AssetSourceException>(error);
+			}
 		}
 		finally
 		{

@@ -83,10 +83,9 @@ namespace SoltaVex.Services.AssetManagement
             // An equal or older override keeps the cached version.
             if(update > last)
             {
+                // PlayerPrefs keep the last downloaded version until LoadManifest fetches this
+                // one's manifest, so a failed download of it can force the update.
                 version = assetVersionOverride;
-                // Written to PlayerPrefs here, before any manifest for this version has been
-                // fetched.
-                cachedAssetVersion = assetVersionOverride;
             }
             else if(last != VERSION_ZERO)
             {
