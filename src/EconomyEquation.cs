@@ -271,9 +271,6 @@ public class EconomyEquation : ScriptableObject, IEconomyEvaluable, SoltaVex.Cor
 		if (_boundService == null)
 			return;
 
-		_referencedEconomyObjects.Clear();
-		_referencedEconomyVariables.Clear();
-
 		_equation.RemoveGlobalVariableContext(service);
 
 		if (dependencies != null)
@@ -287,6 +284,10 @@ public class EconomyEquation : ScriptableObject, IEconomyEvaluable, SoltaVex.Cor
 				else
 					variable.onDependencyValueChanged -= HandleDependencyChanged;
 			}
+
+		// The lists are cleared once the handlers above are removed from what they hold.
+		_referencedEconomyObjects.Clear();
+		_referencedEconomyVariables.Clear();
 
 		// Cleared last because reading dependencies above while unbound would trigger a rebind.
 		_boundService = null;

@@ -164,8 +164,8 @@ public class EventMilestoneSettings : ScriptableObject
     }
 
     /// <summary>
-    /// Not clamped. With the logarithmic style, a value of 100 against a goal of 10000 gives 0.5,
-    /// and values past the goal give more than 1.
+    /// Not clamped above. With the logarithmic style, a value of 100 against a goal of 10000 gives
+    /// 0.5, values past the goal give more than 1, and values up to 1 (as at the event's start) give 0.
     /// </summary>
     public float GetLinearOrLogarithmicProgressAtValue(double value)
     {
@@ -174,7 +174,7 @@ public class EventMilestoneSettings : ScriptableObject
 
         if (_distributionStyle == DistributionStyle.Logarithmic)
         {
-            progress = (float)(Math.Log(value) / Math.Log(goal));
+            progress = (float)(Math.Log(Math.Max(value, 1)) / Math.Log(goal));
         }
         else
         {

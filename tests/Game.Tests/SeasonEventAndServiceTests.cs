@@ -732,11 +732,26 @@ public class SeasonEventAndServiceTests : IDisposable
 			GoalWorld();
 			SeasonService.instance.Initialize();
 			UserData.current.contentMode = UserData.Content.TimeLimitedEvent;
+			// With no cash earned yet, the logarithmic style shows no progress.
+			eventData.milestoneSettings.Set("_distributionStyle", EventMilestoneSettings.DistributionStyle.Logarithmic);
+			Assert.Equal(0f, eventData.milestoneSettings.GetCurrentTotalProgress());
+			// An equation on the goal's variable hears each change once, also after its economy was set again (as a content change does).
+			EconomyEquation follower = Equation(EventMilestoneList.LIFE_TIME_CASH_EARNED_GOAL_TYPE);
+			int changes = 0;
+			follower.onDependencyValueChanged += _ => changes++;
+			follower.Evaluate();
 			UserData.current.AddCurrency(UserData.Currency.Cash, 40);
 			Assert.Equal(40, eventData.milestoneSettings.milestones.EvaluateGoalVariable());
+			int once = changes;
+			EconomyService.main.SetEconomy(DataManager.instance.economy);
+			follower.Evaluate();
+			changes = 0;
+			UserData.current.AddCurrency(UserData.Currency.Cash, 40);
+			Assert.Equal(once, changes);
 		}
 		finally
 		{
+			eventData.milestoneSettings.Set("_distributionStyle", EventMilestoneSettings.DistributionStyle.Even);
 			DataManager.instance.Set("eventData", null).Set("eventEconomy", null).Set("allEventSeasonsData", null);
 		}
 	}
