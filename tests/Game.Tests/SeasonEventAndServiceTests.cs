@@ -662,10 +662,12 @@ public class SeasonEventAndServiceTests : IDisposable
 		LeaderboardServiceError failure = null;
 		using (new StandInBackend("{\"eventUrls\":{\"eventId\":\"streetfood1\",\"startDate\":-60,\"expireDate\":1440}}", saves))
 		{
-			// Another player's device, then this one, saved their event progress.
+			// Another player's device, then this one, saved their event progress (this player is known to the backend once it has).
+			int saved = 0;
 			foreach (var (device, cash) in new[] { ("other-device", 900), (calls.GetConnectorID(), 500) })
 				calls.SaveUserData(device, "", calls.GetPlatform(), "user", "{\"user\":{\"userData\":{\"eventSummaryState\":{\"eventID\":\"streetfood1\",\"progress\":"
-					+ cash + ".0,\"cashPerSecond\":0.0,\"updatedAt\":{\"~dateTicks\":" + DateTime.UtcNow.Ticks + "}}}}}", _ => { }, _ => { });
+					+ cash + ".0,\"cashPerSecond\":0.0,\"updatedAt\":{\"~dateTicks\":" + DateTime.UtcNow.Ticks + "}}}}}", _ => saved++, _ => { });
+			Assert.True(RunFor(TimeSpan.FromSeconds(10), () => saved == 2));
 			GlobalLeaderboardService.instance.RequestPlayerProvider(provider => provider.RequestPlayers(list => players = new List<AbstractPlayer>(list), e => failure = e), e => failure = e);
 			Assert.True(RunFor(TimeSpan.FromSeconds(10), () => players != null || failure != null));
 			Assert.Null(failure?.ToString());
