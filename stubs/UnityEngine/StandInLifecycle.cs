@@ -31,13 +31,14 @@ namespace UnityEngine.StandIn
 
 		internal static void Disable(Behaviour b) => Messages.Send(b, "OnDisable");
 
-		// the objects under root that are active in the hierarchy, root first
-		static List<GameObject> ActiveTree(GameObject root)
+		// the objects under root that are active in the hierarchy, root first; rootJustHidden takes in a root that
+		// SetActive(false) has just hidden, with its active children
+		static List<GameObject> ActiveTree(GameObject root, bool rootJustHidden = false)
 		{
 			var list = new List<GameObject>();
 			void Walk(GameObject g)
 			{
-				if (!g._activeSelf || Object.IsNull(g)) return;
+				if ((!g._activeSelf && !(rootJustHidden && g == root)) || Object.IsNull(g)) return;
 				list.Add(g);
 				foreach (Transform child in g.transform._children.ToArray()) Walk(child.gameObject);
 			}
@@ -63,7 +64,7 @@ namespace UnityEngine.StandIn
 		// root just became inactive in the hierarchy: OnDisable, and its coroutines stop
 		internal static void Deactivate(GameObject root)
 		{
-			foreach (GameObject g in ActiveTree(root))
+			foreach (GameObject g in ActiveTree(root, !root._activeSelf))
 				foreach (Component c in g._components.ToArray())
 				{
 					if (c is Behaviour b && b._enabled && b._awoken && !Object.IsNull(b)) Disable(b);
